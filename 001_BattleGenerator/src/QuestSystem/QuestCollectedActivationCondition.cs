@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace QuestSystem
+{
+    public class QuestCollectedActivationCondition : ActivationCondition
+    {
+        public Quest Quest;
+
+        public override bool Fulfilled
+        {
+            get { return Quest.Collected; }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class ScreenNoSleep : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

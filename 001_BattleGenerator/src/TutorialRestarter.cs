@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TutorialRestarter : MonoBehaviour
+{
+    public void RestartTutorila()
+    {
+        SceneSwitcher.SwitchScene(Scene.TutorialArena);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CreateFontMap
+{
+	private const string ASSET_NAME = "Localization/FontMap.asset";
+}

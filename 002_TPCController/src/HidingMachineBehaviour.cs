@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class HidingMachineBehaviour : StateMachineBehaviour
+{
+    [SerializeField] float t;
+    [SerializeField] string meshName;
+    
+     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        Debug.Log("OnStateEnter");
+        // The mesh is looked up by name on every enter and exit, so it must exist and carry
+        // HiderInTime.
+        GameObject mesh = GameObject.Find(meshName);
+        HiderInTime cm = mesh.GetComponent<HiderInTime>();
+        mesh.GetComponent<HiderInTime>().hide(t);
+    }
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        Debug.Log("OnStateExit");
+        GameObject mesh = GameObject.Find(meshName);
+        // A hide still waiting on its delay will clear turned after this restore.
+        mesh.GetComponent<HiderInTime>().restore();
+    }
+
+}

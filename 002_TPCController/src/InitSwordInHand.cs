@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class InitSwordInHand : MonoBehaviour {
+    public Transform swordPrefub;
+
+	void Start () {
+        
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+ [System.Serializable]
+public class LangFontPair
+{
+    public string lang;
+    public Font font;
+ }
