@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using BattleGenerator;
-using Stores;
 
 public class AddProgressForSomeClicks : MonoBehaviour, IPointerUpHandler, IPointerDownHandler
 {

@@ -1,8 +1,6 @@
 using System;
 using PrilaVo.AdvertisingManager;
-using Stores;
 using BattleGenerator;
-using PrilaVoMain.Scripts.RPG_Engine.UI.LevelComleted;
 using UnityEngine;
 
 public class AdsEventAdapter

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Stores;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using PrilaVoMain.Scripts.GameLogicScripts.Analytic;
 
 public class AnalyticEventOnBtnUp : MonoBehaviour, IPointerUpHandler
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Stores;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.DataModels;

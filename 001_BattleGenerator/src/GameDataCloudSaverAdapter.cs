@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Stores;
 using DZ_RPG_Engine;
-using PrilaVoMain.Scripts.RPG_Engine.Characters;
 using PlayFab.ClientModels;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using DZ_RPG_Engine;
-using Stores;
 
 /// <summary>
 /// Отображение дельты по характеристикам.

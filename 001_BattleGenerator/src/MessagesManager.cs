@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using XFlowGraph;
 using System.Collections.Generic;
 
 public class MessagesManager : MonoBehaviour

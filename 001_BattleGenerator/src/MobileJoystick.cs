@@ -50,6 +50,8 @@ public class MobileJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 	#region Events
 
 	public Vector3 delta;
+	// Stick offset from the start position over MovementRange, not clamped to 1; y up is positive.
+	public Vector2 CurrentJoystickPositionUnclamped { get; private set; }
 	void UpdateVirtualAxes(Vector2 value)
 	{
 		delta = m_StartPos - value;
@@ -97,6 +99,9 @@ public class MobileJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
 		Vector2 newPos = data.position - m_StartPos;
 
+		// Before the clamp, so a long swipe reads above 1 (a kick starts above 1.5 up).
+		CurrentJoystickPositionUnclamped = newPos / MovementRange;
+
 		newPos.x = Mathf.Clamp(newPos.x, -MovementRange, MovementRange);
 		newPos.y = Mathf.Clamp(newPos.y, -MovementRange, MovementRange);
 
@@ -110,6 +115,7 @@ public class MobileJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 	public void OnPointerUp(PointerEventData data)
 	{
 		isMovingJoystick = false;
+		CurrentJoystickPositionUnclamped = Vector2.zero;
 		trStick.position = m_StartPos;
 		UpdateVirtualAxes(m_StartPos);
 

@@ -1,5 +1,6 @@
 using DZ_RPG_Engine;
 using TPC_Controller.DZInteractiveObject;
+using ClothArmor = DZ_RPG_Engine.ClothArmor;
 using UnityEngine;
 
 public class StaticCharacterCustomizator

@@ -13,9 +13,9 @@ public class Languages{
 			_wasInit = true;
 			string lang = "English";
 			
-			if (CheckLanguage(AppInfo.Instance.DefaultLanguage.ToString()))
+			if (CheckLanguage(PrilaVo.AppInfo.Instance.DefaultLanguage.ToString()))
 			{
-				lang = AppInfo.Instance.DefaultLanguage.ToString();
+				lang = PrilaVo.AppInfo.Instance.DefaultLanguage.ToString();
 			}
 			else
 			{

@@ -231,6 +231,37 @@ namespace UnityEngine
             return Keep;
         }
 
+        // Unity's serializer leaves no serialized field of a script null: strings, arrays, lists and
+        // [Serializable] classes (UnityEvents among them) get an empty value when a script is added.
+        internal static void FillSerializedDefaults(object target, int depth = 0)
+        {
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type ft = f.FieldType;
+                if (f.GetValue(target) != null || ft.IsValueType || typeof(Object).IsAssignableFrom(ft)
+                    || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                {
+                    continue;
+                }
+                if (ft == typeof(string))
+                {
+                    f.SetValue(target, "");
+                }
+                else if (ft.IsArray)
+                {
+                    f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                }
+                else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                    || (ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsAbstract && depth < 7
+                        && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null))
+                {
+                    object value = Activator.CreateInstance(ft, true);
+                    f.SetValue(target, value);
+                    FillSerializedDefaults(value, depth + 1);
+                }
+            }
+        }
+
         // A struct whose fields hold no references can be copied as it is.
         private static bool IsPlain(Type type)
         {

@@ -118,6 +118,10 @@ namespace UnityEngine
                 return ReplaceTransform(componentType);
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            if (c is MonoBehaviour)
+            {
+                Cloner.FillSerializedDefaults(c);
+            }
             c._gameObject = this;
             components.Add(c);
             if (!isAsset)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using news1.data;
 using DZ_RPG_Engine;
 
 namespace BattleGenerator

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using news1.data;
-using asset;
 using DZ_RPG_Engine;
 
 namespace BattleGenerator

@@ -43,7 +43,7 @@ namespace BattleGenerator
 			GameData.Unload();
 
 			_currentBattleParams = battleParams;
-			ReviveCharacterDialog.GoldCost = battleParams.ResultHandler.GoldForWin / 2;
+			ReviveCharacterDialog.GoldCost = battleParams.ResultHandler != null ? battleParams.ResultHandler.GoldForWin / 2 : 0;
 			ReviveCharacterDialog.ShowedCount = 0;
 			ReviveCharacterDialog.AdAvailible = true;
 			SceneSwitcher.SwitchScene((Scene)_currentBattleParams.SceneID);

@@ -4,6 +4,7 @@ namespace DZ_RPG_Engine
     /// <summary>
     /// Value type, so changing Fear or Respect on a copy leaves the stored one unchanged.
     /// </summary>
+    [System.Serializable]
     public struct Attitude
     {
         private float _fear;

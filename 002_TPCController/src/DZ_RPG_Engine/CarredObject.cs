@@ -140,6 +140,7 @@ namespace DZ_RPG_Engine
         private List<InfoAboutObjectInfo> _otherKnowelegeBase = new List<InfoAboutObjectInfo>();
     }
 
+    [Serializable]
     public class InfoAboutObject
     {
         private int _appearance;
@@ -151,11 +152,13 @@ namespace DZ_RPG_Engine
         private float _confidenseLevel = 1f;
     }
 
+    [Serializable]
     public class InfoAboutObjectInfo : InfoAboutObject
     {
         private InfoAboutObject _info;
     }
 
+    [Serializable]
     public class InfoAboutObjectName : InfoAboutObject
     {
         private string _name = "unnamed";

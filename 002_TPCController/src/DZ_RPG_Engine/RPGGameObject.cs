@@ -183,6 +183,7 @@ namespace DZ_RPG_Engine
 
 
         public int FractionMask { get { return _fractionMask; }set { _fractionMask = value; } }
+        public string Name { get { return _name; } set { _name = value; } }
         public CarredByHumanObjects ClosedOnHuman => _closedOnHuman;
 
 

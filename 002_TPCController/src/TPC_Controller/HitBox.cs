@@ -1,6 +1,4 @@
 using TPC_Controller.DZInteractiveObject;
-using TPC_Controller.Analytics;
-using Analytics;
 using UnityEngine;
 
 namespace TPC_Controller

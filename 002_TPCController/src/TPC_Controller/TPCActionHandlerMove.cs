@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TPCharacter.Input;
 using TPC_Controller.DZInteractiveObject;
 using TPC_Controller.UI;
-using MechanikaKombaty;
 using UnityStandardAssets.CrossPlatformInput;
 
 namespace TPC_Controller

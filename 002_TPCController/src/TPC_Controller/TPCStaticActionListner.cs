@@ -115,7 +115,7 @@ namespace TPC_Controller
 
 	public class TPCActionAttack : TPCAbstractAction
 	{
-		public enum AttackTypes{startBlock=0,stopBlock=0+4,toLeft=1,toRigth,toForward,startPreperingHeavyAttack=5,stopPreperingHeavyAttack,kick};
+		public enum AttackTypes{none=0,startBlock=0,stopBlock=0+4,toLeft=1,toRigth,toForward,startPreperingHeavyAttack=5,stopPreperingHeavyAttack,kick};
 		public delegate void OnStartDelegate();
 	
 		private OnStartDelegate _onStart;

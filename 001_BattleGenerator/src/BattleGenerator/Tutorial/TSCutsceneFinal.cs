@@ -56,8 +56,8 @@ namespace BattleGenerator.Tutorial
         {
             MediatorUnityAnalytics.SendEvent("CutScene2_Skip", AnalyticEventOnBtnUp.dictionryForAnalityc);
             
-            MainMenuManager.WindowPrefubsStack.Clear();
-            MainMenuManager.WindowPrefubsStack.Push(_preloadedPanel);
+            GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Clear();
+            GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Push(_preloadedPanel);
 
             //Завершение обучения и выкидывание игрока в игровое меню.
             GameData.Unload();

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using UnityEngine.AI;
 using UnityEngine;
 using TPC_Controller.DZInteractiveObject;

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using UnityEngine;
 using TPC_Controller;
 using TPC_Controller.DZInteractiveObject;
-using UI;
 
 namespace TPC_Controller.AI
 {

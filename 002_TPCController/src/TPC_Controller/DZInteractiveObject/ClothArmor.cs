@@ -13,6 +13,10 @@ namespace TPC_Controller.DZInteractiveObject
             OnRemoveActiveInteraction += OnRemoveInteraction;
         }
 
+        public ClothArmor(int appearance, float blockPower) : this(appearance, blockPower, null)
+        {
+        }
+
         public float BlockPower
         {
             get { return _blockPower; }

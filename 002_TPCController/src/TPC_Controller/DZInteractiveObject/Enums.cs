@@ -4,6 +4,8 @@ namespace TPC_Controller.DZInteractiveObject
     /// <summary>
     /// none (0) is the default, meaning nothing is taken.
     /// </summary>
-    public enum TakingTypes { none, inBothHands, inRightHand, inLeftHand, onLeftBelt, onRightBelt, onSpineRightToLeft, onSpineLeftToRight, onBody}
+    public enum TakingTypes { none, inBothHands, inRightHand, inLeftHand, onLeftBelt, onRightBelt, onSpineRightToLeft, onSpineLeftToRight, onBody,
+        // Synonyms used by the menu part (StaticCharacterCustomizator); same numbers as CarringType.
+        Side_Right = inRightHand, Side_Left = inLeftHand, Belt = onLeftBelt, Back = onBody}
 
 }

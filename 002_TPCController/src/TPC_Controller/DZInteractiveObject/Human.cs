@@ -200,7 +200,7 @@ namespace TPC_Controller.DZInteractiveObject
             return allPosibleInteractions.ToArray();
         }
 
-        public override List<InteractiveObject.Interaction> GetPosibleInteractions(InteractiveObject interactiveObject)
+        public override List<Interaction> GetPosibleInteractions(InteractiveObject interactiveObject)
         {
             List<Interaction> posibles = new List<Interaction>();
             List<TakingTypes> posiblesTypes = new List<TakingTypes>();

@@ -25,7 +25,7 @@ namespace TPC_Controller.DZInteractiveObject
 
         protected override void VirtualStart()
         {
-            foreach (InteractiveObject.Interaction intr in MasterObject.ActiveInteractions)
+            foreach (Interaction intr in MasterObject.ActiveInteractions)
             {
                 if (intr is TakeInteraction && intr != this)
                 {
