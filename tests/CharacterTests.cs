@@ -105,4 +105,42 @@ public class CharacterTests : CharacterTest
         Assert.True(player.Data.isFootsOnGround);
         Assert.Equal(new Vector3(0f, 0f, 3f), npc.ObjTransform.position);
     }
+
+    [Fact]
+    public void J13_SwingHurtsByTheDamageRulesBlockLowersItAndTheLastHitKills()
+    {
+        HumanCharacter playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(3));
+        playerData.MaxSterngth = 15f;
+        HumanCharacter npcData = Fighter(new Vector3(0f, 0f, 1f), 180f, false, 2, CatalogueWeapon(0));
+        Human player = Spawn(playerData);
+        Human npc = Spawn(npcData);
+        EngineHost.RunFrames(2);
+        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<AICharacterAdapter>());
+        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<TPC_Controller.AI.AIController>());
+        EngineHost.RunFrames(300);
+        HumanCharacter killer = null, victim = null;
+        HumanAdapter.OnKillingHum = (k, v) => { killer = k; victim = v; };
+        float swing = MathFunctions.WeaponAttackPower(1.05f, 1.6f) * MathFunctions.AttackPowerMultiplier(15f);
+
+        Swing(player);
+        Assert.Equal(20f - swing, npcData.CurrentHealth, 3);
+
+        npc.Actions.Attacks.BlockStart.StartAction(null);
+        Swing(player);
+        float block = 1.5f;
+        Assert.Equal(20f - swing - MathFunctions.WeaponRecalculateDamageValue(swing, block), npcData.CurrentHealth, 3);
+
+        npcData.CurrentHealth = 0.5f;
+        Swing(player);
+        Assert.Same(playerData, killer);
+        Assert.Same(npcData, victim);
+        Assert.Equal(DataTPC.RagdollState.dead, npc.Data.CurrentRagdollState);
+    }
+
+    private static void Swing(Human attacker)
+    {
+        Assert.True(EngineHost.RunUntil(() => attacker.Actions.Attacks.AnyAttack != null, 120));
+        attacker.Actions.Attacks.AnyAttack.StartAction(null);
+        EngineHost.RunFrames(90);
+    }
 }
