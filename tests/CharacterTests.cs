@@ -137,6 +137,22 @@ public class CharacterTests : CharacterTest
         Assert.Equal(DataTPC.RagdollState.dead, npc.Data.CurrentRagdollState);
     }
 
+    [Fact]
+    public void J16_UnarmedNpcTakesTheWeaponOnTheGroundThenAttacksAnEnemyInSight()
+    {
+        HumanCharacter playerData = Fighter(new Vector3(0f, 0f, 1.6f), 180f, true, 1);
+        HumanCharacter npcData = Fighter(Vector3.zero, 0f, false, 2);
+        Weapon sword = CatalogueWeapon(3);
+        sword.Position = new Vector3(0f, 0f, 0.7f);
+        Spawn(playerData);
+        Human npc = Spawn(npcData);
+        MeleeWeapon ground = (MeleeWeapon)SpawnerRPGObjects.Spawn(sword);
+
+        Assert.True(EngineHost.RunUntil(() => Holds(npc).Any(h => h.SubmessiveObject == ground), 1200));
+        Assert.Same(npcData, sword.CarredBy);
+        Assert.True(EngineHost.RunUntil(() => playerData.CurrentHealth < 20f, 1200));
+    }
+
     private static void Swing(Human attacker)
     {
         Assert.True(EngineHost.RunUntil(() => attacker.Actions.Attacks.AnyAttack != null, 120));
