@@ -16,18 +16,13 @@ public abstract class CharacterTest : GameTest
     protected CharacterTest()
     {
         ClearStatics();
-        System.Console.SetOut(DebugLog);
         GameObject floor = new GameObject("Floor");
         floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
     }
 
-    private static readonly System.IO.StringWriter DebugLog = new System.IO.StringWriter();
-
     public override void Dispose()
     {
-        System.IO.File.AppendAllText("/tmp/chargen/console.log", DebugLog.ToString());
-        DebugLog.GetStringBuilder().Clear();
         base.Dispose();
         ClearStatics();
     }
@@ -73,6 +68,57 @@ public abstract class CharacterTest : GameTest
         return (Human)SpawnerRPGObjects.Spawn(data);
     }
 
+    // A player with sword #3 facing an NPC with sword #0 one metre away; the NPC's AI is removed so
+    // it stands still, and its sword's block power has regenerated.
+    protected static void Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc)
+    {
+        playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(3));
+        playerData.MaxSterngth = 15f;
+        npcData = Fighter(new Vector3(0f, 0f, 1f), 180f, false, 2, CatalogueWeapon(0));
+        player = Spawn(playerData);
+        npc = Spawn(npcData);
+        EngineHost.RunFrames(2);
+        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<AICharacterAdapter>());
+        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<TPC_Controller.AI.AIController>());
+        EngineHost.RunFrames(300);
+    }
+
+    protected static void Swing(Human attacker, int frames = 90)
+    {
+        Assert.True(EngineHost.RunUntil(() => attacker.Actions.Attacks.AnyAttack != null, 120));
+        attacker.Actions.Attacks.AnyAttack.StartAction(null);
+        EngineHost.RunFrames(frames);
+    }
+
+    // The battle camera: rig, pivot and the main camera with its offsets (free, fight to the right,
+    // fight to the left) as the arena scene holds them.
+    protected static Camera CameraRig()
+    {
+        GameObject rig = new GameObject("CameraRig");
+        Transform pivot = new GameObject("Pivot").transform;
+        pivot.SetParent(rig.transform);
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.SetParent(pivot);
+        cam.transform.localPosition = new Vector3(0f, 1.5f, -3f);
+        var offsets = new System.Collections.Generic.List<CameraAutoOffseter.CameraOffsetParameters>();
+        foreach (CameraAutoOffseter.OffsetMode mode in Enum.GetValues(typeof(CameraAutoOffseter.OffsetMode)))
+        {
+            Transform sample = new GameObject(mode.ToString()).transform;
+            sample.SetParent(pivot);
+            sample.localPosition = cam.transform.localPosition;
+            offsets.Add(new CameraAutoOffseter.CameraOffsetParameters { mode = mode, offsetSemple = sample });
+        }
+        Camera camera = cam.AddComponent<Camera>();
+        cam.SetActive(false);
+        CameraAutoOffseter offseter = cam.AddComponent<CameraAutoOffseter>();
+        offseter.offsetsPivot = pivot;
+        typeof(CameraAutoOffseter).GetField("_offsets", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(offseter, offsets.ToArray());
+        cam.AddComponent<CameraShowingInterestingEvents>();
+        cam.SetActive(true);
+        return camera;
+    }
+
     protected static HoldInteraction[] Holds(Human human)
     {
         return human.ActiveInteractions.OfType<HoldInteraction>().Where(h => h.MasterObject == human).ToArray();
@@ -109,15 +155,7 @@ public class CharacterTests : CharacterTest
     [Fact]
     public void J13_SwingHurtsByTheDamageRulesBlockLowersItAndTheLastHitKills()
     {
-        HumanCharacter playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(3));
-        playerData.MaxSterngth = 15f;
-        HumanCharacter npcData = Fighter(new Vector3(0f, 0f, 1f), 180f, false, 2, CatalogueWeapon(0));
-        Human player = Spawn(playerData);
-        Human npc = Spawn(npcData);
-        EngineHost.RunFrames(2);
-        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<AICharacterAdapter>());
-        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<TPC_Controller.AI.AIController>());
-        EngineHost.RunFrames(300);
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
         HumanCharacter killer = null, victim = null;
         HumanAdapter.OnKillingHum = (k, v) => { killer = k; victim = v; };
         float swing = MathFunctions.WeaponAttackPower(1.05f, 1.6f) * MathFunctions.AttackPowerMultiplier(15f);
@@ -153,10 +191,56 @@ public class CharacterTests : CharacterTest
         Assert.True(EngineHost.RunUntil(() => playerData.CurrentHealth < 20f, 1200));
     }
 
-    private static void Swing(Human attacker)
+    [Fact]
+    public void J17_KillingBlowSlowsTimeAndTurnsTheCameraToTheVictim()
     {
-        Assert.True(EngineHost.RunUntil(() => attacker.Actions.Attacks.AnyAttack != null, 120));
-        attacker.Actions.Attacks.AnyAttack.StartAction(null);
-        EngineHost.RunFrames(90);
+        Camera camera = CameraRig();
+        new GameObject("Predictor").AddComponent<PredictorHumanKillingByPlayer>();
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+        npcData.CurrentHealth = 0.5f;
+        float lowest = 1f;
+        bool cameraFreed = true;
+
+        Assert.True(EngineHost.RunUntil(() => player.Actions.Attacks.AnyAttack != null, 120));
+        player.Actions.Attacks.AnyAttack.StartAction(null);
+        for (int i = 0; i < 120; i++)
+        {
+            EngineHost.Step();
+            lowest = Mathf.Min(lowest, Time.timeScale);
+            cameraFreed &= camera.GetComponent<CameraAutoOffseter>().enabled;
+        }
+
+        Assert.True(npcData.CurrentHealth <= 0f);
+        Assert.Equal(0.1f, lowest, 3);
+        Assert.False(cameraFreed);
+        Assert.True(EngineHost.RunUntil(() => Time.timeScale == 1f, 300));
+    }
+}
+
+public class TimeScaleRuleTests : GameTest
+{
+    [Fact]
+    public void TimeScaleFollowsTheLowestRegisteredLimitAndItsChanges()
+    {
+        var slow = new DZTimeScale.TimeScaleLimit(0.3f);
+        var slower = new DZTimeScale.TimeScaleLimit(0.1f);
+        try
+        {
+            DZTimeScale.TimeScaleManager.Add(slow);
+            DZTimeScale.TimeScaleManager.Add(slower);
+            Assert.Equal(0.1f, Time.timeScale);
+            slower.MaxTimeScale = 0.5f;
+            Assert.Equal(0.3f, Time.timeScale);
+            DZTimeScale.TimeScaleManager.Remove(slow);
+            DZTimeScale.TimeScaleManager.Remove(null);
+            Assert.Equal(0.5f, Time.timeScale);
+            DZTimeScale.TimeScaleManager.Remove(slower);
+            Assert.Equal(1f, Time.timeScale);
+        }
+        finally
+        {
+            DZTimeScale.TimeScaleManager.Remove(slow);
+            DZTimeScale.TimeScaleManager.Remove(slower);
+        }
     }
 }
