@@ -176,6 +176,39 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
+    public void J15_UseButtonSwapsForTheBetterSwordThenDropAndClothDresses()
+    {
+        GameObject buttonTemplate = new GameObject("UseButton");
+        buttonTemplate.AddComponent<UnityEngine.UI.Button>();
+        buttonTemplate.AddComponent<TPC_Controller.UI.UseObjectButton>();
+        Make(out TPC_Controller.UI.PanelUseObjects panel, "PanelUseObjects");
+        typeof(TPC_Controller.UI.PanelUseObjects).GetField("_btnPrefub", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, buttonTemplate.transform);
+        HumanCharacter playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(0));
+        playerData.ClosedOnHuman.TryCarryObject(CarringType.onBody, RPGObjectsAsset.Instance.GetCloth(2));
+        Weapon better = CatalogueWeapon(7);
+        better.Position = new Vector3(0f, 0f, 0.6f);
+        Human player = Spawn(playerData);
+        MeleeWeapon ground = (MeleeWeapon)SpawnerRPGObjects.Spawn(better);
+        EngineHost.RunFrames(70);
+        MeleeWeapon old = (MeleeWeapon)Holds(player).Single(h => h.TakingType == TakingTypes.inRightHand).SubmessiveObject;
+        Assert.NotNull(player.ObjTransform.Find("Cloth"));
+        Assert.Contains(player.ActiveInteractions, i => i is BlockInteraction b && b.ClothArmor != null);
+
+        panel.GetComponentsInChildren<TPC_Controller.UI.UseObjectButton>().Single().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineHost.RunFrames(60);
+        Assert.Same(ground, Holds(player).Single(h => h.TakingType == TakingTypes.inRightHand).SubmessiveObject);
+        Assert.Same(playerData, better.CarredBy);
+        Assert.Null(old.ObjTransform.parent);
+        Assert.Null(RPGGOTransformsManager.GetRPGGO(old.ObjTransform).CarredBy);
+
+        new DropInteraction(player, ground).Start();
+        EngineHost.RunFrames(3);
+        Assert.DoesNotContain(Holds(player), h => h.SubmessiveObject == ground);
+        Assert.Null(ground.ObjTransform.parent);
+        Assert.Null(better.CarredBy);
+    }
+
+    [Fact]
     public void J16_UnarmedNpcTakesTheWeaponOnTheGroundThenAttacksAnEnemyInSight()
     {
         HumanCharacter playerData = Fighter(new Vector3(0f, 0f, 1.6f), 180f, true, 1);
