@@ -153,6 +153,29 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
+    public void J12_StickWalksAndTurnsWithTheCameraAndJumpLeavesTheGround()
+    {
+        Camera camera = CameraRig();
+        CameraTurner turner = camera.transform.root.gameObject.AddComponent<CameraTurner>();
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        EngineHost.RunFrames(2);
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", 0.8f);
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 1f);
+        EngineHost.RunFrames(30);
+
+        Assert.Equal(0.64f, player.Data.AnimatorTPC.GetFloat("Forward"), 3);
+        Assert.Equal(180f * 0.5f, turner.transform.eulerAngles.y, 0);
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 0f);
+        EngineHost.RunFrames(60);
+        Assert.Equal(90f, player.ObjTransform.eulerAngles.y, 0);
+
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonDown("Jump");
+        Assert.True(EngineHost.RunUntil(() => !player.Data.isFootsOnGround, 60));
+        Assert.True(player.ObjTransform.position.y > 0.5f || EngineHost.RunUntil(() => player.ObjTransform.position.y > 0.5f, 30));
+        Assert.True(EngineHost.RunUntil(() => player.Data.isFootsOnGround, 180));
+    }
+
+    [Fact]
     public void J13_SwingHurtsByTheDamageRulesBlockLowersItAndTheLastHitKills()
     {
         Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);

@@ -14,7 +14,8 @@ namespace UnityEngine
         public static event Action PhysicsStep;
         public static event Action<int> SceneLoading;
 
-        // One frame: Time, FixedUpdate steps (+ PhysicsStep), Start, Update, coroutines, Invokes, LateUpdate,
+        // One frame: Time, FixedUpdate steps (+ OnAnimatorMove beside an enabled Animator, as in the
+        // animate-physics mode, + PhysicsStep), Start, Update, coroutines, Invokes, LateUpdate,
         // end-of-frame coroutines, destroys, scene loading.
         public static void Step(float deltaTime = 1f / 60f)
         {
@@ -32,6 +33,7 @@ namespace UnityEngine
                 {
                     World.RunStarts();
                     World.CallAll("FixedUpdate");
+                    World.CallBesideAnimator("OnAnimatorMove");
                     PhysicsStep?.Invoke();
                     Scheduler.RunCoroutines(Scheduler.WaitKind.FixedUpdate);
                 }
@@ -167,6 +169,22 @@ namespace UnityEngine
                 if (mb.running && mb.started && !mb.destroyed && Messages.Has(mb, message))
                 {
                     Messages.Call(mb, message);
+                }
+            }
+        }
+
+        // Messages the behaviours that share their GameObject with an enabled Animator.
+        internal static void CallBesideAnimator(string message)
+        {
+            foreach (MonoBehaviour mb in Behaviours.ToArray())
+            {
+                if (mb.running && mb.started && !mb.destroyed && Messages.Has(mb, message))
+                {
+                    Animator animator = mb.GetComponent<Animator>();
+                    if (animator != null && animator.isActiveAndEnabled)
+                    {
+                        Messages.Call(mb, message);
+                    }
                 }
             }
         }
