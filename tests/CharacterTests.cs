@@ -199,6 +199,26 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
+    public void J14_PlayerLocksOnTheNearEnemyAndTheBarsShowHealthAndStamina()
+    {
+        Make(out UnityEngine.UI.Image health, "HealthBar").AddComponent<HealthBar>();
+        Make(out UnityEngine.UI.Image target, "TargetHealthBar").AddComponent<TargetHealthBar>();
+        Make(out UnityEngine.UI.Image stamina, "Stamina");
+        StaminaBar staminaBar = stamina.gameObject.AddComponent<StaminaBar>();
+        staminaBar.ImageNormal = stamina;
+        staminaBar.ImagePrediction = new GameObject("Prediction").AddComponent<UnityEngine.UI.Image>();
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+
+        Assert.Same(npc.ObjTransform, player.ObjTransform.GetComponent<UserController>().LookTarget);
+        Swing(player);
+        Assert.Equal(1f, health.fillAmount);
+        Assert.Equal(npcData.CurrentHealth / 20f, target.fillAmount, 4);
+        Assert.True(target.fillAmount < 1f);
+        Assert.Equal(playerData.CurrentEndurence / 10f, stamina.fillAmount, 4);
+        Assert.True(stamina.fillAmount < 1f);
+    }
+
+    [Fact]
     public void J15_UseButtonSwapsForTheBetterSwordThenDropAndClothDresses()
     {
         GameObject buttonTemplate = new GameObject("UseButton");
