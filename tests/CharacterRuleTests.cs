@@ -1,0 +1,117 @@
+using System.Linq;
+using AdapterRPGtoTPC;
+using DZ_RPG_Engine;
+using TPC_Controller;
+using TPC_Controller.DZInteractiveObject;
+using UnityEngine;
+using Xunit;
+
+public class CharacterRuleTests : CharacterTest
+{
+    [Fact]
+    public void SpawnedWeaponsTakeTheirFightingValuesFromLengthAndMass()
+    {
+        MeleeWeapon sword = (MeleeWeapon)SpawnerRPGObjects.Spawn(CatalogueWeapon(3));
+        Assert.Equal(1.05f * 1.6f, sword.AttackPower, 4);
+        Assert.Equal(2.05f, sword.AttackDistance, 4);
+        Assert.Equal(0.8f, sword.AttackDuration, 4);
+        Assert.Equal(0.4f, sword.DamageDelay, 4);
+        Assert.Equal(40f, sword.BlockAngle);
+        Assert.Equal(1.5f, sword.MaxBlockPower);
+
+        MeleeWeapon shield = (MeleeWeapon)SpawnerRPGObjects.Spawn(CatalogueWeapon(15));
+        Assert.Equal(90f, shield.BlockAngle);
+        Assert.Equal(2.5f, shield.MaxBlockPower);
+    }
+
+    // A blow of 2 (push 1 for the armour) on an NPC that faces the attacker, or turns its back.
+    [Theory]
+    [InlineData("none", 1.5f, false, 2f, 1f)]
+    [InlineData("sword", 1.5f, false, 0.5f, 1f)]
+    [InlineData("sword", 3f, false, 0f, 1f)]
+    [InlineData("sword", 1.5f, true, 2f, 1f)]
+    [InlineData("cloth", 0.3f, false, 1.7f, 0.85f)]
+    public void BlockTakesItsPowerOffTheDamageWithinItsAngleAndNeverBelowZero(string block, float power, bool fromBehind, float damage, float push)
+    {
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        Human npc = Spawn(Fighter(new Vector3(0f, 0f, 1f), fromBehind ? 0f : 180f, false, 2));
+        MeleeWeapon sword = new MeleeWeapon(2f, 1f, 1f, 0.5f, 40f, 3f, null);
+        if (block == "sword")
+        {
+            sword.CurrentBlockPower = power;
+            new BlockInteraction(npc, sword).Start();
+        }
+        if (block == "cloth")
+        {
+            new BlockInteraction(npc, new TPC_Controller.DZInteractiveObject.ClothArmor(0, power)).Start();
+        }
+        DamageParameters blow = new DamageParameters(player, 2f, Vector3.forward, Vector3.zero, block == "cloth" ? 1f : 0f);
+
+        new DamageInteraction(new AttackInteraction(player, sword, TPCActionAttack.AttackTypes.toLeft), blow, player, npc);
+
+        Assert.Equal(damage, blow.ValueDamag, 4);
+        Assert.Equal(block == "cloth" ? push : 0f, blow.ValuePush, 4);
+        if (block == "sword" && !fromBehind)
+        {
+            Assert.Equal(Mathf.Max(0f, power - 2f), sword.CurrentBlockPower);
+        }
+    }
+
+    // Nothing in the game fills an object's available carrying types, so the test gives the sword
+    // of GetPosibleCarrings' own example the hands and the body.
+    [Fact]
+    public void CarryingSlotsBlockThemselvesAndBothHandsBlocksEitherHand()
+    {
+        HumanCharacter human = new HumanCharacter(Vector3.zero, Quaternion.identity, 0, 20f);
+        Weapon sword = CatalogueWeapon(0);
+        Weapon probe = CatalogueWeapon(1);
+        typeof(RPGGameObject).GetField("_avalibleCarringTypes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(probe, new[] { CarringType.inRightHand, CarringType.inBothHands, CarringType.inLeftHand, CarringType.onBody });
+
+        Assert.True(human.ClosedOnHuman.TryCarryObject(CarringType.inRightHand, sword));
+        Assert.Same(human, sword.CarredBy);
+        Assert.Equal(new[] { CarringType.inLeftHand, CarringType.onBody }, human.ClosedOnHuman.GetPosibleCarrings(probe));
+
+        Assert.True(human.ClosedOnHuman.Breake(sword));
+        Assert.Null(sword.CarredBy);
+        Assert.False(human.ClosedOnHuman.Breake(sword));
+        human.ClosedOnHuman.TryCarryObject(CarringType.inBothHands, sword);
+        human.ClosedOnHuman.TryCarryObject(CarringType.onBody, RPGObjectsAsset.Instance.GetCloth(1));
+        Assert.Empty(human.ClosedOnHuman.GetPosibleCarrings(probe));
+    }
+
+    [Fact]
+    public void ObjectCanBeTakenOnlyNearByABuilderForTheSlotAndNotFromAnotherHand()
+    {
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        Human npc = Spawn(Fighter(new Vector3(3f, 0f, 0f), 0f, false, 2, CatalogueWeapon(1)));
+        Weapon near = CatalogueWeapon(0);
+        near.Position = new Vector3(0f, 0f, 0.6f);
+        Weapon far = CatalogueWeapon(2);
+        far.Position = new Vector3(0f, 0f, 9f);
+        TakebleObject nearSword = (TakebleObject)SpawnerRPGObjects.Spawn(near);
+        TakebleObject farSword = (TakebleObject)SpawnerRPGObjects.Spawn(far);
+        EngineHost.RunFrames(3);
+        TakebleObject npcSword = (TakebleObject)Holds(npc).Single().SubmessiveObject;
+
+        Assert.True(nearSword.ChecPosibleToTake(player, TakingTypes.inRightHand));
+        Assert.True(nearSword.ChecPosibleToTake(player, TakingTypes.onLeftBelt));
+        Assert.False(nearSword.ChecPosibleToTake(player, TakingTypes.inLeftHand));
+        Assert.False(farSword.ChecPosibleToTake(player, TakingTypes.inRightHand));
+        Assert.False(npcSword.ChecPosibleToTake(player, TakingTypes.inRightHand));
+        Assert.False(npcSword.ChecPosibleToTake(npc, TakingTypes.inRightHand));
+    }
+
+    [Theory]
+    [InlineData(10f, 0)]
+    [InlineData(11f, 1 + 8)]
+    [InlineData(12f, 1 + 8 + 4)]
+    [InlineData(15f, 1 + 8 + 4 + 2)]
+    public void AiLevelMaskGrowsWithStrength(float strength, int mask)
+    {
+        HumanCharacter npc = Fighter(Vector3.zero, 0f, false, 2);
+        npc.MaxSterngth = strength;
+        Spawn(npc);
+        Assert.Equal(mask, npc.AILevelMask);
+    }
+}
