@@ -128,28 +128,34 @@ public abstract class CharacterTest : GameTest
 public class CharacterTests : CharacterTest
 {
     [Fact]
-    public void J11_PlayerAndNpcSpawnFromRpgDataHoldingTheirWeapons()
+    public void J11_PlayerAndCatalogueNpcSpawnHoldingTheirThingsAndLeaveOnRemove()
     {
-        HumanCharacter playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(3));
-        HumanCharacter npcData = Fighter(new Vector3(0f, 0f, 3f), 180f, false, 2, CatalogueWeapon(8));
-        npcData.MaxHealth = 40f;
+        new GameObject("PlayerSpawnPoint").AddComponent<PlayerSpawnPoint>();
+        HumanCharacter npcData = RPGObjectsAsset.Instance.Npcs[1].GetHuman(-1);
+        npcData.Position = new Vector3(0f, 0f, 3f);
         npcData.MaxSterngth = 15f;
-
-        Human player = Spawn(playerData);
         Human npc = Spawn(npcData);
         EngineHost.RunFrames(5);
+        HumanCharacter playerData = GameData.GetGameData().MainCharacter;
+        Human player = (Human)InteractiveObject.Get(
+            UnityEngine.Object.FindObjectsOfType<HumanAdapter>().Single(a => a.HumanRPGObject == playerData).transform);
 
         Assert.Equal(TakingTypes.inRightHand, Holds(player).Single().TakingType);
-        Assert.Equal(TakingTypes.inBothHands, Holds(npc).Single().TakingType);
         Assert.Equal("mixamorig:RightHand", Holds(player).Single().SubmessiveObject.ObjTransform.parent.name);
-        Assert.Same(playerData, RPGGOTransformsManager.GetRPGGO(player.ObjTransform));
+        Assert.Equal(new[] { TakingTypes.inRightHand, TakingTypes.inLeftHand, TakingTypes.onBody },
+            Holds(npc).Select(h => h.TakingType).OrderBy(t => t != TakingTypes.inRightHand).ThenBy(t => t));
+        Assert.NotNull(npc.ObjTransform.Find("Cloth"));
         Assert.NotNull(player.ObjTransform.GetComponent<UserController>());
         Assert.NotNull(npc.ObjTransform.GetComponent<AICharacterAdapter>());
         Assert.Equal(1 + 8 + 4 + 2, npcData.AILevelMask);
-        Assert.Equal(Vector3.one * Mathf.Pow(4f, 0.1f), npc.ObjTransform.parent.localScale);
+        Assert.Equal(Vector3.one * Mathf.Clamp(Mathf.Pow(1.6f, 0.1f), 0.9f, 1.3f), npc.ObjTransform.parent.localScale);
         Assert.Equal("Player", player.ObjTransform.GetComponentsInChildren<Transform>().Single(t => t.name == "mixamorig:Head").tag);
         Assert.True(player.Data.isFootsOnGround);
         Assert.Equal(new Vector3(0f, 0f, 3f), npc.ObjTransform.position);
+
+        new GameObject("RemoveChars").AddComponent<RemoveCharsOnEnable>();
+        EngineHost.RunFrames(1);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<HumanAdapter>());
     }
 
     [Fact]
