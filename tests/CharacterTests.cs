@@ -83,10 +83,19 @@ public abstract class CharacterTest : GameTest
         EngineHost.RunFrames(300);
     }
 
+    // The player's swing: a press on the fight HUD's SimpleAttackButton once it shows an attack.
     protected static void Swing(Human attacker, int frames = 90)
     {
-        Assert.True(EngineHost.RunUntil(() => attacker.Actions.Attacks.AnyAttack != null, 120));
-        attacker.Actions.Attacks.AnyAttack.StartAction(null);
+        TPC_Controller.UI.SimpleAttackButton button = UnityEngine.Object.FindObjectOfType<TPC_Controller.UI.SimpleAttackButton>();
+        if (button == null)
+        {
+            button = new GameObject("AttackButton").AddComponent<TPC_Controller.UI.SimpleAttackButton>();
+            button.ActiveImage = new GameObject("Active").AddComponent<UnityEngine.UI.Image>();
+            button.InactiveImage = new GameObject("Inactive").AddComponent<UnityEngine.UI.Image>();
+            EngineHost.RunFrames(1);
+        }
+        Assert.True(EngineHost.RunUntil(() => button.ActiveImage.gameObject.activeSelf && attacker.Actions.Attacks.AnyAttack != null, 120));
+        button.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
         EngineHost.RunFrames(frames);
     }
 
@@ -283,8 +292,7 @@ public class CharacterTests : CharacterTest
         float lowest = 1f;
         bool cameraFreed = true;
 
-        Assert.True(EngineHost.RunUntil(() => player.Actions.Attacks.AnyAttack != null, 120));
-        player.Actions.Attacks.AnyAttack.StartAction(null);
+        Swing(player, 0);
         for (int i = 0; i < 120; i++)
         {
             EngineHost.Step();
