@@ -271,13 +271,19 @@ public class CharacterTests : CharacterTest
     {
         HumanCharacter playerData = Fighter(new Vector3(0f, 0f, 1.6f), 180f, true, 1);
         HumanCharacter npcData = Fighter(Vector3.zero, 0f, false, 2);
-        Weapon sword = CatalogueWeapon(3);
-        sword.Position = new Vector3(0f, 0f, 0.7f);
+        GameObject point = new GameObject("WeaponCreatorPoint");
+        point.transform.position = new Vector3(0f, 0f, 0.7f);
+        point.SetActive(false);
+        WeaponCreatorPoint creator = point.AddComponent<WeaponCreatorPoint>();
+        typeof(WeaponCreatorPoint).GetField("_numMin", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(creator, 3);
+        typeof(WeaponCreatorPoint).GetField("_numMax", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(creator, 3);
+        point.SetActive(true);
         Spawn(playerData);
         Human npc = Spawn(npcData);
-        MeleeWeapon ground = (MeleeWeapon)SpawnerRPGObjects.Spawn(sword);
 
-        Assert.True(EngineHost.RunUntil(() => Holds(npc).Any(h => h.SubmessiveObject == ground), 1200));
+        Assert.True(EngineHost.RunUntil(() => Holds(npc).Any(h => h.TakingType == TakingTypes.inRightHand), 1200));
+        Weapon sword = (Weapon)RPGGOTransformsManager.GetRPGGO(Holds(npc).Single().SubmessiveObject.ObjTransform);
+        Assert.Equal(3, sword.Appearance);
         Assert.Same(npcData, sword.CarredBy);
         Assert.True(EngineHost.RunUntil(() => playerData.CurrentHealth < 20f, 1200));
     }
