@@ -249,7 +249,8 @@ public class CharacterTests : CharacterTest
         MeleeWeapon ground = (MeleeWeapon)SpawnerRPGObjects.Spawn(better);
         EngineHost.RunFrames(70);
         MeleeWeapon old = (MeleeWeapon)Holds(player).Single(h => h.TakingType == TakingTypes.inRightHand).SubmessiveObject;
-        Assert.NotNull(player.ObjTransform.Find("Cloth"));
+        Assert.Same(player.Data.AnimatorTPC.GetBoneTransform(HumanBodyBones.Hips),
+            player.ObjTransform.Find("Cloth").GetComponent<SkinnedMeshRenderer>().rootBone);
         Assert.Contains(player.ActiveInteractions, i => i is BlockInteraction b && b.ClothArmor != null);
 
         panel.GetComponentsInChildren<TPC_Controller.UI.UseObjectButton>().Single().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
