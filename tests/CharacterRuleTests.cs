@@ -24,6 +24,21 @@ public class CharacterRuleTests : CharacterTest
         Assert.Equal(2.5f, shield.MaxBlockPower);
     }
 
+    // Held down, the power attack's multiplier grows 2 a second to 3, then it strikes by itself.
+    [Fact]
+    public void PowerAttackStrikesByItselfAtThreeTimesThePower()
+    {
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+        var button = FightButton<TPC_Controller.UI.PowerAttackButton>();
+        Assert.True(EngineHost.RunUntil(() => player.Actions.Attacks.StartPrepering != null, 60));
+
+        button.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
+        EngineHost.RunFrames(180);
+
+        Assert.Equal(20f - 1.05f * 1.6f * 1.5f * 3f, npcData.CurrentHealth, 3);
+        Assert.InRange(playerData.CurrentEndurence, 10f - 1.1f * 5f - 0.84f, 10f - 1f * 5f - 0.84f);
+    }
+
     // A blow of 2 (push 1 for the armour) on an NPC that faces the attacker, or turns its back.
     [Theory]
     [InlineData("none", 1.5f, false, 2f, 1f)]

@@ -86,17 +86,20 @@ public abstract class CharacterTest : GameTest
     // The player's swing: a press on the fight HUD's SimpleAttackButton once it shows an attack.
     protected static void Swing(Human attacker, int frames = 90)
     {
-        TPC_Controller.UI.SimpleAttackButton button = UnityEngine.Object.FindObjectOfType<TPC_Controller.UI.SimpleAttackButton>();
-        if (button == null)
-        {
-            button = new GameObject("AttackButton").AddComponent<TPC_Controller.UI.SimpleAttackButton>();
-            button.ActiveImage = new GameObject("Active").AddComponent<UnityEngine.UI.Image>();
-            button.InactiveImage = new GameObject("Inactive").AddComponent<UnityEngine.UI.Image>();
-            EngineHost.RunFrames(1);
-        }
+        TPC_Controller.UI.SimpleAttackButton button = UnityEngine.Object.FindObjectOfType<TPC_Controller.UI.SimpleAttackButton>() ??
+            FightButton<TPC_Controller.UI.SimpleAttackButton>();
         Assert.True(EngineHost.RunUntil(() => button.ActiveImage.gameObject.activeSelf && attacker.Actions.Attacks.AnyAttack != null, 120));
         button.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
         EngineHost.RunFrames(frames);
+    }
+
+    protected static T FightButton<T>() where T : TPC_Controller.UI.BaseBtnLogic
+    {
+        T button = new GameObject(typeof(T).Name).AddComponent<T>();
+        button.ActiveImage = new GameObject("Active").AddComponent<UnityEngine.UI.Image>();
+        button.InactiveImage = new GameObject("Inactive").AddComponent<UnityEngine.UI.Image>();
+        EngineHost.RunFrames(1);
+        return button;
     }
 
     // The battle camera: rig, pivot and the main camera with its offsets (free, fight to the right,
