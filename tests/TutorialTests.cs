@@ -1,0 +1,399 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using BattleGenerator.Tutorial;
+using DZTimeScale;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
+
+// J38: the tutorial arena, its step chain, hints, comics and the scene switches out of it.
+public class TutorialTests : GameTest
+{
+    private readonly Action<int> _loader;
+
+    public TutorialTests()
+    {
+        SetStatic(typeof(SceneSwitcher), "_sceneToSwitchTo", (Scene)0);
+        SetStatic(typeof(BtnForComixSkiping), "_stratTime", -1f);
+        SetStatic(typeof(MessagesManager), "_instance", null);
+        ((System.Collections.IList)GetStatic(typeof(TimeScaleManager), "_limits")).Clear();
+        GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Clear();
+        ((System.Collections.IDictionary)GetStatic(typeof(AdapterRPGtoTPC.RPGGOTransformsManager), "_registeredRpgGOs")).Clear();
+        _loader = index =>
+        {
+            if (index == 0)
+            {
+                BuildLoaderScene();
+            }
+        };
+        EngineHost.SceneLoading += _loader;
+    }
+
+    public override void Dispose()
+    {
+        EngineHost.SceneLoading -= _loader;
+        base.Dispose();
+    }
+
+    private static int ActiveScene => SceneManager.GetActiveScene().buildIndex;
+
+    private static bool Sent(string name) => Analytics.RecordedEvents.Any(e => e.name == name);
+
+    [Fact]
+    public void SimpleAttackStepPausesWithHintAndGoesOnAtTheAttackTap()
+    {
+        ArenaUi ui = new ArenaUi();
+        TSSimpleAttack step = MakeStep<TSSimpleAttack>("SimpleAttack", out TutorialStep next);
+        Set(step, "_buttonClickHintPrefab", ui.ClickHintPrefab);
+        ui.Attack.gameObject.SetActive(false); // as TutorialSpawner leaves the HUD
+        step.gameObject.SetActive(true);
+
+        EngineHost.RunFrames(30);
+        Assert.False(ui.Attack.gameObject.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+
+        EngineHost.RunFrames(40);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(ui.Attack.gameObject.activeSelf);
+        Assert.Equal(XLocalization.Get("tutorial00"), ui.MessageText.text);
+        Assert.True(ui.Message.activeSelf);
+        ButtonClickHint hint = ui.Canvas.GetComponentInChildren<ButtonClickHint>();
+        Assert.Same(ui.Attack.transform, hint.Target);
+
+        ui.Attack.onClick.Invoke();
+        EngineHost.Step();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(step.gameObject.activeSelf);
+        Assert.True(next.gameObject.activeSelf);
+        Assert.False(ui.Attack.gameObject.activeSelf);
+        Assert.False(ui.Message.activeSelf);
+        Assert.True(hint == null);
+        Assert.True(Sent("Tutorial_Step_Pause1") && Sent("Tutorial_Step_Attack"));
+    }
+
+    [Fact]
+    public void SkipStepFinishesTheStepAndJumpsToTheSkipTarget()
+    {
+        ArenaUi ui = new ArenaUi();
+        TSSimpleAttack step = MakeStep<TSSimpleAttack>("SimpleAttack", out TutorialStep next);
+        TutorialStep skipTo = MakeStep<TutorialStep>("SkipTo", out _);
+        Set(step, "_skipToStep", skipTo);
+        Set(step, "_buttonClickHintPrefab", ui.ClickHintPrefab);
+        step.gameObject.SetActive(true);
+        EngineHost.RunFrames(70);
+
+        step.SkipStep();
+        EngineHost.Step();
+        Assert.False(step.gameObject.activeSelf);
+        Assert.True(skipTo.gameObject.activeSelf);
+        Assert.False(next.gameObject.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(ui.Message.activeSelf);
+        Assert.Null(ui.Canvas.GetComponentInChildren<ButtonClickHint>());
+
+        // The attack tap no longer belongs to the skipped step.
+        ui.Attack.onClick.Invoke();
+        Assert.False(next.gameObject.activeSelf);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void FinalCutsceneEndsTheTutorialAndSwitchesToTheMainMenu(bool skipped)
+    {
+        RectTransform panel = new GameObject("PreloadedPanel").AddComponent<RectTransform>();
+        TSCutsceneFinal final = MakeStep<TSCutsceneFinal>("Final", out _);
+        Set(final, "_preloadedPanel", panel);
+        final.gameObject.SetActive(true);
+        EngineHost.RunFrames(skipped ? 2 : 4 * 60);
+        Assert.Equal(0, GameData.GetGameData().TutorialProgress);
+
+        if (skipped)
+        {
+            final.SkipStep();
+        }
+        Assert.True(EngineHost.RunUntil(() => ActiveScene == (int)Scene.MainMenu, 3 * 60));
+
+        Assert.Same(panel, GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Single());
+        GameData.Unload();
+        Assert.Equal(1, GameData.GetGameData().TutorialProgress);
+        Assert.True(Sent("CutScene2_Start") && Sent("CutScene2_Skip"));
+    }
+
+    [Fact]
+    public void TutorialRestarterReloadsTheTutorialArenaThroughTheLoader()
+    {
+        new GameObject("Restart").AddComponent<TutorialRestarter>().RestartTutorila();
+        EngineHost.Step();
+        Assert.Equal(0, ActiveScene);
+        Assert.True(EngineHost.RunUntil(() => ActiveScene == (int)Scene.TutorialArena, 60));
+    }
+
+    [Fact]
+    public void ButtonClickHintPressesTheButtonWhileTheFingerIsDown()
+    {
+        Time.timeScale = 0f; // the hints play during the tutorial's pause
+        RectTransform canvas = new GameObject("Canvas").AddComponent<RectTransform>();
+        Button button = MakeButton(canvas, new Vector3(100f, 50f, 0f));
+        Image image = button.GetComponent<Image>();
+        ButtonClickHint hint = MakeClickHint(canvas);
+        hint.Target = button.GetComponent<RectTransform>();
+        hint.TimeOnButton = 0.5f;
+        hint.DrawCircle = true;
+        hint.gameObject.SetActive(true);
+        Animator finger = hint.GetComponentInChildren<Animator>();
+        GameObject circle = (GameObject)Get(hint, "_circle");
+        Color pressed = new Color(0.78f, 0.78f, 0.78f, 1f);
+
+        EngineHost.RunFrames(10);
+        Assert.Equal(button.transform.position, hint.transform.position);
+        Assert.True(finger.GetBool("down"));
+        Assert.Equal(Color.white, image.color);
+
+        finger.SetStateForHost(0, "FingerDown", 1f);
+        EngineHost.Step();
+        Assert.Equal(pressed, image.color);
+        Assert.True(circle.activeSelf);
+
+        EngineHost.RunFrames(35);
+        Assert.Equal(Color.white, image.color);
+        Assert.False(circle.activeSelf);
+        Assert.False(finger.GetBool("down"));
+
+        finger.SetStateForHost(0, "FingerUp", 1f);
+        EngineHost.RunFrames(80);
+        Assert.True(finger.GetBool("down"));
+        finger.SetStateForHost(0, "FingerDown", 1f);
+        EngineHost.Step();
+        Assert.Equal(pressed, image.color);
+
+        UnityEngine.Object.Destroy(hint.gameObject);
+        EngineHost.Step();
+        Assert.Equal(Color.white, image.color);
+    }
+
+    [Fact]
+    public void JoystickSwipeHintSwipesAcrossHalfTheJoystickAndBack()
+    {
+        Time.timeScale = 0f;
+        Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
+        canvas.scaleFactor = 2f;
+        RectTransform stick = NewUi("Stick", canvas.transform);
+        stick.sizeDelta = new Vector2(200f, 100f);
+        stick.position = new Vector3(300f, 100f, 0f);
+        RectTransform root = NewUi("SwipeHint", canvas.transform);
+        root.gameObject.SetActive(false);
+        JoystickSwipeHint hint = root.gameObject.AddComponent<JoystickSwipeHint>();
+        Animator hand = NewUi("Hand", root).gameObject.AddComponent<Animator>();
+        hint.Target = stick;
+        root.gameObject.SetActive(true);
+
+        EngineHost.RunFrames(10);
+        Assert.Equal(stick.position, root.position);
+        Assert.False(hand.enabled);
+
+        float farthest = 0f;
+        bool turned = true;
+        EngineHost.RunUntil(() =>
+        {
+            float x = root.position.x - stick.position.x;
+            if (x > 0f)
+            {
+                turned &= hand.enabled && hand.transform.localRotation == Quaternion.Euler(0f, 0f, 180f);
+            }
+            farthest = Math.Max(farthest, x);
+            return farthest > 0f && root.position == stick.position;
+        }, 120);
+        Assert.InRange(farthest, 190f, 200f);
+        Assert.True(turned);
+        Assert.True(hand.GetBool("reset"));
+        Assert.Equal(Quaternion.identity, hand.transform.localRotation);
+    }
+
+    [Fact]
+    public void ComixTextTypesTheLocalisedLineLetterByLetter()
+    {
+        Time.timeScale = 0f;
+        GameObject go = Inactive("ComixText");
+        Text text = go.AddComponent<Text>();
+        ComixTextShower shower = go.AddComponent<ComixTextShower>();
+        Set(shower, "_textKey", "tutorial00");
+        string line = XLocalization.Get("tutorial00");
+        go.SetActive(true);
+
+        EngineHost.RunFrames(3, 0.25f);
+        Assert.Equal(line.Substring(0, 3), text.text);
+        EngineHost.RunFrames(line.Length + 5, 0.25f);
+        Assert.Equal(line, text.text);
+
+        go.SetActive(false);
+        go.SetActive(true);
+        EngineHost.Step(0.25f);
+        Assert.Equal(line.Substring(0, 1), text.text);
+    }
+
+    [Fact]
+    public void ComixSkipButtonSpeedsUpOnTheFirstTapAndSkipsOnTheSecond()
+    {
+        GameObject comix = new GameObject("Comix");
+        Animator pages = new GameObject("Pages").AddComponent<Animator>();
+        pages.transform.SetParent(comix.transform);
+        BtnForComixSkiping button = new GameObject("Skip").AddComponent<BtnForComixSkiping>();
+        button.transform.SetParent(comix.transform);
+        int skips = 0;
+        button.OnSecondClick.AddListener(() => skips++);
+
+        button.OnPointerUp(new PointerEventData(null));
+        EngineHost.RunFrames(120);
+        Assert.Equal(0f, pages.GetFloat("speed"));
+
+        button.OnPointerUp(new PointerEventData(null));
+        Assert.Equal(10f, pages.GetFloat("speed"));
+        Assert.Equal(0, skips);
+
+        EngineHost.RunFrames(90);
+        button.OnPointerUp(new PointerEventData(null));
+        Assert.Equal(1, skips);
+    }
+
+    [Fact]
+    public void FinalCutsceneControllerWithoutAPlayerRemovesItself()
+    {
+        GameObject go = new GameObject("FinalCutscene");
+        go.AddComponent<FinalCutsceneController>();
+        EngineHost.RunFrames(2);
+        Assert.True(go == null);
+    }
+
+    // ---- the tutorial arena's objects, as its scene holds them ----
+
+    private sealed class ArenaUi
+    {
+        public readonly Canvas Canvas;
+        public readonly TutorialInitializer Init;
+        public readonly Button Attack;
+        public readonly GameObject Joystick;
+        public readonly GameObject Message;
+        public readonly Text MessageText;
+        public readonly ButtonClickHint ClickHintPrefab;
+        public readonly JoystickSwipeHint SwipeHintPrefab;
+
+        public ArenaUi()
+        {
+            Canvas = new GameObject("Canvas").AddComponent<Canvas>();
+            Canvas.gameObject.AddComponent<RectTransform>();
+            Init = new GameObject("TutorialInitializer").AddComponent<TutorialInitializer>();
+            Attack = MakeButton(Canvas.transform, new Vector3(900f, 100f, 0f));
+            Attack.gameObject.AddComponent<EventTrigger>();
+            Joystick = NewUi("MoveJoystick", Canvas.transform).gameObject;
+            NewUi("Stick", Joystick.transform);
+            Init.AttackButton = Attack;
+            Init.MoveJoystick = Joystick;
+            Init.HeroHpBar = NewUi("HeroHp", Canvas.transform).gameObject;
+            Init.EnemyHpBar = NewUi("EnemyHp", Canvas.transform).gameObject;
+            Init.ScoreBar = NewUi("Score", Canvas.transform).gameObject;
+
+            MessagesManager messages = new GameObject("MessagesManager").AddComponent<MessagesManager>();
+            RectTransform message = NewUi("Message", Canvas.transform);
+            message.gameObject.SetActive(false);
+            Message = message.gameObject;
+            MessageText = NewUi("Content", message).gameObject.AddComponent<Text>();
+            Set(messages, "_message", message);
+            Set(messages, "_content", MessageText);
+
+            GameObject prefabs = Inactive("Prefabs");
+            ClickHintPrefab = MakeClickHint(prefabs.transform);
+            RectTransform swipe = NewUi("SwipeHint", prefabs.transform);
+            SwipeHintPrefab = swipe.gameObject.AddComponent<JoystickSwipeHint>();
+            NewUi("Hand", swipe).gameObject.AddComponent<Animator>();
+        }
+    }
+
+    // The loader scene (0): SceneSwitcher with a progress bar and a finished saver.
+    private static void BuildLoaderScene()
+    {
+        GameObject loader = new GameObject("Loader");
+        new GameObject("Cell").AddComponent<Image>().transform.SetParent(loader.transform);
+        CloudSaverInitializer saver = loader.AddComponent<CloudSaverInitializer>();
+        saver.StartSaverInitialazer();
+        SceneSwitcher switcher = loader.AddComponent<SceneSwitcher>();
+        switcher.LoadingProgress = loader.AddComponent<ProgressBar>();
+        switcher.Saver = saver;
+        switcher.GdprReady = true;
+    }
+
+    // A step object, inactive as in the scene, with its pause container off and an inactive next step.
+    private static T MakeStep<T>(string name, out TutorialStep next) where T : TutorialStep
+    {
+        GameObject go = Inactive(name);
+        go.AddComponent<TimeScaleLimitContainer>().enabled = false;
+        T step = go.AddComponent<T>();
+        next = typeof(T) == typeof(TutorialStep) ? null : MakeStep<TutorialStep>(name + "Next", out _);
+        Set(step, "_nextStep", next);
+        return step;
+    }
+
+    private static ButtonClickHint MakeClickHint(Transform parent)
+    {
+        GameObject holder = Inactive("HintPrefab");
+        RectTransform root = NewUi("ClickHint", holder.transform);
+        ButtonClickHint hint = root.gameObject.AddComponent<ButtonClickHint>();
+        Set(hint, "_animator", NewUi("Finger", root).gameObject.AddComponent<Animator>());
+        GameObject circle = NewUi("Circle", root).gameObject;
+        circle.SetActive(false);
+        Set(hint, "_circle", circle);
+        if (parent.gameObject.activeInHierarchy)
+        {
+            root.gameObject.SetActive(false);
+        }
+        root.SetParent(parent, false);
+        return hint;
+    }
+
+    private static Button MakeButton(Transform parent, Vector3 position)
+    {
+        RectTransform rt = NewUi("AttackButton", parent);
+        rt.position = position;
+        rt.gameObject.AddComponent<Image>();
+        return rt.gameObject.AddComponent<Button>();
+    }
+
+    private static RectTransform NewUi(string name, Transform parent)
+    {
+        RectTransform rt = new GameObject(name).AddComponent<RectTransform>();
+        rt.SetParent(parent, false);
+        return rt;
+    }
+
+    private static GameObject Inactive(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    private static FieldInfo Field(Type type, string name, BindingFlags flags)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, flags | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return f;
+            }
+        }
+        throw new MissingFieldException(type.Name, name);
+    }
+
+    private static void Set(object o, string name, object value) => Field(o.GetType(), name, BindingFlags.Instance).SetValue(o, value);
+
+    private static object Get(object o, string name) => Field(o.GetType(), name, BindingFlags.Instance).GetValue(o);
+
+    private static void SetStatic(Type type, string name, object value) => Field(type, name, BindingFlags.Static).SetValue(null, value);
+
+    private static object GetStatic(Type type, string name) => Field(type, name, BindingFlags.Static).GetValue(null);
+}
