@@ -11,7 +11,7 @@ using Xunit;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 // J38: the tutorial arena, its step chain, hints, comics and the scene switches out of it.
-public class TutorialTests : GameTest
+public class TutorialTests : CharacterTest
 {
     private readonly Action<int> _loader;
 
@@ -22,7 +22,7 @@ public class TutorialTests : GameTest
         SetStatic(typeof(MessagesManager), "_instance", null);
         ((System.Collections.IList)GetStatic(typeof(TimeScaleManager), "_limits")).Clear();
         GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Clear();
-        ((System.Collections.IDictionary)GetStatic(typeof(AdapterRPGtoTPC.RPGGOTransformsManager), "_registeredRpgGOs")).Clear();
+        SetStatic(typeof(TPC_Controller.TPCStaticActionListner), "_human", null);
         _loader = index =>
         {
             if (index == 0)
@@ -42,6 +42,56 @@ public class TutorialTests : GameTest
     private static int ActiveScene => SceneManager.GetActiveScene().buildIndex;
 
     private static bool Sent(string name) => Analytics.RecordedEvents.Any(e => e.name == name);
+
+    [Fact]
+    public void TutorialRunsFromSpawnThroughEveryStepToTheMainMenu()
+    {
+        ArenaUi ui = new ArenaUi();
+        ui.Attack.gameObject.AddComponent<TPC_Controller.UI.PowerAndSimpleAttackButton>();
+        Chain chain = new Chain(ui);
+        TutorialSpawner spawner = new GameObject("TutorialSpawner").AddComponent<TutorialSpawner>();
+        Set(spawner, "_playerSpawnPoint", new GameObject("PlayerPoint").transform);
+        Transform enemyPoint = new GameObject("EnemyPoint").transform;
+        enemyPoint.position = new Vector3(0f, 0f, 1.5f);
+        enemyPoint.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Set(spawner, "_enemieSpawnPoint", enemyPoint);
+        Set(spawner, "_initTutStep", chain.Simple);
+
+        EngineHost.Step();
+        Assert.Equal(2, AdapterRPGtoTPC.RPGGOTransformsManager.GetAllRPG().Length);
+        Assert.False(ui.Attack.gameObject.activeSelf || ui.Joystick.activeSelf || ui.Init.ScoreBar.activeSelf);
+        Assert.True(chain.Simple.gameObject.activeSelf);
+
+        Assert.True(EngineHost.RunUntil(() => ui.Attack.gameObject.activeSelf, 120));
+        Tap(ui.Attack.gameObject);
+        Assert.True(chain.Evade.gameObject.activeSelf);
+
+        Assert.True(EngineHost.RunUntil(() => ui.Joystick.activeSelf, 300));
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", -1f);
+        EngineHost.Step();
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 0f);
+        Assert.True(EngineHost.RunUntil(() => chain.Power.gameObject.activeSelf, 120));
+
+        Assert.True(EngineHost.RunUntil(() => ui.Attack.gameObject.activeSelf, 300));
+        PointerEventData pointer = new PointerEventData(null);
+        ui.Attack.GetComponent<EventTrigger>().OnPointerDown(pointer);
+        Assert.True(EngineHost.RunUntil(() => chain.Kill.gameObject.activeSelf, 300));
+        ui.Attack.GetComponent<EventTrigger>().OnPointerUp(pointer);
+
+        Assert.True(EngineHost.RunUntil(() => ui.Joystick.activeSelf, 300));
+        int frame = 0;
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            if (frame++ % 30 == 0)
+            {
+                Tap(ui.Attack.gameObject);
+            }
+            return chain.Final.gameObject.activeSelf;
+        }, 60 * 60));
+        Assert.True(EngineHost.RunUntil(() => ActiveScene == (int)Scene.MainMenu, 10 * 60));
+        GameData.Unload();
+        Assert.Equal(1, GameData.GetGameData().TutorialProgress);
+    }
 
     [Fact]
     public void SimpleAttackStepPausesWithHintAndGoesOnAtTheAttackTap()
@@ -310,6 +360,53 @@ public class TutorialTests : GameTest
             RectTransform swipe = NewUi("SwipeHint", prefabs.transform);
             SwipeHintPrefab = swipe.gameObject.AddComponent<JoystickSwipeHint>();
             NewUi("Hand", swipe).gameObject.AddComponent<Animator>();
+        }
+    }
+
+    // The scene's step chain: simple attack, evade, power attack, kill, final cutscene.
+    private sealed class Chain
+    {
+        public readonly TSSimpleAttack Simple;
+        public readonly TSEvade Evade;
+        public readonly TSPowerAttack Power;
+        public readonly TSKill Kill;
+        public readonly TSCutsceneFinal Final;
+
+        public Chain(ArenaUi ui)
+        {
+            Simple = MakeStep<TSSimpleAttack>("SimpleAttack", out _);
+            Evade = MakeStep<TSEvade>("Evade", out _);
+            Power = MakeStep<TSPowerAttack>("PowerAttack", out _);
+            Kill = MakeStep<TSKill>("Kill", out _);
+            Final = MakeStep<TSCutsceneFinal>("Final", out _);
+            Set(Simple, "_nextStep", Evade);
+            Set(Evade, "_nextStep", Power);
+            Set(Power, "_nextStep", Kill);
+            Set(Kill, "_nextStep", Final);
+            Set(Final, "_nextStep", null);
+            Set(Kill.GetComponent<TimeScaleLimitContainer>(), "_maxTimeScale", 0.2f); // slow motion, not a pause
+            Set(Simple, "_buttonClickHintPrefab", ui.ClickHintPrefab);
+            Set(Power, "_buttonClickHintPrefab", ui.ClickHintPrefab);
+            Set(Evade, "_joystickSwipeHintPrefab", ui.SwipeHintPrefab);
+            Set(Final, "_preloadedPanel", new GameObject("PreloadedPanel").AddComponent<RectTransform>());
+        }
+    }
+
+    // A finger's tap on a UI object: down, up and click to every handler on it.
+    private static void Tap(GameObject target)
+    {
+        PointerEventData data = new PointerEventData(null);
+        foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>())
+        {
+            h.OnPointerDown(data);
+        }
+        foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>())
+        {
+            h.OnPointerUp(data);
+        }
+        foreach (IPointerClickHandler h in target.GetComponents<IPointerClickHandler>())
+        {
+            h.OnPointerClick(data);
         }
     }
 

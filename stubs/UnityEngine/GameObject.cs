@@ -243,13 +243,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> found = new List<T>();
-            CollectInChildren(found, includeInactive);
+            CollectInChildren(found, includeInactive, true);
             return found.ToArray();
         }
 
-        private void CollectInChildren<T>(List<T> found, bool includeInactive)
+        // As in Unity, the object asked is always searched; includeInactive decides which children are.
+        private void CollectInChildren<T>(List<T> found, bool includeInactive, bool asked = false)
         {
-            if (!includeInactive && !isAsset && !_activeSelf)
+            if (!asked && !includeInactive && !isAsset && !_activeSelf)
             {
                 return;
             }
