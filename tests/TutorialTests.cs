@@ -46,51 +46,135 @@ public class TutorialTests : CharacterTest
     [Fact]
     public void TutorialRunsFromSpawnThroughEveryStepToTheMainMenu()
     {
-        ArenaUi ui = new ArenaUi();
-        ui.Attack.gameObject.AddComponent<TPC_Controller.UI.PowerAndSimpleAttackButton>();
-        Chain chain = new Chain(ui);
-        TutorialSpawner spawner = new GameObject("TutorialSpawner").AddComponent<TutorialSpawner>();
-        Set(spawner, "_playerSpawnPoint", new GameObject("PlayerPoint").transform);
-        Transform enemyPoint = new GameObject("EnemyPoint").transform;
-        enemyPoint.position = new Vector3(0f, 0f, 1.5f);
-        enemyPoint.rotation = Quaternion.Euler(0f, 180f, 0f);
-        Set(spawner, "_enemieSpawnPoint", enemyPoint);
-        Set(spawner, "_initTutStep", chain.Simple);
-
-        EngineHost.Step();
+        Arena arena = new Arena(a => a.Chain.Simple);
         Assert.Equal(2, AdapterRPGtoTPC.RPGGOTransformsManager.GetAllRPG().Length);
-        Assert.False(ui.Attack.gameObject.activeSelf || ui.Joystick.activeSelf || ui.Init.ScoreBar.activeSelf);
-        Assert.True(chain.Simple.gameObject.activeSelf);
+        Assert.False(arena.Ui.Attack.gameObject.activeSelf || arena.Ui.Joystick.activeSelf || arena.Ui.Init.ScoreBar.activeSelf);
+        Assert.False(arena.EnemyAi.enabled);
 
-        Assert.True(EngineHost.RunUntil(() => ui.Attack.gameObject.activeSelf, 120));
-        Tap(ui.Attack.gameObject);
-        Assert.True(chain.Evade.gameObject.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Attack.gameObject.activeSelf, 120));
+        Tap(arena.Ui.Attack.gameObject);
+        Assert.True(arena.Chain.Evade.gameObject.activeSelf);
 
-        Assert.True(EngineHost.RunUntil(() => ui.Joystick.activeSelf, 300));
-        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", -1f);
-        EngineHost.Step();
-        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 0f);
-        Assert.True(EngineHost.RunUntil(() => chain.Power.gameObject.activeSelf, 120));
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Joystick.activeSelf, 300));
+        Swipe(-1f);
+        Assert.True(EngineHost.RunUntil(() => arena.Chain.Power.gameObject.activeSelf, 120));
 
-        Assert.True(EngineHost.RunUntil(() => ui.Attack.gameObject.activeSelf, 300));
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Attack.gameObject.activeSelf, 300));
         PointerEventData pointer = new PointerEventData(null);
-        ui.Attack.GetComponent<EventTrigger>().OnPointerDown(pointer);
-        Assert.True(EngineHost.RunUntil(() => chain.Kill.gameObject.activeSelf, 300));
-        ui.Attack.GetComponent<EventTrigger>().OnPointerUp(pointer);
+        arena.Ui.Attack.GetComponent<EventTrigger>().OnPointerDown(pointer);
+        Assert.True(EngineHost.RunUntil(() => arena.Chain.Kill.gameObject.activeSelf, 300));
+        arena.Ui.Attack.GetComponent<EventTrigger>().OnPointerUp(pointer);
 
-        Assert.True(EngineHost.RunUntil(() => ui.Joystick.activeSelf, 300));
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Joystick.activeSelf, 300));
+        Assert.True(arena.EnemyAi.enabled);
         int frame = 0;
         Assert.True(EngineHost.RunUntil(() =>
         {
             if (frame++ % 30 == 0)
             {
-                Tap(ui.Attack.gameObject);
+                Tap(arena.Ui.Attack.gameObject);
             }
-            return chain.Final.gameObject.activeSelf;
+            return arena.Chain.Final.gameObject.activeSelf;
         }, 60 * 60));
+        Assert.True(arena.EnemyData.CurrentHealth <= 0f);
+        EngineHost.Step();
+        Assert.True(arena.Player == null);
+
         Assert.True(EngineHost.RunUntil(() => ActiveScene == (int)Scene.MainMenu, 10 * 60));
         GameData.Unload();
         Assert.Equal(1, GameData.GetGameData().TutorialProgress);
+    }
+
+    [Fact]
+    public void EvadeStepWaitsForAFullSwipeOnTheShownJoystick()
+    {
+        Arena arena = new Arena(a => a.Chain.Evade);
+        TPC_Controller.DZInteractiveObject.Human player = (TPC_Controller.DZInteractiveObject.Human)TPC_Controller.DZInteractiveObject.InteractiveObject.Get(arena.Player);
+        Swipe(1f);
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Joystick.activeSelf, 300));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Same(arena.Ui.Joystick.transform.GetChild(0), arena.Ui.Canvas.GetComponentInChildren<JoystickSwipeHint>().Target);
+        Assert.Equal(arena.EnemyData.MaxHealth, arena.EnemyData.CurrentHealth);
+
+        Swipe(0.3f);
+        EngineHost.RunFrames(90);
+        Assert.True(arena.Ui.Joystick.activeSelf);
+
+        Swipe(0.8f);
+        Assert.Equal(TPC_Animator.AnimationType.dodgeRight, player.Data.CurrentAnimationType);
+        Assert.False(arena.Ui.Joystick.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        EngineHost.RunFrames(50);
+        Assert.True(arena.Chain.Evade.gameObject.activeSelf);
+        EngineHost.RunFrames(15);
+        Assert.True(arena.Chain.Power.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void PowerAttackStepNeedsAHoldAndGivesTheAttackButtonBack()
+    {
+        Arena arena = new Arena(a => a.Chain.Power);
+        EventTrigger trigger = arena.Ui.Attack.GetComponent<EventTrigger>();
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Attack.gameObject.activeSelf, 300));
+        Assert.Equal(1e7f, arena.EnemyData.MaxHealth);
+        var own = trigger.triggers.ToList();
+
+        PointerEventData pointer = new PointerEventData(null);
+        trigger.OnPointerDown(pointer);
+        EngineHost.RunFrames(6);
+        trigger.OnPointerUp(pointer);
+        EngineHost.RunFrames(120);
+        Assert.True(arena.Chain.Power.gameObject.activeSelf);
+
+        trigger.OnPointerDown(pointer);
+        Assert.True(EngineHost.RunUntil(() => arena.Chain.Kill.gameObject.activeSelf, 300));
+        Assert.Equal(10f, arena.EnemyData.MaxHealth);
+        Assert.Equal(2, trigger.triggers.Count);
+        Assert.Empty(trigger.triggers.Intersect(own));
+    }
+
+    [Fact]
+    public void KillStepHealsTheEnemyUntilTheFightStartsThenEndsAfterTheKill()
+    {
+        Arena arena = new Arena(a => a.Chain.Kill);
+        EngineHost.RunFrames(60);
+        arena.EnemyData.CurrentHealth = 1f;
+        EngineHost.Step();
+        Assert.Equal(10f, arena.EnemyData.CurrentHealth);
+
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Joystick.activeSelf, 120));
+        Assert.True(arena.Ui.Attack.gameObject.activeSelf && arena.Ui.Init.EnemyHpBar.activeSelf && arena.EnemyAi.enabled);
+        Assert.Equal(XLocalization.Get("tutorial03"), arena.Ui.MessageText.text);
+        arena.EnemyData.CurrentHealth = 0.5f;
+        EngineHost.Step();
+        Assert.Equal(0.5f, arena.EnemyData.CurrentHealth);
+
+        Assert.True(EngineHost.RunUntil(() => { Tap(arena.Ui.Attack.gameObject); return arena.EnemyData.CurrentHealth <= 0f; }, 600));
+        Assert.Equal(0.2f, Time.timeScale);
+        Assert.True(EngineHost.RunUntil(() => arena.Chain.Final.gameObject.activeSelf, 400));
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void FinalCutsceneControllerTakesThePlayerOffTheControlsAndWalksHim()
+    {
+        Arena arena = new Arena(a => MakeStep<TutorialStep>("Idle", out _));
+        Transform mark = new GameObject("Mark").transform;
+        mark.position = new Vector3(5f, 0f, 5f);
+        mark.rotation = Quaternion.Euler(0f, 90f, 0f);
+        GameObject cutscene = Inactive("FinalCutscene");
+        Set(cutscene.AddComponent<FinalCutsceneController>(), "_playerPosition", mark);
+        cutscene.SetActive(true);
+        EngineHost.Step();
+        Assert.Equal(mark.position, arena.Player.position);
+        EngineHost.Step();
+        Assert.True(arena.Player.GetComponent<TPC_Controller.UserController>() == null);
+        Assert.True(arena.Player.GetComponent<AdapterRPGtoTPC.UserCharacterAdapter>() == null);
+
+        EngineHost.RunFrames(100);
+        var human = (TPC_Controller.DZInteractiveObject.Human)TPC_Controller.DZInteractiveObject.InteractiveObject.Get(arena.Player);
+        Assert.Equal(0.5f, human.Data.MoveAxis.ForwardAxis);
+        Assert.Equal(70, arena.Player.GetComponent<Animator>().GetInteger("AnimationNum"));
     }
 
     [Fact]
@@ -338,7 +422,6 @@ public class TutorialTests : CharacterTest
             Canvas.gameObject.AddComponent<RectTransform>();
             Init = new GameObject("TutorialInitializer").AddComponent<TutorialInitializer>();
             Attack = MakeButton(Canvas.transform, new Vector3(900f, 100f, 0f));
-            Attack.gameObject.AddComponent<EventTrigger>();
             Joystick = NewUi("MoveJoystick", Canvas.transform).gameObject;
             NewUi("Stick", Joystick.transform);
             Init.AttackButton = Attack;
@@ -361,6 +444,57 @@ public class TutorialTests : CharacterTest
             SwipeHintPrefab = swipe.gameObject.AddComponent<JoystickSwipeHint>();
             NewUi("Hand", swipe).gameObject.AddComponent<Animator>();
         }
+    }
+
+    // The tutorial arena with the spawner and the step chain, after the spawner's first frame.
+    private sealed class Arena
+    {
+        public readonly ArenaUi Ui = new ArenaUi();
+        public readonly Chain Chain;
+        public readonly Transform Player;
+        public readonly Transform Enemy;
+        public readonly DZ_RPG_Engine.HumanCharacter EnemyData;
+
+        // first: the step the spawner starts; a later step is started a few frames after the spawn,
+        // as it would be after the steps before it.
+        public Arena(Func<Arena, TutorialStep> first)
+        {
+            Ui.Attack.gameObject.AddComponent<TPC_Controller.UI.PowerAndSimpleAttackButton>();
+            Chain = new Chain(Ui);
+            TutorialSpawner spawner = new GameObject("TutorialSpawner").AddComponent<TutorialSpawner>();
+            Set(spawner, "_playerSpawnPoint", new GameObject("PlayerPoint").transform);
+            Transform enemyPoint = new GameObject("EnemyPoint").transform;
+            enemyPoint.position = new Vector3(0f, 0f, 1.5f);
+            enemyPoint.rotation = Quaternion.Euler(0f, 180f, 0f);
+            Set(spawner, "_enemieSpawnPoint", enemyPoint);
+            TutorialStep step = first(this);
+            bool later = step != Chain.Simple;
+            Set(spawner, "_initTutStep", later ? MakeStep<TutorialStep>("Before", out _) : step);
+            EngineHost.Step();
+            foreach (DZ_RPG_Engine.RPGGameObject o in AdapterRPGtoTPC.RPGGOTransformsManager.GetAllRPG())
+            {
+                DZ_RPG_Engine.HumanCharacter human = (DZ_RPG_Engine.HumanCharacter)o;
+                if (human.ControlledByPlayer)
+                {
+                    Player = AdapterRPGtoTPC.RPGGOTransformsManager.GetTransform(o);
+                }
+                else
+                {
+                    Enemy = AdapterRPGtoTPC.RPGGOTransformsManager.GetTransform(o);
+                    EnemyData = human;
+                }
+            }
+            if (later)
+            {
+                // The simple attack step has shown the attack button once (its handlers start then).
+                Ui.Attack.gameObject.SetActive(true);
+                EngineHost.RunFrames(5);
+                Ui.Attack.gameObject.SetActive(false);
+                step.gameObject.SetActive(true);
+            }
+        }
+
+        public AdapterRPGtoTPC.AICharacterAdapter EnemyAi => Enemy.GetComponent<AdapterRPGtoTPC.AICharacterAdapter>();
     }
 
     // The scene's step chain: simple attack, evade, power attack, kill, final cutscene.
@@ -390,6 +524,14 @@ public class TutorialTests : CharacterTest
             Set(Evade, "_joystickSwipeHintPrefab", ui.SwipeHintPrefab);
             Set(Final, "_preloadedPanel", new GameObject("PreloadedPanel").AddComponent<RectTransform>());
         }
+    }
+
+    // The move joystick pushed to one side for a frame.
+    private static void Swipe(float horizontal)
+    {
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", horizontal);
+        EngineHost.Step();
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 0f);
     }
 
     // A finger's tap on a UI object: down, up and click to every handler on it.
