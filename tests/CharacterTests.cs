@@ -16,18 +16,13 @@ public abstract class CharacterTest : GameTest
     protected CharacterTest()
     {
         ClearStatics();
-        System.Console.SetOut(DebugLog);
         GameObject floor = new GameObject("Floor");
         floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
     }
 
-    private static readonly System.IO.StringWriter DebugLog = new System.IO.StringWriter();
-
     public override void Dispose()
     {
-        System.IO.File.AppendAllText("/tmp/chargen/console.log", DebugLog.ToString());
-        DebugLog.GetStringBuilder().Clear();
         base.Dispose();
         ClearStatics();
     }
@@ -73,6 +68,57 @@ public abstract class CharacterTest : GameTest
         return (Human)SpawnerRPGObjects.Spawn(data);
     }
 
+    // A player with sword #3 facing an NPC with sword #0 one metre away; the NPC's AI is removed so
+    // it stands still, and its sword's block power has regenerated.
+    protected static void Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc)
+    {
+        playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(3));
+        playerData.MaxSterngth = 15f;
+        npcData = Fighter(new Vector3(0f, 0f, 1f), 180f, false, 2, CatalogueWeapon(0));
+        player = Spawn(playerData);
+        npc = Spawn(npcData);
+        EngineHost.RunFrames(2);
+        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<AICharacterAdapter>());
+        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<TPC_Controller.AI.AIController>());
+        EngineHost.RunFrames(300);
+    }
+
+    protected static void Swing(Human attacker, int frames = 90)
+    {
+        Assert.True(EngineHost.RunUntil(() => attacker.Actions.Attacks.AnyAttack != null, 120));
+        attacker.Actions.Attacks.AnyAttack.StartAction(null);
+        EngineHost.RunFrames(frames);
+    }
+
+    // The battle camera: rig, pivot and the main camera with its offsets (free, fight to the right,
+    // fight to the left) as the arena scene holds them.
+    protected static Camera CameraRig()
+    {
+        GameObject rig = new GameObject("CameraRig");
+        Transform pivot = new GameObject("Pivot").transform;
+        pivot.SetParent(rig.transform);
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.SetParent(pivot);
+        cam.transform.localPosition = new Vector3(0f, 1.5f, -3f);
+        var offsets = new System.Collections.Generic.List<CameraAutoOffseter.CameraOffsetParameters>();
+        foreach (CameraAutoOffseter.OffsetMode mode in Enum.GetValues(typeof(CameraAutoOffseter.OffsetMode)))
+        {
+            Transform sample = new GameObject(mode.ToString()).transform;
+            sample.SetParent(pivot);
+            sample.localPosition = cam.transform.localPosition;
+            offsets.Add(new CameraAutoOffseter.CameraOffsetParameters { mode = mode, offsetSemple = sample });
+        }
+        Camera camera = cam.AddComponent<Camera>();
+        cam.SetActive(false);
+        CameraAutoOffseter offseter = cam.AddComponent<CameraAutoOffseter>();
+        offseter.offsetsPivot = pivot;
+        typeof(CameraAutoOffseter).GetField("_offsets", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(offseter, offsets.ToArray());
+        cam.AddComponent<CameraShowingInterestingEvents>();
+        cam.SetActive(true);
+        return camera;
+    }
+
     protected static HoldInteraction[] Holds(Human human)
     {
         return human.ActiveInteractions.OfType<HoldInteraction>().Where(h => h.MasterObject == human).ToArray();
@@ -107,17 +153,32 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
+    public void J12_StickWalksAndTurnsWithTheCameraAndJumpLeavesTheGround()
+    {
+        Camera camera = CameraRig();
+        CameraTurner turner = camera.transform.root.gameObject.AddComponent<CameraTurner>();
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        EngineHost.RunFrames(2);
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", 0.8f);
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 1f);
+        EngineHost.RunFrames(30);
+
+        Assert.Equal(0.64f, player.Data.AnimatorTPC.GetFloat("Forward"), 3);
+        Assert.Equal(180f * 0.5f, turner.transform.eulerAngles.y, 0);
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 0f);
+        EngineHost.RunFrames(60);
+        Assert.Equal(90f, player.ObjTransform.eulerAngles.y, 0);
+
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonDown("Jump");
+        Assert.True(EngineHost.RunUntil(() => !player.Data.isFootsOnGround, 60));
+        Assert.True(player.ObjTransform.position.y > 0.5f || EngineHost.RunUntil(() => player.ObjTransform.position.y > 0.5f, 30));
+        Assert.True(EngineHost.RunUntil(() => player.Data.isFootsOnGround, 180));
+    }
+
+    [Fact]
     public void J13_SwingHurtsByTheDamageRulesBlockLowersItAndTheLastHitKills()
     {
-        HumanCharacter playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(3));
-        playerData.MaxSterngth = 15f;
-        HumanCharacter npcData = Fighter(new Vector3(0f, 0f, 1f), 180f, false, 2, CatalogueWeapon(0));
-        Human player = Spawn(playerData);
-        Human npc = Spawn(npcData);
-        EngineHost.RunFrames(2);
-        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<AICharacterAdapter>());
-        UnityEngine.Object.Destroy(npc.ObjTransform.GetComponent<TPC_Controller.AI.AIController>());
-        EngineHost.RunFrames(300);
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
         HumanCharacter killer = null, victim = null;
         HumanAdapter.OnKillingHum = (k, v) => { killer = k; victim = v; };
         float swing = MathFunctions.WeaponAttackPower(1.05f, 1.6f) * MathFunctions.AttackPowerMultiplier(15f);
@@ -138,6 +199,39 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
+    public void J15_UseButtonSwapsForTheBetterSwordThenDropAndClothDresses()
+    {
+        GameObject buttonTemplate = new GameObject("UseButton");
+        buttonTemplate.AddComponent<UnityEngine.UI.Button>();
+        buttonTemplate.AddComponent<TPC_Controller.UI.UseObjectButton>();
+        Make(out TPC_Controller.UI.PanelUseObjects panel, "PanelUseObjects");
+        typeof(TPC_Controller.UI.PanelUseObjects).GetField("_btnPrefub", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, buttonTemplate.transform);
+        HumanCharacter playerData = Fighter(Vector3.zero, 0f, true, 1, CatalogueWeapon(0));
+        playerData.ClosedOnHuman.TryCarryObject(CarringType.onBody, RPGObjectsAsset.Instance.GetCloth(2));
+        Weapon better = CatalogueWeapon(7);
+        better.Position = new Vector3(0f, 0f, 0.6f);
+        Human player = Spawn(playerData);
+        MeleeWeapon ground = (MeleeWeapon)SpawnerRPGObjects.Spawn(better);
+        EngineHost.RunFrames(70);
+        MeleeWeapon old = (MeleeWeapon)Holds(player).Single(h => h.TakingType == TakingTypes.inRightHand).SubmessiveObject;
+        Assert.NotNull(player.ObjTransform.Find("Cloth"));
+        Assert.Contains(player.ActiveInteractions, i => i is BlockInteraction b && b.ClothArmor != null);
+
+        panel.GetComponentsInChildren<TPC_Controller.UI.UseObjectButton>().Single().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineHost.RunFrames(60);
+        Assert.Same(ground, Holds(player).Single(h => h.TakingType == TakingTypes.inRightHand).SubmessiveObject);
+        Assert.Same(playerData, better.CarredBy);
+        Assert.Null(old.ObjTransform.parent);
+        Assert.Null(RPGGOTransformsManager.GetRPGGO(old.ObjTransform).CarredBy);
+
+        new DropInteraction(player, ground).Start();
+        EngineHost.RunFrames(3);
+        Assert.DoesNotContain(Holds(player), h => h.SubmessiveObject == ground);
+        Assert.Null(ground.ObjTransform.parent);
+        Assert.Null(better.CarredBy);
+    }
+
+    [Fact]
     public void J16_UnarmedNpcTakesTheWeaponOnTheGroundThenAttacksAnEnemyInSight()
     {
         HumanCharacter playerData = Fighter(new Vector3(0f, 0f, 1.6f), 180f, true, 1);
@@ -153,10 +247,56 @@ public class CharacterTests : CharacterTest
         Assert.True(EngineHost.RunUntil(() => playerData.CurrentHealth < 20f, 1200));
     }
 
-    private static void Swing(Human attacker)
+    [Fact]
+    public void J17_KillingBlowSlowsTimeAndTurnsTheCameraToTheVictim()
     {
-        Assert.True(EngineHost.RunUntil(() => attacker.Actions.Attacks.AnyAttack != null, 120));
-        attacker.Actions.Attacks.AnyAttack.StartAction(null);
-        EngineHost.RunFrames(90);
+        Camera camera = CameraRig();
+        new GameObject("Predictor").AddComponent<PredictorHumanKillingByPlayer>();
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+        npcData.CurrentHealth = 0.5f;
+        float lowest = 1f;
+        bool cameraFreed = true;
+
+        Assert.True(EngineHost.RunUntil(() => player.Actions.Attacks.AnyAttack != null, 120));
+        player.Actions.Attacks.AnyAttack.StartAction(null);
+        for (int i = 0; i < 120; i++)
+        {
+            EngineHost.Step();
+            lowest = Mathf.Min(lowest, Time.timeScale);
+            cameraFreed &= camera.GetComponent<CameraAutoOffseter>().enabled;
+        }
+
+        Assert.True(npcData.CurrentHealth <= 0f);
+        Assert.Equal(0.1f, lowest, 3);
+        Assert.False(cameraFreed);
+        Assert.True(EngineHost.RunUntil(() => Time.timeScale == 1f, 300));
+    }
+}
+
+public class TimeScaleRuleTests : GameTest
+{
+    [Fact]
+    public void TimeScaleFollowsTheLowestRegisteredLimitAndItsChanges()
+    {
+        var slow = new DZTimeScale.TimeScaleLimit(0.3f);
+        var slower = new DZTimeScale.TimeScaleLimit(0.1f);
+        try
+        {
+            DZTimeScale.TimeScaleManager.Add(slow);
+            DZTimeScale.TimeScaleManager.Add(slower);
+            Assert.Equal(0.1f, Time.timeScale);
+            slower.MaxTimeScale = 0.5f;
+            Assert.Equal(0.3f, Time.timeScale);
+            DZTimeScale.TimeScaleManager.Remove(slow);
+            DZTimeScale.TimeScaleManager.Remove(null);
+            Assert.Equal(0.5f, Time.timeScale);
+            DZTimeScale.TimeScaleManager.Remove(slower);
+            Assert.Equal(1f, Time.timeScale);
+        }
+        finally
+        {
+            DZTimeScale.TimeScaleManager.Remove(slow);
+            DZTimeScale.TimeScaleManager.Remove(slower);
+        }
     }
 }
