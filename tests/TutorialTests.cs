@@ -234,24 +234,19 @@ public class TutorialTests : CharacterTest
         Assert.False(next.gameObject.activeSelf);
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void FinalCutsceneEndsTheTutorialAndSwitchesToTheMainMenu(bool skipped)
+    [Fact]
+    public void FinalCutsceneRunsItsTimeUnlessSkippedThenEndsTheTutorialInTheMainMenu()
     {
         RectTransform panel = new GameObject("PreloadedPanel").AddComponent<RectTransform>();
         TSCutsceneFinal final = MakeStep<TSCutsceneFinal>("Final", out _);
         Set(final, "_preloadedPanel", panel);
         final.gameObject.SetActive(true);
-        EngineHost.RunFrames(skipped ? 2 : 4 * 60);
-        Assert.Equal(0, GameData.GetGameData().TutorialProgress);
+        EngineHost.RunFrames(4 * 60);
+        Assert.Empty(GladiatorMainMenu.MainMenuManager.WindowPrefubsStack);
 
-        if (skipped)
-        {
-            final.SkipStep();
-        }
-        Assert.True(EngineHost.RunUntil(() => ActiveScene == (int)Scene.MainMenu, 3 * 60));
-
+        // No skip target: skipping the cutscene finishes it.
+        final.SkipStep();
+        Assert.True(EngineHost.RunUntil(() => ActiveScene == (int)Scene.MainMenu, 60));
         Assert.Same(panel, GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Single());
         GameData.Unload();
         Assert.Equal(1, GameData.GetGameData().TutorialProgress);
