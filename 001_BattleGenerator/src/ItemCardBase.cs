@@ -177,6 +177,7 @@ public class ItemCardBase : MonoBehaviour
             {
                 _buyButton.gameObject.SetActive(false);
                 _inAppButton.gameObject.SetActive(true);
+                _rewardButton.SetActive(true);
             }
         }
     }
