@@ -33,6 +33,7 @@ public class StoreTests : GameTest
         SetStatic(typeof(InAppsGoldChecker), "_inst", null);
         SetStatic(typeof(AdsEventAdapter), "_onAdCompleted", null);
         SetStatic(typeof(TournamentAsset), "_instance", null);
+        SetStatic(typeof(ItemManagerAsset), "_instance", null);
     }
 
     // ---- helpers ----
@@ -426,11 +427,16 @@ public class StoreTests : GameTest
     {
         SetArena(1);
         GameData.GetGameData().CurrentGold = gold;
+        GameData.GetGameData().Save();
         Make(out ItemCardPanelManager panel, "ItemCardPanel");
         Build(panel);
+        ItemManagerAsset.Items item = new ItemManagerAsset.Items("0|1|1|sword|500");
+        ItemManagerAsset catalogue = ScriptableObject.CreateInstance<ItemManagerAsset>();
+        typeof(ItemManagerAsset).GetField("_items", Any).SetValue(catalogue, new[] { item });
+        SetStatic(typeof(ItemManagerAsset), "_instance", catalogue);
         Make(out ItemCardBase card, "ItemCard");
         Build(card);
-        card.CardConfiguration(new ItemManagerAsset.Items("0|1|1|sword|500"));
+        card.CardConfiguration(item);
         return card;
     }
 
