@@ -15,7 +15,19 @@ public class StoreTests : GameTest
 
     public StoreTests()
     {
-        // Static state of the store classes that would leak from one test to the next.
+        ResetStatics();
+        SetArena(1);
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        ResetStatics();
+    }
+
+    // Static state of the store classes that would leak from one test to the next.
+    private static void ResetStatics()
+    {
         SetStatic(typeof(InAppsManager), "_timeToChecResults", 0f);
         SetStatic(typeof(InAppsManager), "_timesInAppsOpenedPerSession", 0);
         foreach (string stack in new[] { "_completedPurchases", "_failedPurchases" })
@@ -34,6 +46,7 @@ public class StoreTests : GameTest
         SetStatic(typeof(AdsEventAdapter), "_onAdCompleted", null);
         SetStatic(typeof(TournamentAsset), "_instance", null);
         SetStatic(typeof(ItemManagerAsset), "_instance", null);
+        CurrentGoldShower.Frozen = false;
     }
 
     // ---- helpers ----
@@ -171,6 +184,9 @@ public class StoreTests : GameTest
         Click(store, "Gold10000");
         Assert.Equal(10000, Gold);
         Assert.Equal("10000", RewardCardText());
+        Assert.True(CurrentGoldShower.Frozen);
+        Object.FindObjectOfType<InAppsCompletePanel>().CloseCard();
+        Assert.False(CurrentGoldShower.Frozen);
 
         Child(store, "StarterPacks").SetActive(true);
         EngineHost.Step();
@@ -378,7 +394,6 @@ public class StoreTests : GameTest
     [InlineData("timer", AdButtonState.TimerActive, "No video available")]
     public void AdButtonStateAndItsErrorPanel(string cause, AdButtonState state, string title)
     {
-        SetArena(1);
         if (cause == "no ad")
         {
             // The loader scene's AdsManager, with no game id: ads never initialize.
@@ -425,7 +440,6 @@ public class StoreTests : GameTest
 
     private static ItemCardBase ShortCard(int gold)
     {
-        SetArena(1);
         GameData.GetGameData().CurrentGold = gold;
         GameData.GetGameData().Save();
         Make(out ItemCardPanelManager panel, "ItemCardPanel");
