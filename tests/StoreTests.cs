@@ -197,6 +197,7 @@ public class StoreTests : GameTest
         Assert.Equal(15, data.RewardsByDates.Count);
         Assert.All(data.RewardsByDates, r => Assert.Equal(500, r.Gold));
         Assert.True(data.RewardsByDates[0].Date > DateTime.Now);
+        Assert.NotNull(NotifyController.GetNotificationStatic(NotificationType.starterPackInApp));
         Assert.False(Child(store, "StarterPackButton").activeSelf);
         Assert.False(Child(store, "StarterPacks").activeSelf);
 
@@ -368,6 +369,7 @@ public class StoreTests : GameTest
         Assert.True(Child(reward, "Lock").activeSelf);
         Assert.False(Child(reward, "Watch").activeSelf);
         Assert.InRange(reward.BenchmarkTimer, DateTime.Now.AddHours(3).AddMinutes(-1), DateTime.Now.AddHours(3));
+        Assert.NotNull(NotifyController.GetNotificationStatic(NotificationType.adsInApp));
 
         reward.OnRewardError();
         EngineHost.Step();
