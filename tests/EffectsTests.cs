@@ -105,7 +105,7 @@ public class EffectsTests : GameTest
         new DamageInteraction(null, new DamageParameters(attacker, damage, vector, point), attacker, victim).Start();
     }
 
-    private EffectsController Effects()
+    private void Effects()
     {
         Make(out EffectsController effects, "effects");
         Transform[] blood = new Transform[3];
@@ -120,7 +120,6 @@ public class EffectsTests : GameTest
         trail.startWidth = 0.2f;
         Set(effects, "trailMeeleWeapon", trail.transform);
         EngineHost.Step();
-        return effects;
     }
 
     [Theory]
@@ -160,6 +159,7 @@ public class EffectsTests : GameTest
         sword.CurrentBlockPower = 10f;
         new BlockInteraction(victim, sword).Start();
         Hit(attacker, victim, 4f);
+        EngineHost.RunFrames(2);
         Transform sparks = GameObject.Find("sparks(Clone)").transform;
         Assert.Equal(new Vector3(0f, 1f, 1f), sparks.position);
         Assert.Equal(0, victim.Data.AnimatorTPC.GetBoneTransform(HumanBodyBones.Spine).childCount);
