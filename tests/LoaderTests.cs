@@ -118,4 +118,112 @@ public class LoaderTests : GameTest
         Assert.Equal(Scene.MainMenu, next.GetValue(null));
         next.SetValue(null, (Scene)0);
     }
+
+    // CloudSaver is one static instance: a fresh start is not connected and has never saved.
+    private static void ResetCloudSaver()
+    {
+        object saver = typeof(CloudSaver).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        typeof(CloudSaver).GetField("_isConnected", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saver, false);
+        typeof(CloudSaver).GetField("_lastSavedTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saver, float.NegativeInfinity);
+        GameData.OnSaved = null;
+    }
+
+    private static CloudSaverInitializer StartCloudSaver()
+    {
+        ResetCloudSaver();
+        Make(out CloudSaverInitializer init, "CloudSaverInitializer");
+        init.StartSaverInitialazer(true);
+        Assert.True(EngineHost.RunUntil(() => init.FinishedLoading, 20));
+        return init;
+    }
+
+    private static string Player => Social.localUser.id;
+
+    [Fact]
+    public void CloudSaveSendsTheGameAndAFreshDeviceLoadsItBack()
+    {
+        GameData data = GameData.GetGameData();
+        StartCloudSaver();
+        data.CurrentGold = 777;
+        data.CurrentProgress = 5;
+        data.TutorialProgress = 1;
+        data.MainCharacter.MaxHealth = 12;
+        ClothArmor cloth = RPGObjectsAsset.Instance.GetCloth(1);
+        data.AddPurchasedItem(RPGObjectsAsset.Instance.GetWeapon(2, WeaponType.twoHand));
+        data.AddPurchasedItem(cloth);
+        data.MainCharacter.ClosedOnHuman.TryCarryObject(CarringType.onBody, cloth);
+        var reward = new GameData.GoldRewardByDate(300, new DateTime(2031, 5, 6, 7, 8, 9), "pack");
+        data.RewardsByDates.Add(reward);
+        data.Save();
+        EngineHost.RunFrames(2);
+
+        Dictionary<string, string> stored = PlayFabStandIn.GetStoredData(Player);
+        Assert.Equal(11, stored.Count);
+        Assert.Equal(2u, PlayFabStandIn.GetDataVersion(Player));
+        Assert.Equal("777", stored["gold"]);
+
+        // Another device: nothing local, the same account.
+        ResetCloudSaver();
+        EngineHost.Reset();
+        GameData.Unload();
+        System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "gladiatorSaveFile_ver03.bin"));
+        PlayFabStandIn.SetStoredData(Player, stored);
+        StartCloudSaver();
+
+        GameData loaded = GameData.GetGameData();
+        Assert.NotSame(data, loaded);
+        Assert.Equal(777, loaded.CurrentGold);
+        Assert.Equal(5, loaded.CurrentProgress);
+        Assert.Equal(1, loaded.TutorialProgress);
+        Assert.Equal(12, loaded.MainCharacter.MaxHealth);
+        Assert.Equal(new[] { "w3:0", "w2:1", "c1" }, loaded.GetPurchasedItems().Select(o => (o is Weapon w ? "w" + w.Appearance + ":" + (int)w.Weapon_Type : "c" + o.Appearance)));
+        Assert.Equal(new[] { CarringType.BackShort, CarringType.onBody }, loaded.MainCharacter.ClosedOnHuman.AllCarringObjects.Select(c => c.UsedClosingType));
+        Assert.Contains(loaded.MainCharacter.ClosedOnHuman.AllCarringObjects.Last().CarredRPGGameObject, loaded.GetPurchasedItems());
+        Assert.Equal(new[] { reward }, loaded.RewardsByDates);
+        Assert.Empty(loaded.ComplitedNonConcumeblePurchases);
+    }
+
+    [Fact]
+    public void CloudSaverSendsOnlyChangedFieldsAndNotTooOften()
+    {
+        GameData data = GameData.GetGameData();
+        StartCloudSaver();
+        data.Save();
+        EngineHost.RunFrames(2);
+        Assert.Equal(2u, PlayFabStandIn.GetDataVersion(Player));
+
+        // Another device changed the progress; this one changes only the gold.
+        PlayFabStandIn.SetStoredData(Player, new Dictionary<string, string> { { "progress", "9" } });
+        data.CurrentGold = 50;
+        data.Save();
+        EngineHost.RunFrames(2);
+        Assert.Equal("0", PlayFabStandIn.GetStoredData(Player)["gold"]);
+
+        EngineHost.RunFrames(30);
+        data.Save();
+        EngineHost.RunFrames(2);
+        Dictionary<string, string> stored = PlayFabStandIn.GetStoredData(Player);
+        Assert.Equal("50", stored["gold"]);
+        Assert.Equal("9", stored["progress"]);
+        Assert.Equal(4u, PlayFabStandIn.GetDataVersion(Player));
+
+        EngineHost.RunFrames(30);
+        data.Save();
+        EngineHost.RunFrames(2);
+        Assert.Equal(4u, PlayFabStandIn.GetDataVersion(Player));
+    }
+
+    [Fact]
+    public void CloudSaverOfflineFinishesAndLeavesTheGameAlone()
+    {
+        PlayFabStandIn.Offline = true;
+        GameData.GetGameData().CurrentGold = 10;
+        StartCloudSaver();
+        GameData.GetGameData().Save();
+        EngineHost.RunFrames(2);
+
+        Assert.Equal(10, GameData.GetGameData().CurrentGold);
+        Assert.Null(GameData.OnSaved);
+        Assert.Null(PlayFabStandIn.LoggedInPlayerId);
+    }
 }

@@ -192,7 +192,7 @@ public class GameDataCloudSaverAdapter : ICloudSaverAdapter
 
     private IEnumerable<string> DeserializeStrings(string serialized)
     {
-        return serialized.Split(',');
+        return serialized.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
     }
 
     private IEnumerable<GameData.GoldRewardByDate> DeserializeRewards(string serialized)
