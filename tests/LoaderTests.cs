@@ -22,6 +22,7 @@ public class LoaderTests : GameTest
     public override void Dispose()
     {
         _geo.Dispose();
+        ResetLanguage();
         base.Dispose();
     }
 
@@ -225,5 +226,67 @@ public class LoaderTests : GameTest
         Assert.Equal(10, GameData.GetGameData().CurrentGold);
         Assert.Null(GameData.OnSaved);
         Assert.Null(PlayFabStandIn.LoggedInPlayerId);
+    }
+
+    private static void ResetLanguage()
+    {
+        typeof(Languages).GetField("_wasInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        XLocalization.langIndex = 0;
+        XLocalization.language = "English";
+    }
+
+    [Fact]
+    public void LanguageIsChosenOnAwakeAndFontsFollowIt()
+    {
+        Application.systemLanguage = SystemLanguage.Russian;
+        Make(out LanguageInitOnAwake _);
+        Assert.Equal("Russian", XLocalization.language);
+        Assert.Equal(1, XLocalization.langIndex);
+
+        Font english = new Font(), russian = new Font();
+        FontMap map = ScriptableObject.CreateInstance<FontMap>();
+        map.langfontpairs = new List<LangFontPair>
+        {
+            new LangFontPair { lang = "English", font = english },
+            new LangFontPair { lang = "Russian", font = russian },
+        };
+        Make(out Text label, "Label");
+        Make(out Text logo, "Logo");
+        label.font = logo.font = english;
+        Make(out FontsManager fonts);
+        fonts.fontMap = map;
+        fonts.ignoredGameObjectsWithNames.Add("Logo");
+        EngineHost.Step();
+
+        Assert.Same(russian, label.font);
+        Assert.Same(english, logo.font);
+        Assert.Equal("Yes", XLocalization.Get("confirm"));
+    }
+
+    [Theory]
+    [InlineData(PrilaVo.AppInfo.LANGUAGE.None, SystemLanguage.ChineseTraditional, "Chinese", 3)]
+    [InlineData(PrilaVo.AppInfo.LANGUAGE.None, SystemLanguage.Turkish, "Turkish", 4)]
+    [InlineData(PrilaVo.AppInfo.LANGUAGE.None, SystemLanguage.Unknown, "English", 0)]
+    [InlineData(PrilaVo.AppInfo.LANGUAGE.Portuguese, SystemLanguage.Russian, "Portuguese", 5)]
+    public void LanguagesPrefersTheAppDefaultThenTheSystemThenEnglish(PrilaVo.AppInfo.LANGUAGE appDefault, SystemLanguage system, string language, int index)
+    {
+        PrilaVo.AppInfo.Instance.DefaultLanguage = appDefault;
+        Application.systemLanguage = system;
+        Languages.Init();
+        Application.systemLanguage = SystemLanguage.English;
+        Languages.Init();
+
+        Assert.Equal(language, XLocalization.language);
+        Assert.Equal(index, XLocalization.langIndex);
+    }
+
+    [Fact]
+    public void LocalizationFallsBackToEnglishThenToTheKey()
+    {
+        XLocalization.langIndex = 2;
+        Assert.Equal("No", XLocalization.Get("cancel"));
+        Assert.Equal("no-such-key", XLocalization.Get("no-such-key"));
+        XLocalization.langIndex = 0;
+        Assert.Equal("Please check your internet connection and try again.", XLocalization.Get("in-apps-internet-description"));
     }
 }
