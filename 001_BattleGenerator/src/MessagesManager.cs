@@ -168,6 +168,9 @@ public class MessagesManager : MonoBehaviour
     {
         _instance.ShowDialogPrivate(title, content, buttonOKText);
 
+        _btnsPanelClose.SetActive(false);
+        _btnsPanelChoose.SetActive(true);
+
         _dialogCancelButton.GetComponentInChildren<Text>().text = buttonCancelText;
         _dialogOKButton.GetComponentInChildren<Text>().text = buttonOKText;
 
@@ -181,9 +184,6 @@ public class MessagesManager : MonoBehaviour
         {
             callback(true);
         });
-
-        _btnsPanelClose.SetActive(false);
-        _btnsPanelChoose.SetActive(true);
     }
 
     private IEnumerator HideMessageCoroutine(float delayInSeconds)

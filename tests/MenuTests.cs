@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// Menus (J5), messages (J6), settings and quality (J8), rate-app dialog (J9), notifications (J10).
+public class MenuTests : GameTest
+{
+    private static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+    }
+
+    private static T Child<T>(string path) where T : Component
+    {
+        return GameObject.Find("MessagesManager(Clone)").transform.Find(path).GetComponent<T>();
+    }
+
+    private static RectTransform Window(string name)
+    {
+        return new GameObject(name).AddComponent<RectTransform>();
+    }
+
+    private static GladiatorMainMenu.MainMenuManager MakeMainMenu(RectTransform home, out Button back, out GameObject settings, out Text title)
+    {
+        GameObject go = new GameObject("MainMenu");
+        back = new GameObject("Back").AddComponent<Button>();
+        settings = new GameObject("Settings");
+        title = new GameObject("Title").AddComponent<Text>();
+        go.SetActive(false);
+        var menu = go.AddComponent<GladiatorMainMenu.MainMenuManager>();
+        SetField(menu, "_defaultWindow", home);
+        SetField(menu, "_containerForWindow", new GameObject("Container").AddComponent<RectTransform>());
+        SetField(menu, "_backButton", back.gameObject);
+        SetField(menu, "_settingButton", settings);
+        SetField(menu, "_titleText", title);
+        go.SetActive(true);
+        return menu;
+    }
+
+    private static Button MenuButton(RectTransform window)
+    {
+        Make(out Button button, "Open" + window.name);
+        SetField(button.gameObject.AddComponent<GladiatorMainMenu.ShowMenuWindowBtn>(), "_windowPrefub", window);
+        return button;
+    }
+
+    private static string Shown(GladiatorMainMenu.MainMenuManager menu)
+    {
+        var active = (RectTransform)typeof(GladiatorMainMenu.MainMenuManager).GetField("_activeWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+        return active.name + (active.parent.name == "Container" ? "" : "?");
+    }
+
+    [Fact]
+    public void MainMenuWindowsStackAndGoBack()
+    {
+        GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Clear();
+        RectTransform home = Window("Home"), armory = Window("Armory"), shop = Window("Shop");
+        var menu = MakeMainMenu(home, out Button back, out GameObject settings, out Text title);
+        Button openArmory = MenuButton(armory), openShop = MenuButton(shop);
+        EngineHost.Step();
+        Assert.Equal("Home(Clone)", Shown(menu));
+        Assert.False(back.gameObject.activeSelf);
+
+        openArmory.onClick.Invoke();
+        openShop.onClick.Invoke();
+        EngineHost.Step();
+        Assert.Equal("Shop(Clone)", Shown(menu));
+        Assert.Equal("Shop", title.text);
+        Assert.True(back.gameObject.activeSelf);
+        Assert.False(settings.activeSelf);
+        Assert.DoesNotContain(GameObject.FindObjectsOfType<RectTransform>(), t => t.name == "Armory(Clone)");
+
+        back.onClick.Invoke();
+        EngineHost.Step();
+        Assert.Equal("Armory(Clone)", Shown(menu));
+        back.onClick.Invoke();
+        EngineHost.Step();
+        Assert.Equal("Home(Clone)", Shown(menu));
+        Assert.False(back.gameObject.activeSelf);
+        Assert.True(settings.activeSelf);
+
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        Assert.True(Child<RectTransform>("Dialog/ButtonsChoose").gameObject.activeInHierarchy);
+        Assert.Equal("Yes", Child<Text>("Dialog/ButtonsChoose/OkButton/Text").text);
+        Child<Button>("Dialog/ButtonsChoose/OkButton").onClick.Invoke();
+        Assert.True(Application.QuitRequested);
+    }
+
+    [Fact]
+    public void MainMenuReopensTheLastWindowWhenTheMenuLoadsAgain()
+    {
+        GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Clear();
+        RectTransform home = Window("Home"), armory = Window("Armory");
+        var first = MakeMainMenu(home, out _, out _, out _);
+        Button open = MenuButton(armory);
+        EngineHost.Step();
+        open.onClick.Invoke();
+        UnityEngine.Object.Destroy(first.gameObject);
+        EngineHost.Step();
+
+        var again = MakeMainMenu(home, out Button back, out _, out _);
+        EngineHost.Step();
+        Assert.Equal("Armory(Clone)", Shown(again));
+        Assert.True(back.gameObject.activeSelf);
+        back.onClick.Invoke();
+        Assert.Equal("Home(Clone)", Shown(again));
+        Assert.Empty(GladiatorMainMenu.MainMenuManager.WindowPrefubsStack);
+    }
+
+    [Fact]
+    public void OldMainMenuShowsOnePanelAtATime()
+    {
+        GameObject go = new GameObject("OldMenu");
+        go.SetActive(false);
+        var menu = go.AddComponent<MainMenuManager>();
+        GameObject[] panels = { new GameObject("Main"), new GameObject("FightPit"), new GameObject("Armory"), new GameObject("Preferences") };
+        SetField(menu, "_playerSpawnPoint", new GameObject("Spawn").transform);
+        SetField(menu, "_mainMenu", panels[0]);
+        SetField(menu, "_fightPit", panels[1]);
+        SetField(menu, "_armory", panels[2]);
+        SetField(menu, "_preferences", panels[3]);
+        go.SetActive(true);
+        Assert.Same(menu, MainMenuManager.Instance);
+
+        Action[] handlers = { menu.OnMainMenu, menu.OnFightPit, menu.OnArmory, menu.OnPreferences };
+        for (int i = 0; i < 4; i++)
+        {
+            handlers[3 - i]();
+            Assert.Equal(new[] { 3 - i }, Enumerable.Range(0, 4).Where(p => panels[p].activeSelf));
+        }
+    }
+
+    [Fact]
+    public void MessagesManagerShowsMessagesDialogsAndRewards()
+    {
+        MessagesManager.ShowMessage("Saved");
+        MessagesManager.SetMessageSpot(MessagesManager.MessageSpot.Secondary);
+        Assert.Equal("Saved", Child<Text>("SecondarySpot/Message/Content").text);
+        Assert.True(Child<RectTransform>("SecondarySpot/Message").gameObject.activeSelf);
+        MessagesManager.HideMessage(1f);
+        EngineHost.RunFrames(30);
+        Assert.True(Child<RectTransform>("SecondarySpot/Message").gameObject.activeSelf);
+        EngineHost.RunFrames(40);
+        Assert.False(Child<RectTransform>("SecondarySpot/Message").gameObject.activeSelf);
+
+        MessagesManager.ShowDialog("Title", "Text");
+        Assert.Equal("OK", Child<Text>("Dialog/ButtonsClose/OkButton/Text").text);
+        Assert.Equal("Title", Child<Text>("Dialog/Title").text);
+        Assert.True(Child<RectTransform>("Dialog/ButtonsClose").gameObject.activeSelf);
+        var manager = GameObject.FindObjectOfType<MessagesManager>();
+        manager.CloseDialog();
+        Assert.False(Child<RectTransform>("Dialog").gameObject.activeSelf);
+
+        var answers = new List<bool>();
+        MessagesManager.ShowDialog("Sure?", "Really", "Go", "Stay", answers.Add);
+        Assert.False(Child<RectTransform>("Dialog/ButtonsClose").gameObject.activeSelf);
+        Assert.Equal("Stay", Child<Text>("Dialog/ButtonsChoose/CancelButton/Text").text);
+        Child<Button>("Dialog/ButtonsChoose/CancelButton").onClick.Invoke();
+        MessagesManager.ShowDialog("Sure?", "Again", "Go", "Stay", answers.Add);
+        Child<Button>("Dialog/ButtonsChoose/OkButton").onClick.Invoke();
+        Assert.Equal(new[] { false, true }, answers);
+
+        Sprite gold = new Sprite();
+        MessagesManager.ShowReward(gold, "+100", true);
+        Assert.Equal("+100", Child<Text>("RewardPanel/Text").text);
+        Assert.Same(gold, Child<Image>("RewardPanel/Image").sprite);
+        Assert.True(Child<Text>("RewardPanel/AdRewardText").gameObject.activeSelf);
+        Assert.Single(GameObject.FindObjectsOfType<MessagesManager>());
+    }
+
+    [Fact]
+    public void MessageShownAgainCancelsAPendingHide()
+    {
+        MessagesManager.ShowMessage("One");
+        MessagesManager.HideMessage(0.5f);
+        MessagesManager.ShowMessage("Two");
+        EngineHost.RunFrames(60);
+        Assert.True(Child<RectTransform>("PrimarySpot/Message").gameObject.activeSelf);
+        MessagesManager.HideMessage();
+        Assert.False(Child<RectTransform>("PrimarySpot/Message").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void SmallDialogPartsCloseThemselves()
+    {
+        GameObject mainWindow = new GameObject("mainWindow");
+        GameObject infoPrefab = new GameObject("Info");
+        infoPrefab.SetActive(false);
+        infoPrefab.AddComponent<InfoPanelBase>();
+        Make(out InfoPanelButton info);
+        SetField(info, "_infoPanelPrefab", infoPrefab);
+        info.ShowInfoPanel();
+        Transform shown = mainWindow.transform.GetChild(0);
+        shown.gameObject.SetActive(true);
+        EngineHost.Step();
+        Input.SetMouseButton(0, true);
+        EngineHost.Step();
+        EngineHost.Step();
+        Assert.Equal(0, mainWindow.transform.childCount);
+
+        GameObject root = new GameObject("Popup");
+        Make(out DestroyRootBtn close).transform.SetParent(root.transform);
+        close.OnPointerUp(null);
+        Make(out CanvasBlocker _, "Blocker");
+        EngineHost.RunFrames(20);
+        Assert.True(root == null);
+        Assert.NotNull(GameObject.Find("Blocker"));
+        EngineHost.RunFrames(15);
+        Assert.Null(GameObject.Find("Blocker"));
+    }
+
+    [Fact]
+    public void KeyboardBackPressesTheNewestEnabledButton()
+    {
+        var pressed = new List<string>();
+        Make(out Button window, "Window");
+        window.onClick.AddListener(() => pressed.Add("Window"));
+        window.gameObject.AddComponent<KeyboardBackButton>();
+        Make(out Button popup, "Popup");
+        popup.onClick.AddListener(() => pressed.Add("Popup"));
+        popup.gameObject.AddComponent<KeyboardBackButton>();
+        EngineHost.Step();
+
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        popup.gameObject.SetActive(false);
+        Input.SetKey(KeyCode.Escape, false);
+        EngineHost.Step();
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        Assert.Equal(new[] { "Popup", "Window" }, pressed);
+    }
+}
