@@ -237,4 +237,98 @@ public class MenuTests : GameTest
         EngineHost.Step();
         Assert.Equal(new[] { "Popup", "Window" }, pressed);
     }
+
+    private static AudioMixerGroup Mixer()
+    {
+        return new AudioMixerGroup { audioMixer = new AudioMixer() };
+    }
+
+    private static float Volume(AudioMixerGroup group, string name)
+    {
+        Assert.True(group.audioMixer.GetFloat(name, out float value));
+        return value;
+    }
+
+    [Fact]
+    public void SettingsLoadAndSaveSensitivityCameraAndSound()
+    {
+        PlayerPrefs.SetFloat("_sensitivity", 0.4f);
+        PlayerPrefs.SetFloat("_musicSaveString", 0);
+        Make(out GladiatorMenuSetting settings);
+        settings.MusicMixer = Mixer();
+        settings.EffectMixer = Mixer();
+        settings.SensitivitySlider = new GameObject("Sensitivity").AddComponent<Slider>();
+        settings.CameraAngleSlider = new GameObject("Angle").AddComponent<Slider>();
+        settings.MusicToggle = new GameObject("Music").AddComponent<Toggle>();
+        settings.EffectsToggle = new GameObject("Effects").AddComponent<Toggle>();
+        settings.MusicToggle.gameObject.AddComponent<Image>();
+        settings.EffectsToggle.gameObject.AddComponent<Image>();
+        EngineHost.Step();
+        Assert.Equal(0.4f, settings.SensitivitySlider.value);
+        Assert.True(settings.MusicToggle.isOn);
+        Assert.False(settings.MusicToggle.GetComponent<Image>().enabled);
+
+        settings.CameraAngleSlider.value = 0.7f;
+        settings.MusicToggle.isOn = false;
+        settings.EffectsToggle.isOn = true;
+        Assert.Equal(0.7f, PlayerPrefs.GetFloat("_cameraAngle"));
+        Assert.Equal(new[] { 1f, 0f }, new[] { PlayerPrefs.GetFloat("_musicSaveString"), PlayerPrefs.GetFloat("_effectSaveString") });
+        Assert.Equal(new[] { 0f, -80f }, new[] { Volume(settings.MusicMixer, "musicVolume"), Volume(settings.EffectMixer, "effectVolume") });
+
+        Make(out AudioSetterOnStart onStart);
+        SetField(onStart, "_musicMixer", Mixer());
+        SetField(onStart, "_effectMixer", Mixer());
+        EngineHost.Step();
+        Assert.Equal(0f, Volume((AudioMixerGroup)typeof(AudioSetterOnStart).GetField("_musicMixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(onStart), "musicVolume"));
+        Assert.Equal(-80f, Volume((AudioMixerGroup)typeof(AudioSetterOnStart).GetField("_effectMixer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(onStart), "effectVolume"));
+    }
+
+    private static void ForgetQuality()
+    {
+        typeof(QualitySettingsParam).GetField("_savedQualitySetting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
+    }
+
+    [Fact]
+    public void QualityDropdownListsLevelsAndAppliesTheChoice()
+    {
+        ForgetQuality();
+        PlayerPrefs.SetInt("QualitySettings", 2);
+        Make(out Dropdown dropdown);
+        dropdown.gameObject.AddComponent<QualityDropdown>();
+        Make(out QualityAutoSetter setter);
+        EngineHost.Step();
+        Assert.Equal(new[] { "Very low", "Low", "Medium", "High", "Very high", "Ultra" }, dropdown.options.Select(o => o.text));
+        Assert.Equal(2, dropdown.value);
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+
+        dropdown.GetComponent<QualityDropdown>().ChangeValue(4);
+        Assert.Equal(4, QualitySettings.GetQualityLevel());
+        Assert.Equal(4, PlayerPrefs.GetInt("QualitySettings"));
+        UnityEngine.Object.Destroy(setter.gameObject);
+        EngineHost.Step();
+        ForgetQuality();
+    }
+
+    [Theory]
+    [InlineData(512, 8, 6, RuntimePlatform.Android, 0)]
+    [InlineData(2000, 2, 6, RuntimePlatform.Android, 1)]
+    [InlineData(2000, 4, 6, RuntimePlatform.Android, 2)]
+    [InlineData(4000, 8, 6, RuntimePlatform.Android, 3)]
+    [InlineData(4000, 8, 2, RuntimePlatform.Android, 1)]
+    [InlineData(512, 2, 6, RuntimePlatform.IPhonePlayer, 5)]
+    public void QualityIsChosenFromTheMachineWhenNoneIsSaved(int memory, int cores, int levels, RuntimePlatform platform, int level)
+    {
+        ForgetQuality();
+        SystemInfo.SetForHost(memory, cores);
+        QualitySettings.SetNamesForHost(new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" }.Take(levels).ToArray());
+        Application.platform = platform;
+        Make(out QualityAutoSetter setter);
+        EngineHost.Step();
+        UnityEngine.Object.Destroy(setter.gameObject);
+        EngineHost.Step();
+        ForgetQuality();
+
+        Assert.Equal(level, QualitySettings.GetQualityLevel());
+        Assert.Equal(level, PlayerPrefs.GetInt("QualitySettings"));
+    }
 }
