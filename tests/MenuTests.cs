@@ -331,4 +331,116 @@ public class MenuTests : GameTest
         Assert.Equal(level, QualitySettings.GetQualityLevel());
         Assert.Equal(level, PlayerPrefs.GetInt("QualitySettings"));
     }
+
+    // A battle scene's GameEndController with its end panels and the rate-app dialog prefab
+    // (a root holding the dialog and its five stars); the battle finishes and the win panel comes.
+    private static int RateDialogsAfterBattle(bool alive)
+    {
+        Make(out GameEndController end);
+        SetField(end, "_vctrPanelPrefub", new GameObject("Victory").transform);
+        SetField(end, "_deadPanelPrefub", new GameObject("Defeat").transform);
+        end.RateAppDialogPrefab = new GameObject("RateDialog");
+        var dialog = new GameObject("Dialog").AddComponent<RateAppDialog>();
+        dialog.transform.SetParent(end.RateAppDialogPrefab.transform);
+        dialog.LayoutStars = new GameObject("Stars");
+        dialog.LayoutStars.transform.SetParent(dialog.transform);
+        for (int i = 0; i < 5; i++)
+        {
+            new GameObject("Star").AddComponent<Image>().transform.SetParent(dialog.LayoutStars.transform);
+        }
+        EngineHost.Step();
+        BattleGenerator.StaticBattleGenerator.Finish(new BattleGenerator.BattleResult(new BattleGenerator.BattleTutorial(), alive, 3));
+        EngineHost.RunFrames(240);
+        int count = GameObject.FindObjectsOfType<RateAppDialog>().Length - 1;
+        UnityEngine.Object.Destroy(end.gameObject);
+        EngineHost.Step();
+        typeof(BattleGenerator.StaticBattleGenerator).GetField("_lastResult", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        return count;
+    }
+
+    [Fact]
+    public void RateAppDialogAfterAWinRatesInTheStore()
+    {
+        GameData.GetGameData().CurrentProgress = 14;
+        Assert.Equal(1, RateDialogsAfterBattle(true));
+        RateAppDialog dialog = GameObject.FindObjectsOfType<RateAppDialog>().Single(d => d.transform.parent.name == "RateDialog(Clone)");
+        dialog.StarActive = new Sprite();
+        dialog.Preview(3);
+        Assert.Equal(new[] { true, true, true, false, false }, dialog.LayoutStars.GetComponentsInChildren<Image>().Select(i => i.sprite == dialog.StarActive));
+
+        dialog.Rate(4);
+        EngineHost.Step();
+        Assert.Equal("market://details?id=" + Application.identifier, Application.OpenedUrls.Single());
+        Assert.Equal(1, PlayerPrefs.GetInt("AppRated"));
+        Assert.True(dialog == null);
+        Assert.Contains(UnityEngine.Analytics.Analytics.RecordedEvents, e => e.name == "Rating_Story_14_Mark_4");
+    }
+
+    [Theory]
+    [InlineData(20, 0, false, true, 1)]
+    [InlineData(7, 7, false, true, 1)]
+    [InlineData(14, 7, false, true, 0)]
+    [InlineData(14, 0, true, true, 0)]
+    [InlineData(14, 0, false, false, 0)]
+    public void RateAppIsAskedAfterWinsAtTheRemoteBattleNumbers(int progress, int remoteFirst, bool rated, bool alive, int shown)
+    {
+        GameData.GetGameData().CurrentProgress = progress;
+        if (remoteFirst > 0)
+        {
+            RemoteSettings.SetForHost("RateAppBattle1", remoteFirst);
+        }
+        PlayerPrefs.SetInt("AppRated", rated ? 1 : 0);
+        Assert.Equal(shown, RateDialogsAfterBattle(alive));
+    }
+
+    [Fact]
+    public void RateAppDialogCloses()
+    {
+        GameObject root = new GameObject("RateDialog");
+        var dialog = new GameObject("Dialog").AddComponent<RateAppDialog>();
+        dialog.transform.SetParent(root.transform);
+        EngineHost.Step();
+        dialog.Close();
+        EngineHost.Step();
+        Assert.True(root == null);
+        Assert.Equal(new[] { "Rating_Open_Story_0", "Rating_Close_Story_0" }, UnityEngine.Analytics.Analytics.RecordedEvents.Select(e => e.name));
+    }
+
+    [Fact]
+    public void NotificationsAreScheduledWhileThePlayerIsAwayAndCancelledOnReturn()
+    {
+        NotifyController.SetNotificationStatic(NotificationType.adsInApp, 3600);
+        NotifyController.SetNotificationStatic(NotificationType.starterPackInApp, 60);
+        NotifyController.CancelNotificationStatic(NotificationType.starterPackInApp);
+        EngineHost.Step();
+        Assert.Null(NotifyController.GetNotificationStatic(NotificationType.starterPackInApp));
+        DateTime due = NotifyController.GetNotificationStatic(NotificationType.adsInApp).DateTimeNotification;
+        Assert.InRange((due - DateTime.Now).TotalSeconds, 3590, 3600);
+
+        Application.SetPausedForHost(true);
+        LocalNotification.Notification sent = LocalNotification.Scheduled.Values.Single();
+        Assert.Equal((int)NotificationType.adsInApp, sent.Id);
+        Assert.Equal("Free gold", sent.Title);
+        Assert.Equal("A new video with free gold is waiting for you.", sent.Message);
+
+        Application.SetPausedForHost(false);
+        Assert.Empty(LocalNotification.Scheduled);
+        Assert.NotNull(NotifyController.GetNotificationStatic(NotificationType.adsInApp));
+    }
+
+    [Fact]
+    public void PendingNotificationsSurviveARestartAndPastOnesAreDropped()
+    {
+        NotifyController.SetNotificationStatic(NotificationType.adsInApp, 600);
+        EngineHost.Step();
+        Application.SetPausedForHost(true);
+        PlayerPrefs.SetString("TimeNotify_starterPackInApp", DateTime.Now.AddMinutes(-1).ToString());
+        UnityEngine.Object.Destroy(GameObject.Find("NotificationController"));
+        EngineHost.Step();
+
+        var restored = NotifyController.GetNotificationStatic(NotificationType.adsInApp);
+        EngineHost.Step();
+        Assert.InRange((restored.DateTimeNotification - DateTime.Now).TotalSeconds, 590, 600);
+        Assert.Null(NotifyController.GetNotificationStatic(NotificationType.starterPackInApp));
+    }
 }
