@@ -185,10 +185,13 @@ public class ItemCardPanelManager : MonoBehaviour
 
         // Stops at the first item above the current arena. ChangeCard(true) then steps back one,
         // so the last unlocked item is shown. With ratings 1, 1, 2 in arena 1, index 1 is shown.
+        // When the first item is locked, the first item is shown.
         while (_listCount < _itemsList.Count && _itemsList[_listCount].RequiredRating <= rating)
         {
             _listCount++;
         }
+
+        _listCount = Mathf.Max(_listCount, 1);
 
         ChangeCard(true);
     }
