@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Collections;
 using System.Reflection;
+using AdapterRPGtoTPC;
 using BattleGenerator;
 using DZ_RPG_Engine;
+using TPC_Controller;
+using TPC_Controller.DZInteractiveObject;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using ClothArmor = DZ_RPG_Engine.ClothArmor;
 using Xunit;
 
 // The armory screen as the menu scene holds it: the ArmoryManager, the card list with its card,
@@ -94,9 +100,9 @@ public class ArmoryScene
         owner.GetType().GetField(field, Any).SetValue(owner, value);
     }
 
-    public static T Get<T>(object owner, string field) where T : class
+    public static T Get<T>(object owner, string field, Type type = null) where T : class
     {
-        return owner.GetType().GetField(field, Any).GetValue(owner) as T;
+        return (type ?? owner.GetType()).GetField(field, Any).GetValue(owner) as T;
     }
 
     public static void SetStatic(Type type, string field, object value)
@@ -128,6 +134,28 @@ public class ArmoryScene
         InAppsManager.OnEndManager = null;
         InAppsManager.difficitGold = 0;
         GameData.OnSaved = null;
+        Type init = typeof(InteractiveObject).Assembly.GetType("TPC_Controller.DZInteractiveObject.Initializer");
+        ((IList)init.GetField("_allObjects").GetValue(null)).Clear();
+        ((IDictionary)typeof(InteractiveObject).GetField("_allIntrObjs", Any).GetValue(null)).Clear();
+        ((IDictionary)typeof(RPGGOTransformsManager).GetField("_registeredRpgGOs", Any).GetValue(null)).Clear();
+        SetStatic(typeof(TPCStaticActionListner), "_human", null);
+    }
+
+    // The menu's floor and its character, spawned where the spawner stands.
+    public static Human MenuCharacter()
+    {
+        GameObject floor = new GameObject("Floor");
+        floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        new GameObject("Spawner").AddComponent<MainCharacterSpawner>();
+        EngineHost.RunFrames(5);
+        return Get<Human>(null, "_human", typeof(StaticCharacterCustomizator));
+    }
+
+    public static Transform[] Held(Human human)
+    {
+        return human.ActiveInteractions.OfType<HoldInteraction>().Where(h => h.MasterObject == human)
+            .Select(h => h.SubmessiveObject.ObjTransform).ToArray();
     }
 
     public static Weapon Weapon(WeaponType type, int appearance) => RPGObjectsAsset.Instance.GetWeapon(appearance, type);
@@ -426,6 +454,67 @@ public class ArmoryTests : GameTest
         Assert.False(ArmoryScene.Get<Text>(s.Strength, "_price").enabled);
         Assert.True(ArmoryScene.Get<Text>(s.Strength, "_atMaxText").gameObject.activeSelf);
         Assert.False(s.Strength.GetComponent<Button>().interactable);
+    }
+
+    // J21: the menu character is the saved character with its sword in hand; a drag turns it,
+    // releasing lets it turn back; the strength bar shows an unsaved rise.
+    [Fact]
+    public void MenuCharacterSpawnsTurnsAndShowsItsStats()
+    {
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        Human hero = ArmoryScene.MenuCharacter();
+        new GameObject("Rotater").AddComponent<MainCharacterRotater>();
+        GameObject bars = new GameObject("Stats");
+        bars.SetActive(false);
+        bars.AddComponent<MainCharacteraramsDelta>();
+        ShowerCharParamDelta bar = ArmoryScene.Child<ShowerCharParamDelta>(bars, "Strength");
+        ArmoryScene.Fill(bar);
+        bars.SetActive(true);
+        EngineHost.Step();
+        Assert.Same(GameData.GetGameData().MainCharacter, RPGGOTransformsManager.GetRPGGO(hero.ObjTransform));
+        Assert.Equal(3, RPGGOTransformsManager.GetRPGGO(ArmoryScene.Held(hero).Single()).Appearance);
+
+        Input.mousePosition = new Vector3(100f, 0f, 0f);
+        Input.SetMouseButton(0, true);
+        EngineHost.Step();
+        Input.mousePosition = new Vector3(200f, 0f, 0f);
+        EngineHost.Step();
+        Assert.Equal(340f, hero.ObjTransform.eulerAngles.y, 1);
+        Input.SetMouseButton(0, false);
+        EngineHost.RunFrames(120);
+        Assert.True(Quaternion.Angle(Quaternion.identity, hero.ObjTransform.rotation) < 1f);
+
+        GameData.GetGameData().MainCharacter.MaxSterngth = 20f;
+        EngineHost.RunFrames(40);
+        Image saved = ArmoryScene.Get<Image>(bar, "_saved"), current = ArmoryScene.Get<Image>(bar, "_current");
+        Assert.Equal(0.168f, saved.fillAmount, 3);
+        Assert.Equal(0.336f, current.fillAmount, 3);
+        Assert.Equal(new Color(0, 0.5f, 0, 1), current.color);
+    }
+
+    // J20 on the menu character: equipping a shield, then new armour, keeps the sword in the right
+    // hand and replaces the old armour, on the model and in the saved character.
+    [Fact]
+    public void EquippingOnTheMenuCharacterKeepsTheSword()
+    {
+        ClothArmor old = RPGObjectsAsset.Instance.GetCloth(0);
+        ArmoryScene.Own(ArmoryScene.Weapon(WeaponType.shield, 0), old, RPGObjectsAsset.Instance.GetCloth(1));
+        GameData.GetGameData().MainCharacter.ClosedOnHuman.TryCarryObject(CarringType.onBody, old);
+        GameData.GetGameData().Save();
+        Human hero = ArmoryScene.MenuCharacter();
+        ArmoryScene s = new ArmoryScene().Open();
+
+        s.Manager.OnShield();
+        s.Buy.onClick.Invoke();
+        s.Manager.OnArmor();
+        s.Buy.onClick.Invoke();
+        EngineHost.RunFrames(5);
+
+        Assert.Equal(3, ((Weapon)ArmoryScene.Carried(CarringType.inRightHand)).Appearance);
+        Assert.Equal(0, ((Weapon)ArmoryScene.Carried(CarringType.inLeftHand)).Appearance);
+        Assert.Equal(1, ArmoryScene.Carried(CarringType.onBody).Appearance);
+        Assert.Equal(new[] { (ItemType.oneHand, 3), (ItemType.shield, 0), (ItemType.armor, 1) }, ArmoryScene.Held(hero)
+            .Select(t => RPGGOTransformsManager.GetRPGGO(t)).Select(o => (o.ConvertToItemType(), o.Appearance)).OrderBy(x => x));
     }
 }
 

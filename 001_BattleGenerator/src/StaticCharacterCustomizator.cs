@@ -103,7 +103,7 @@ public class StaticCharacterCustomizator
             }
         }
 
-        var tt = CarringType.Side_Right;
+        var tt = (CarringType)takeType;
         if (takeType == TakingTypes.Belt)
             tt = CarringType.Belt;
 
