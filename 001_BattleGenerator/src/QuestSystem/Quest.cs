@@ -98,6 +98,7 @@ namespace QuestSystem {
         private void Validate() {
             tracker = GetComponent<ProgressTracker>();
             conditions = GetComponents<ActivationCondition>();
+            foreach (var condition in conditions) condition.Init();
 
             if (tracker == null) {
                 Debug.LogError($"quest {gameObject.name} has no tracker, attached to it");
