@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using QuestSystem;
@@ -135,7 +136,7 @@ public class QuestTests : GameTest
         Assert.True(quest.Data[1].InProgress);
         Assert.Equal(3, quest.Data[1].CurrentProgress);
         Assert.True(notifier.AchieveAnimation.GetBool("play"));
-        InAppsManager.OnEndManager();
+        InAppsManager.OnEndManager?.Invoke();
         Assert.True(flasher.GetComponent<Image>().enabled);
         button = list.GetComponentsInChildren<QuestButton>().Single();
         Assert.Equal("10", button.RewardText.text);
@@ -160,7 +161,101 @@ public class QuestTests : GameTest
         Assert.True(quest.Collected);
         Assert.Equal(gold + 50, Gold);
         Assert.True(list.GetComponentsInChildren<QuestButton>().Single().CompletedIcon.activeSelf);
-        InAppsManager.OnEndManager();
+        InAppsManager.OnEndManager?.Invoke();
         Assert.False(flasher.GetComponent<Image>().enabled);
+    }
+
+    // A and B are plain quests; "AfterAB" waits for A and B to finish (Any or All), "AfterA" for A's
+    // rewards to be collected.
+    private static Quest[] ConditionScene(QuestFinishedActivationCondition.Mode mode)
+    {
+        GameObject root = QuestScene.Root();
+        Quest a = QuestScene.AddQuest<ReviveProgressTracker>(root, "A", (1, 5));
+        Quest b = QuestScene.AddQuest<BuyInappProgressTracker>(root, "B", (1, 5));
+        Quest afterAB = QuestScene.AddQuest<SpendMoneyProgressTracker>(root, "AfterAB", (1, 5));
+        QuestFinishedActivationCondition finished = afterAB.gameObject.AddComponent<QuestFinishedActivationCondition>();
+        finished.mode = mode;
+        finished.QuestIds = new List<string> { "A", "B" };
+        Quest afterA = QuestScene.AddQuest<SpendMoneyProgressTracker>(root, "AfterA", (1, 5));
+        afterA.gameObject.AddComponent<QuestCollectedActivationCondition>().Quest = a;
+        QuestScene.Start(root);
+        return new[] { a, b, afterAB, afterA };
+    }
+
+    private static Quest[] Reload(Quest any, Func<Quest[]> build)
+    {
+        UnityEngine.Object.Destroy(any.transform.parent.gameObject);
+        EngineHost.Step();
+        return build();
+    }
+
+    [Theory]
+    [InlineData(QuestFinishedActivationCondition.Mode.Any)]
+    [InlineData(QuestFinishedActivationCondition.Mode.All)]
+    public void GatedQuestsActivateWhenTheirConditionsHold(QuestFinishedActivationCondition.Mode mode)
+    {
+        Quest[] q = ConditionScene(mode);
+        Assert.True(q[0].Processing && q[1].Processing);
+        Assert.True(q[2].NotStarted && q[3].NotStarted);
+
+        Revive(1);
+        QuestButton button = QuestScene.ButtonPrefab();
+        button.SetQuest(q[0]);
+        QuestScene.Click(button);
+        Assert.True(q[3].Processing);
+        Assert.Equal(mode == QuestFinishedActivationCondition.Mode.Any, q[2].Processing);
+
+        // The fulfilled condition is saved, so the next start activates the gated quest.
+        InAppsManager.OnEndPurchase?.Invoke(1);
+        q = Reload(q[0], () => ConditionScene(mode));
+        Assert.True(q[2].Processing);
+    }
+
+    [Fact]
+    public void QuestStateSurvivesAReload()
+    {
+        Func<int[], Quest> build = finishes =>
+        {
+            GameObject root = QuestScene.Root();
+            Quest quest = QuestScene.AddQuest<BuyInappProgressTracker>(root, "Gold", finishes.Select(f => (f, 1)).ToArray());
+            QuestScene.Start(root);
+            return quest;
+        };
+        Quest q = build(new[] { 10, 30, 60 });
+        InAppsManager.OnEndPurchase?.Invoke(15);
+        q.Data[1].SetDoubleRewardAvailability(true);
+
+        q = Reload(q, () => new[] { build(new[] { 10, 30, 60 }) })[0];
+        Assert.True(q.Data[0].Completed);
+        Assert.Equal(10, q.Data[0].CurrentProgress);
+        Assert.True(q.Data[1].InProgress && q.Data[1].DoubleReward);
+        InAppsManager.OnEndPurchase?.Invoke(20);
+        Assert.Equal(35, q.Data[2].CurrentProgress);
+
+        // A stage dropped from the quest loses its saves.
+        Assert.True(QuestData.HasSaves("Gold2"));
+        q = Reload(q, () => new[] { build(new[] { 10, 30 }) })[0];
+        Assert.False(QuestData.HasSaves("Gold2"));
+        Assert.True(q.Completed);
+    }
+
+    [Theory]
+    [InlineData(9, QuestProgressionType.processing, QuestProgressionType.notStarted, 9)]
+    [InlineData(10, QuestProgressionType.completed, QuestProgressionType.processing, 10)]
+    [InlineData(25, QuestProgressionType.completed, QuestProgressionType.processing, 25)]
+    [InlineData(30, QuestProgressionType.completed, QuestProgressionType.completed, 30)]
+    public void ProgressFillsStagesUpToTheirBoundaries(int gold, QuestProgressionType first, QuestProgressionType second, float progress)
+    {
+        GameObject root = QuestScene.Root();
+        Quest quest = QuestScene.AddQuest<BuyInappProgressTracker>(root, "Gold", (10, 1), (30, 2));
+        QuestScene.Start(root);
+
+        InAppsManager.OnEndPurchase?.Invoke(gold);
+        Assert.Equal(first, quest.Data[0].ProgressStatus);
+        Assert.Equal(second, quest.Data[1].ProgressStatus);
+        Assert.Equal(progress, quest.Data[gold < 10 ? 0 : 1].CurrentProgress);
+        // A finished quest stops its tracker.
+        InAppsManager.OnEndPurchase?.Invoke(1);
+        Assert.Equal(gold < 30, quest.Data.Any(d => d.CurrentProgress == progress + 1));
     }
 }
