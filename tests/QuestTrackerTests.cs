@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
 using System.Reflection;
+using AdapterRPGtoTPC;
 using BattleGenerator;
 using DZ_RPG_Engine;
 using QuestSystem;
+using TPC_Controller;
+using TPC_Controller.DZInteractiveObject;
 using UnityEngine;
 using Xunit;
 
@@ -19,11 +23,18 @@ public class QuestTrackerTests : GameTest
         ResetAssets();
     }
 
-    // The tournament and item assets are cached in statics.
+    // The tournament and item assets and the fighters' registries are kept in statics.
     private static void ResetAssets()
     {
         SetStatic(typeof(TournamentAsset), "_instance", null);
         SetStatic(typeof(ItemManagerAsset), "_instance", null);
+        Type init = typeof(InteractiveObject).Assembly.GetType("TPC_Controller.DZInteractiveObject.Initializer");
+        ((IList)init.GetField("_allObjects").GetValue(null)).Clear();
+        ((IDictionary)typeof(InteractiveObject).GetField("_allIntrObjs", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        ((IDictionary)typeof(RPGGOTransformsManager).GetField("_registeredRpgGOs", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        HumanAdapter.OnKillingHum = null;
+        SetStatic(typeof(StaticBattleGenerator), "_lastResult", null);
+        SetStatic(typeof(StaticBattleGenerator), "_currentBattleParams", null);
     }
 
     private static void SetStatic(Type type, string field, object value)
@@ -160,5 +171,80 @@ public class QuestTrackerTests : GameTest
         // One of two items owned.
         ItemCardBase.OnItemBougth?.Invoke();
         Assert.Equal(0, Progress(allItems));
+    }
+
+    private static HumanCharacter Fighter(bool player)
+    {
+        HumanCharacter human = new HumanCharacter(Vector3.zero, Quaternion.identity, 0, 20f);
+        human.ControlledByPlayer = player;
+        return human;
+    }
+
+    private static Human HumanOf(HumanCharacter data)
+    {
+        return (Human)InteractiveObject.Get(RPGGOTransformsManager.GetTransform(data));
+    }
+
+    // A hit as an attack lands it.
+    private static void Hit(HumanCharacter from, HumanCharacter to, float damage)
+    {
+        Human attacker = HumanOf(from);
+        Human victim = HumanOf(to);
+        new DamageInteraction(null, new DamageParameters(attacker, damage, attacker.ObjTransform.forward, victim.ObjTransform.position), attacker, victim).Start();
+    }
+
+    // A team match (player and ally against two) started as the story starts it, with the quests in the arena.
+    [Fact]
+    public void BattleTrackersCountKillsAlliesDamageAndTheWin()
+    {
+        HumanCharacter player = Fighter(true), ally = Fighter(false), enemy1 = Fighter(false), enemy2 = Fighter(false);
+        DZ_RPG_Engine.ClothArmor armor = RPGObjectsAsset.Instance.GetCloth(0);
+        player.ClosedOnHuman.TryCarryObject(armor.CarringTypes[0], armor);
+        HumanCharacter[][] teams = { new[] { player, ally }, new[] { enemy1, enemy2 } };
+        StaticBattleGenerator.Start(new BattleSPCommandMatch(3, new BattleResultHandler(10, 50, 1, 1), teams));
+        EngineHost.Step();
+
+        GameObject root = QuestScene.Root();
+        Quest kills = Track<KillEnemiesProgressTracker>(root);
+        Quest allEnemies = Track<KillAllEnemiesProgressTracker>(root);
+        Quest allies = Track<SaveAllAlliesProgressTracker>(root);
+        Quest almostDead = Track<WinAlmostDeadProgressTracker>(root);
+        Quest blocked = Track<BlockDamageProgressTracker>(root);
+        Quest dealt = Track<DoDamageProgressTracker>(root);
+        Quest battles = Track<CompleteBattlesProgressTracker>(root);
+        GameObject arena = new GameObject("CommandMatch");
+        for (int team = 0; team < 2; team++)
+        {
+            Transform group = new GameObject("Team").transform;
+            group.SetParent(arena.transform);
+            for (int i = 0; i < 2; i++)
+            {
+                Transform point = new GameObject("Point").transform;
+                point.SetParent(group);
+                point.position = new Vector3(i * 4f, 0f, team * 8f);
+            }
+        }
+        arena.AddComponent<CommandMathSpawnSystem>();
+        QuestScene.Start(root);
+        foreach (AICharacterAdapter ai in UnityEngine.Object.FindObjectsOfType<AICharacterAdapter>())
+        {
+            UnityEngine.Object.Destroy(ai.GetComponent<TPC_Controller.AI.AIController>());
+            UnityEngine.Object.Destroy(ai);
+        }
+        EngineHost.RunFrames(5);
+
+        Hit(enemy1, player, 12f);
+        Hit(player, enemy1, 25f);
+        Hit(player, enemy2, 25f);
+        player.CurrentHealth = 1f;
+        Assert.True(EngineHost.RunUntil(() => StaticBattleGenerator.LastResult != null, 120));
+
+        Assert.Equal(2, Progress(kills));
+        Assert.Equal(1, Progress(allEnemies));
+        Assert.Equal(1, Progress(allies));
+        Assert.Equal(1, Progress(almostDead));
+        Assert.Equal(armor.ArmorPower, Progress(blocked), 3);
+        Assert.Equal(50, Progress(dealt));
+        Assert.Equal(1, Progress(battles));
     }
 }
