@@ -39,6 +39,33 @@ public class CharacterRuleTests : CharacterTest
         Assert.InRange(playerData.CurrentEndurence, 10f - 1.1f * 5f - 0.84f, 10f - 1f * 5f - 0.84f);
     }
 
+    // Locked on a near enemy, a flick of the stick up kicks only past 1.5 stick ranges.
+    [Theory]
+    [InlineData(120f, false)]
+    [InlineData(200f, true)]
+    public void LockedOnFlickUpKicksPastOneAndAHalfRanges(float flick, bool kicked)
+    {
+        GameObject stick = new GameObject("Joystick");
+        stick.SetActive(false);
+        MobileJoystick joystick = stick.AddComponent<MobileJoystick>();
+        joystick.trStick = new GameObject("Stick", typeof(RectTransform)).GetComponent<RectTransform>();
+        joystick.joyAnimator = stick.AddComponent<Animator>();
+        joystick.onDragJoystick = new MobileJoystick.EventDataJoystick();
+        stick.AddComponent<TPC_Controller.UI.KickActivator>();
+        stick.SetActive(true);
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+        Assert.NotNull(player.ObjTransform.GetComponent<UserController>().LookTarget);
+
+        var pointer = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(100f, 100f) };
+        joystick.OnPointerDown(pointer);
+        pointer.position = new Vector2(100f, 100f + flick);
+        joystick.OnDrag(pointer);
+        EngineHost.RunFrames(10);
+        Assert.Equal(kicked, player.ActiveInteractions.OfType<AttackInteraction>().Any(a => a.AttackType == TPCActionAttack.AttackTypes.kick));
+        EngineHost.RunFrames(30);
+        Assert.Equal(kicked, npc.ActiveInteractions.OfType<DamageInteraction>().Any(d => d.InFalling));
+    }
+
     // A blow of 2 (push 1 for the armour) on an NPC that faces the attacker, or turns its back.
     [Theory]
     [InlineData("none", 1.5f, false, 2f, 1f)]

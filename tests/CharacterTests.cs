@@ -36,6 +36,7 @@ public abstract class CharacterTest : GameTest
         HumanAdapter.OnKillingHum = null;
         TPCGlobalEventSystem.OnDamage = null;
         TPCGlobalEventSystem.OnBlock = null;
+        TPC_Controller.UI.KickActivator.CurrentJoystickPositionUnclamped = Vector2.zero;
     }
 
     private static void Clear(Type type, string field)
