@@ -190,7 +190,7 @@ public class CharacterTests : CharacterTest
 
         UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonDown("Jump");
         Assert.True(EngineHost.RunUntil(() => !player.Data.isFootsOnGround, 60));
-        Assert.True(player.ObjTransform.position.y > 0.5f || EngineHost.RunUntil(() => player.ObjTransform.position.y > 0.5f, 30));
+        Assert.True(EngineHost.RunUntil(() => player.ObjTransform.position.y > 0.5f, 30));
         Assert.True(EngineHost.RunUntil(() => player.Data.isFootsOnGround, 180));
     }
 
@@ -294,7 +294,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J17_KillingBlowSlowsTimeAndTurnsTheCameraToTheVictim()
+    public void J17_KillingBlowSlowsTimeAndTakesOverTheCamera()
     {
         Camera camera = CameraRig();
         new GameObject("Predictor").AddComponent<PredictorHumanKillingByPlayer>();
