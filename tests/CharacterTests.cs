@@ -176,8 +176,12 @@ public class CharacterTests : CharacterTest
     {
         Camera camera = CameraRig();
         CameraTurner turner = camera.transform.root.gameObject.AddComponent<CameraTurner>();
+        GameObject follower = new GameObject("AutoCam");
+        follower.transform.position = new Vector3(5f, 0f, 5f);
         Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        var autoCam = follower.AddComponent<UnityStandardAssets.Cameras.AutoCamWithTargetGetter>();
         EngineHost.RunFrames(2);
+        Assert.Equal("mixamorig:Head", autoCam.Target.name);
         UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", 0.8f);
         UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 1f);
         EngineHost.RunFrames(30);
@@ -187,6 +191,7 @@ public class CharacterTests : CharacterTest
         UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Horizontal", 0f);
         EngineHost.RunFrames(60);
         Assert.Equal(90f, player.ObjTransform.eulerAngles.y, 0);
+        Assert.True(Vector3.Distance(follower.transform.position, autoCam.Target.position) < 1f);
 
         UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonDown("Jump");
         Assert.True(EngineHost.RunUntil(() => !player.Data.isFootsOnGround, 60));
