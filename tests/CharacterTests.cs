@@ -37,6 +37,8 @@ public abstract class CharacterTest : GameTest
         TPCGlobalEventSystem.OnDamage = null;
         TPCGlobalEventSystem.OnBlock = null;
         TPC_Controller.UI.KickActivator.CurrentJoystickPositionUnclamped = Vector2.zero;
+        typeof(TPCStaticActionListner).GetField("_human", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(TPCStaticActionListner).GetField("_tpcTransform", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     private static void Clear(Type type, string field)
