@@ -1,0 +1,256 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using BattleGenerator;
+using DZ_RPG_Engine;
+using GGBoosters;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Battles: the story tournament (J27), boosters (J28), deathmatch setup (J29), the deathmatch and team
+// match (J30, J31), the battle's end (J32), revive (J33), pause (J34), debug launchers (J35).
+public class BattlesTests : GameTest
+{
+    private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+
+    // What the arena scene (build index 1..3) holds; the loader scene (0) is built by the test.
+    private Action<int> _arena;
+
+    public BattlesTests()
+    {
+        ResetStatics();
+        EngineHost.SceneLoading += OnSceneLoading;
+    }
+
+    public override void Dispose()
+    {
+        EngineHost.SceneLoading -= OnSceneLoading;
+        base.Dispose();
+        ResetStatics();
+    }
+
+    private static void ResetStatics()
+    {
+        SetStatic(typeof(TournamentAsset), "_instance", null);
+        SetStatic(typeof(TournamentAdapterStatic), "_indexAfterStory", 0);
+        SetStatic(typeof(StaticBattleGenerator), "_currentBattleParams", null);
+        SetStatic(typeof(StaticBattleGenerator), "_lastResult", null);
+        SetStatic(typeof(StaticBattleGenerator), "OnFinish", null);
+        SetStatic(typeof(DeathMatchSettings), "_currentBet", 10);
+        SetStatic(typeof(DeathMatchSettings), "_difficultMultiplier", 1);
+        SetStatic(typeof(SceneSwitcher), "_sceneToSwitchTo", (Scene)0);
+        SetStatic(typeof(GameEndController), "_fpsChecked", false);
+        SetStatic(typeof(FpsWatcher), "_instance", null);
+        SetStatic(typeof(AdsManager), "_instance", null);
+        SetStatic(typeof(AdsEventAdapter), "_onAdCompleted", null);
+        BoostersControllerOnSingleBtl.AttackMultiplier = 1f;
+        BoostersControllerOnSingleBtl.BlockMultiplier = 1f;
+        SetStatic(typeof(BoostersWindow), "_onGoToFightClick", null);
+        SetStatic(typeof(BoostersWindow), "_onCloseClick", null);
+        typeof(BoostersWindow).Assembly.GetType("GGBoosters.BuyedBoosters").GetField("OnSomeChanges").SetValue(null, null);
+        ReviveCharacterDialog.OnRevivedStatic = null;
+        InAppsManager.difficitGold = 0;
+        InAppsManager.showDificitGoldMessage = false;
+        InAppsManager.OnEndManager = null;
+        AdapterRPGtoTPC.HumanAdapter.OnKillingHum = null;
+        GameData.OnGoldChanged = null;
+        GameData.OnSaved = null;
+    }
+
+    // ---- helpers ----
+
+    private static void SetStatic(Type type, string name, object value)
+    {
+        type.GetField(name, Any).SetValue(null, value);
+    }
+
+    private static void Set(object target, string name, object value)
+    {
+        target.GetType().GetField(name, Any).SetValue(target, value);
+    }
+
+    private static T Get<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, Any).GetValue(target);
+    }
+
+    private static GameData Saved(int gold, int progress = 0, int afterStory = 0)
+    {
+        GameData data = GameData.GetGameData();
+        data.CurrentGold = gold;
+        data.CurrentProgress = progress;
+        data.AfterStoryProgress = afterStory;
+        data.Save();
+        return data;
+    }
+
+    private static bool Sent(string eventName)
+    {
+        return Analytics.RecordedEvents.Any(e => e.name == eventName);
+    }
+
+    private void OnSceneLoading(int index)
+    {
+        if (index == 0)
+        {
+            Loader();
+        }
+        else if (_arena != null)
+        {
+            _arena(index);
+        }
+    }
+
+    // The loader scene: SceneSwitcher with its progress bar, a finished saver and GDPR ready.
+    private static void Loader()
+    {
+        GameObject bar = new GameObject("ProgressBar");
+        new GameObject("Cell").AddComponent<Image>().transform.SetParent(bar.transform);
+        ProgressBar progress = bar.AddComponent<ProgressBar>();
+        Make(out CloudSaverInitializer saver, "Saver");
+        saver.StartSaverInitialazer();
+        Make(out SceneSwitcher switcher, "SceneSwitcher");
+        switcher.LoadingProgress = progress;
+        switcher.Saver = saver;
+        switcher.GdprReady = true;
+    }
+
+    private static bool SceneIs(int index)
+    {
+        return EngineHost.RunUntil(() => SceneManager.GetActiveScene().buildIndex == index, 300);
+    }
+
+    // ---- J27 story tournament ----
+
+    [Fact]
+    public void TournamentButtonStartsTheCurrentStoryBattleInItsArena()
+    {
+        Saved(100, progress: 1);
+        Make(out StartTournamentButton button, "Fight");
+        button.OnClick();
+        BoostersWindow window = Object.FindObjectOfType<BoostersWindow>();
+        Assert.NotNull(window);
+
+        window.GoToFightInvoke();
+        Assert.True(SceneIs(1));
+
+        var battle = Assert.IsType<BattleSPCommandMatch>(StaticBattleGenerator.CurrentBattleParams);
+        Assert.Equal(60, battle.ResultHandler.GoldForWin);
+        Assert.True(battle.Wariors[0][0].ControlledByPlayer);
+        Assert.Equal(new[] { "Marcus" }, battle.Wariors[0].Skip(1).Select(h => h.Name));
+        Assert.Equal(new[] { "Titus", "Quintus" }, battle.Wariors[1].Select(h => h.Name));
+        Assert.Equal(2, battle.EnemiesCount);
+        Assert.True(Sent("Story_Start_2"));
+    }
+
+    [Fact]
+    public void StoryDeathmatchBattleStartsAsADeathmatch()
+    {
+        Saved(0, progress: 2);
+        TournamentAdapterStatic.GetCurrentBattle().Start();
+        Assert.True(SceneIs(1));
+        var battle = Assert.IsType<BattleSPDeathMatch>(StaticBattleGenerator.CurrentBattleParams);
+        Assert.Equal(3, battle.EnemiesCount);
+        Assert.Equal(1, battle.ResultHandler.GameProgress);
+        Assert.Equal(35, ReviveCharacterDialog.GoldCost);
+    }
+
+    [Theory]
+    [InlineData(0, 0, 0, 0f, 0, 3)]
+    [InlineData(4, 0, 1, 1f / 3, 1, 3)]
+    [InlineData(8, 0, 2, 2f / 3, 2, 3)]
+    [InlineData(9, 0, 3, 0f, 0, 20)]
+    [InlineData(9, 20, 3, 1f, 20, 20)]
+    [InlineData(9, 21, 4, 1f / 25, 1, 25)]
+    [InlineData(9, 50, 5, 5f / 30, 5, 30)]
+    public void LeagueNumberAndProgress(int progress, int afterStory, int league, float fill, int index, int count)
+    {
+        Saved(0, progress, afterStory);
+        Assert.Equal(league, TournamentAdapterStatic.GetCurrentLigaNum());
+        Assert.Equal(fill, TournamentAdapterStatic.GetCurrentLigaProgress(), 4);
+        Assert.Equal(index, TournamentAdapterStatic.GetCurrentLigaBattleIndex());
+        Assert.Equal(count, TournamentAdapterStatic.GetCurrentLigaBattlesCount());
+    }
+
+    [Fact]
+    public void StoryEndsIntoRandomAfterStoryBattlesWithGrowingGold()
+    {
+        GameData data = Saved(0, progress: 7);
+        TournamentAdapterStatic.IncreaseGameProgress(1);
+        Assert.Equal((8, 0), (data.CurrentProgress, data.AfterStoryProgress));
+        TournamentAdapterStatic.IncreaseGameProgress(1);
+        Assert.Equal((9, 1), (data.CurrentProgress, data.AfterStoryProgress));
+        TournamentAdapterStatic.IncreaseGameProgress(1);
+        Assert.Equal((9, 2), (data.CurrentProgress, data.AfterStoryProgress));
+        Assert.Equal(8, TournamentAdapterStatic.GetCurrentBattleIndex());
+
+        UnityEngine.Random.InitState(3);
+        Make(out TournamentAfterStoryIndexRandomizer _);
+        int picked = (int)typeof(TournamentAdapterStatic).GetField("_indexAfterStory", Any).GetValue(null);
+        TournamentAsset.BattleParameters battle = TournamentAdapterStatic.GetCurrentBattle();
+        Assert.Same(TournamentAsset.Instance.BattlesAfterStory[picked], battle);
+        Assert.Equal(300 + 2 * 40, battle.GoldReward);
+    }
+
+    [Fact]
+    public void RemoteSettingsReplaceTheStoryBattles()
+    {
+        Saved(0);
+        Assert.Equal(9, TournamentAsset.Instance.AllBattles.Length);
+        RemoteSettings.SetForHost("remoteSettingsVersion", 1);
+        RemoteSettings.SetForHost("battle0", "77|2||4:5|");
+        RemoteSettings.SetForHost("battle1", "88|3|1|0|6:7");
+        RemoteSettings.SetForHost("afterStoryRewardDelta", 9);
+        RemoteSettings.SetForHost("battleCount", 2);
+
+        TournamentAsset asset = TournamentAsset.Instance;
+        Assert.Equal(new[] { "77|2||4:5|", "88|3|1|0|6:7" }, asset.AllBattles.Select(b => b.Serialize()));
+        Assert.Equal("arenaName02", asset.AllBattles[0].Name);
+        Assert.NotNull(asset.AllBattles[1].Icon);
+        Assert.Equal(9, asset.AfterStoryRewardDelta);
+        Assert.Equal(3, asset.BattlesAfterStory.Length);
+    }
+
+    [Fact]
+    public void TournamentLabelsShowTheCurrentBattle()
+    {
+        Saved(0, progress: 7);
+        GameObject card = new GameObject("Card");
+        card.SetActive(false);
+        Text name = new GameObject("Name").AddComponent<Text>();
+        name.gameObject.AddComponent<TournamentShowName>();
+        Text gold = new GameObject("Gold").AddComponent<Text>();
+        gold.gameObject.AddComponent<TournamentShowGold>();
+        Text story = new GameObject("Story").AddComponent<Text>();
+        story.gameObject.AddComponent<TournamentShowText>();
+        Image icon = new GameObject("Icon").AddComponent<Image>();
+        icon.gameObject.AddComponent<TournamentShowIcon>();
+        Text mine = new GameObject("Mine").AddComponent<Text>();
+        Set(mine.gameObject.AddComponent<TournamentShowCmdCount>(), "_cmd", 1);
+        Text theirs = new GameObject("Theirs").AddComponent<Text>();
+        theirs.gameObject.AddComponent<TournamentShowCmdCount>();
+        Image fill = new GameObject("League").AddComponent<Image>();
+        TournamentLigaProgressShower shower = fill.gameObject.AddComponent<TournamentLigaProgressShower>();
+        Text index = new GameObject("Index").AddComponent<Text>();
+        Text count = new GameObject("Count").AddComponent<Text>();
+        Set(shower, "_text", index);
+        Set(shower, "_text1", count);
+        foreach (Component c in new Component[] { name, gold, story, icon, mine, theirs, fill, index, count })
+        {
+            c.transform.SetParent(card.transform);
+        }
+        card.SetActive(true);
+
+        Assert.Equal("Golden arena", name.text);
+        Assert.Equal("240", gold.text);
+        Assert.Equal("Lead Tiberius and Publius against three champions.", story.text);
+        Assert.Equal("icon03", icon.sprite.name);
+        Assert.Equal(("3", "3"), (mine.text, theirs.text));
+        Assert.Equal(1f / 3, fill.fillAmount, 4);
+        Assert.Equal(("1", "3"), (index.text, count.text));
+    }
+}
