@@ -1,9 +1,13 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using BattleGenerator;
 using DZ_RPG_Engine;
+using AdapterRPGtoTPC;
 using GGBoosters;
+using TPC_Controller;
+using TPC_Controller.DZInteractiveObject;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
@@ -59,6 +63,13 @@ public class BattlesTests : GameTest
         AdapterRPGtoTPC.HumanAdapter.OnKillingHum = null;
         GameData.OnGoldChanged = null;
         GameData.OnSaved = null;
+        Type init = typeof(InteractiveObject).Assembly.GetType("TPC_Controller.DZInteractiveObject.Initializer");
+        ((IList)init.GetField("_allObjects").GetValue(null)).Clear();
+        ((IDictionary)typeof(InteractiveObject).GetField("_allIntrObjs", Any).GetValue(null)).Clear();
+        ((IDictionary)typeof(RPGGOTransformsManager).GetField("_registeredRpgGOs", Any).GetValue(null)).Clear();
+        TPCGlobalEventSystem.OnDamage = null;
+        TPCGlobalEventSystem.OnBlock = null;
+        Time.timeScale = 1f;
     }
 
     // ---- helpers ----
@@ -252,5 +263,119 @@ public class BattlesTests : GameTest
         Assert.Equal(("3", "3"), (mine.text, theirs.text));
         Assert.Equal(1f / 3, fill.fillAmount, 4);
         Assert.Equal(("1", "3"), (index.text, count.text));
+    }
+
+    // ---- the arena ----
+
+    // An arena as the scene holds it: floor, the battle's spawn system with its points, the HUD with
+    // the end controller, frag and enemy counters, the boosters controller.
+    private void Arenas()
+    {
+        _arena = index =>
+        {
+            GameObject floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+
+            GameObject points = new GameObject("SpawnPoints");
+            if (StaticBattleGenerator.CurrentBattleParams is BattleSPDeathMatch)
+            {
+                points.AddComponent<DeathMathSpawnSystem>().ReviveDialogPrefab = Resources.Load<GameObject>("Battle/ReviveDialog");
+                for (int i = 0; i < 6; i++)
+                {
+                    Point(points.transform, Quaternion.Euler(0f, i * 60f, 0f) * new Vector3(0f, 0f, 12f));
+                }
+            }
+            else
+            {
+                points.AddComponent<CommandMathSpawnSystem>().ReviveDialogPrefab = Resources.Load<GameObject>("Battle/ReviveDialog");
+                for (int team = 0; team < 2; team++)
+                {
+                    Transform group = new GameObject("Team" + (team + 1)).transform;
+                    group.SetParent(points.transform);
+                    for (int i = 0; i < 4; i++)
+                    {
+                        Point(group, new Vector3(i * 2f, 0f, team * 6f - 3f));
+                    }
+                }
+            }
+
+            Make(out GameEndController end, "HUD");
+            Set(end, "_vctrPanelPrefub", Resources.Load<Transform>("Battle/VictoryPanel"));
+            Set(end, "_deadPanelPrefub", Resources.Load<Transform>("Battle/DefeatPanel"));
+            Set(end, "_pausePanelPrefub", Resources.Load<Transform>("Battle/PausePanel"));
+            GameObject counters = new GameObject("Counters");
+            counters.transform.SetParent(end.transform);
+            Set(end, "_hideOnEnd", new[] { counters });
+            new GameObject("Enemies").AddComponent<Text>().gameObject.AddComponent<ShowerCurrentEnemies>().transform.SetParent(counters.transform);
+            new GameObject("Frags").AddComponent<Text>().gameObject.AddComponent<ShowerCurrentFrags>().transform.SetParent(counters.transform);
+            end.gameObject.AddComponent<FpsWatcher>();
+            end.gameObject.AddComponent<BoostersControllerOnSingleBtl>();
+        };
+    }
+
+    private static void Point(Transform parent, Vector3 position)
+    {
+        Transform point = new GameObject("Point").transform;
+        point.SetParent(parent);
+        point.position = position;
+    }
+
+    private static Human Body(HumanCharacter character)
+    {
+        return InteractiveObject.Get(RPGGOTransformsManager.GetTransform(character)) as Human;
+    }
+
+    private static HumanCharacter[] Spawned()
+    {
+        return RPGGOTransformsManager.GetAllRPG().OfType<HumanCharacter>().ToArray();
+    }
+
+    // A deadly blow through the combat's damage, as a weapon's hit gives it.
+    private static void Kill(HumanCharacter killer, HumanCharacter victim)
+    {
+        Human k = Body(killer);
+        Human v = Body(victim);
+        new DamageInteraction(null, new DamageParameters(k, 1000f, Vector3.forward, v.ObjTransform.position), k, v).Start();
+    }
+
+    private static string Text(string name)
+    {
+        return GameObject.Find(name).GetComponent<Text>().text;
+    }
+
+    // ---- J31 team match, J32 the battle's end ----
+
+    [Fact]
+    public void TeamMatchIsWonByKillingTheEnemyTeam()
+    {
+        GameData data = Saved(0, progress: 1);
+        Arenas();
+        TournamentAdapterStatic.GetCurrentBattle().Start();
+        Assert.True(SceneIs(1));
+        EngineHost.RunFrames(3);
+
+        var battle = (BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams;
+        HumanCharacter player = battle.Wariors[0][0];
+        Assert.Equal(4, Spawned().Length);
+        Assert.Equal(new[] { 1, 1, 2, 2 }, battle.Wariors.SelectMany(t => t).Select(h => h.FractionMask));
+        Assert.Equal("2", Text("Enemies"));
+
+        Kill(player, battle.Wariors[1][0]);
+        EngineHost.Step();
+        Assert.Equal(("1", "1"), (Text("Enemies"), Text("Frags")));
+        Kill(battle.Wariors[0][1], battle.Wariors[1][1]);
+        Assert.True(EngineHost.RunUntil(() => StaticBattleGenerator.LastResult != null, 120));
+
+        BattleResult result = StaticBattleGenerator.LastResult;
+        Assert.True(result.IsPlayerAlive);
+        Assert.Equal(1, result.KillingCount);
+        GameData.Unload();
+        data = GameData.GetGameData();
+        Assert.Equal((60, 2), (data.CurrentGold, data.CurrentProgress));
+        Assert.True(Sent("Story_Win_2"));
+        Assert.Equal(0.3f, Time.timeScale);
+        Assert.True(EngineHost.RunUntil(() => GameObject.Find("VictoryPanel(Clone)") != null, 300));
+        Assert.False(GameObject.Find("HUD").transform.Find("Counters").gameObject.activeSelf);
     }
 }
