@@ -63,6 +63,7 @@ public class BattlesTests : GameTest
         AdapterRPGtoTPC.HumanAdapter.OnKillingHum = null;
         GameData.OnGoldChanged = null;
         GameData.OnSaved = null;
+        GameData.OnRaitingChanged = null;
         Type init = typeof(InteractiveObject).Assembly.GetType("TPC_Controller.DZInteractiveObject.Initializer");
         ((IList)init.GetField("_allObjects").GetValue(null)).Clear();
         ((IDictionary)typeof(InteractiveObject).GetField("_allIntrObjs", Any).GetValue(null)).Clear();
@@ -89,7 +90,7 @@ public class BattlesTests : GameTest
         return (T)target.GetType().GetField(name, Any).GetValue(target);
     }
 
-    private static GameData Saved(int gold, int progress = 0, int afterStory = 0)
+    private static GameData Saved(int gold, int progress = 0, int afterStory = -1)
     {
         GameData data = GameData.GetGameData();
         data.CurrentGold = gold;
@@ -192,11 +193,11 @@ public class BattlesTests : GameTest
     {
         GameData data = Saved(0, progress: 7);
         TournamentAdapterStatic.IncreaseGameProgress(1);
-        Assert.Equal((8, 0), (data.CurrentProgress, data.AfterStoryProgress));
+        Assert.Equal((8, -1), (data.CurrentProgress, data.AfterStoryProgress));
+        TournamentAdapterStatic.IncreaseGameProgress(1);
+        Assert.Equal((9, 0), (data.CurrentProgress, data.AfterStoryProgress));
         TournamentAdapterStatic.IncreaseGameProgress(1);
         Assert.Equal((9, 1), (data.CurrentProgress, data.AfterStoryProgress));
-        TournamentAdapterStatic.IncreaseGameProgress(1);
-        Assert.Equal((9, 2), (data.CurrentProgress, data.AfterStoryProgress));
         Assert.Equal(8, TournamentAdapterStatic.GetCurrentBattleIndex());
 
         UnityEngine.Random.InitState(3);
@@ -204,7 +205,7 @@ public class BattlesTests : GameTest
         int picked = (int)typeof(TournamentAdapterStatic).GetField("_indexAfterStory", Any).GetValue(null);
         TournamentAsset.BattleParameters battle = TournamentAdapterStatic.GetCurrentBattle();
         Assert.Same(TournamentAsset.Instance.BattlesAfterStory[picked], battle);
-        Assert.Equal(300 + 2 * 40, battle.GoldReward);
+        Assert.Equal(300 + 40, battle.GoldReward);
     }
 
     [Fact]
@@ -377,5 +378,31 @@ public class BattlesTests : GameTest
         Assert.Equal(0.3f, Time.timeScale);
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("VictoryPanel(Clone)") != null, 300));
         Assert.False(GameObject.Find("HUD").transform.Find("Counters").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DoubleGoldForAnAdAfterAnAfterStoryBattleDoublesOnlyTheGold()
+    {
+        Saved(0, progress: 9, afterStory: 0);
+        Arenas();
+        TournamentAdapterStatic.GetCurrentBattle().Start();
+        Assert.True(SceneIs(1));
+        EngineHost.RunFrames(3);
+        var battle = (BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams;
+        Kill(battle.Wariors[0][0], battle.Wariors[1][0]);
+        Kill(battle.Wariors[0][0], battle.Wariors[1][1]);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BtnDoubleGoldForAds>() != null, 400));
+        Assert.Equal((300, 9, 1), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress, GameData.GetGameData().AfterStoryProgress));
+
+        BtnDoubleGoldForAds button = Object.FindObjectOfType<BtnDoubleGoldForAds>();
+        button.OnPointerUp(null);
+        Assert.True(EngineHost.RunUntil(() => Sent("RV_doubleBonus"), 10));
+        EngineHost.Step();
+
+        GameData.Unload();
+        GameData data = GameData.GetGameData();
+        Assert.Equal((600, 9, 1), (data.CurrentGold, data.CurrentProgress, data.AfterStoryProgress));
+        Assert.False(button.gameObject.activeSelf);
+        Assert.True(GameObject.Find("Doubled") != null);
     }
 }

@@ -26,6 +26,7 @@ namespace BattleGenerator
         private int _gameProgress;
         private int _prevGold = -1;
         private int _prevProgress = -1;
+        private int _prevAfterStoryProgress = -1;
         private bool _rewardForAllEnemies;
         private int _difficulty = 1;
         private bool _battleRestarted;
@@ -83,6 +84,7 @@ namespace BattleGenerator
             {
                 _prevGold = GameData.GetGameData().CurrentGold;
                 _prevProgress = GameData.GetGameData().CurrentProgress;
+                _prevAfterStoryProgress = GameData.GetGameData().AfterStoryProgress;
                 GameData.GetGameData().CurrentGold += AllGoldForResult(result);
 
                 if (_gameProgress > 0)
@@ -168,6 +170,7 @@ namespace BattleGenerator
             {
                 GameData.GetGameData().CurrentGold = _prevGold;
                 GameData.GetGameData().CurrentProgress = _prevProgress;
+                GameData.GetGameData().AfterStoryProgress = _prevAfterStoryProgress;
                 GameData.GetGameData().Save();
                 _prevGold = -1;
             }
