@@ -405,4 +405,78 @@ public class BattlesTests : GameTest
         Assert.False(button.gameObject.activeSelf);
         Assert.True(GameObject.Find("Doubled") != null);
     }
+
+    // ---- J33 revive ----
+
+    private BattleSPCommandMatch FirstStoryBattle(int gold)
+    {
+        Saved(gold, progress: 0);
+        Arenas();
+        TournamentAdapterStatic.GetCurrentBattle().Start();
+        Assert.True(SceneIs(1));
+        EngineHost.RunFrames(3);
+        var battle = (BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams;
+        Kill(battle.Wariors[1][0], battle.Wariors[0][0]);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ReviveCharacterDialog>() != null, 120));
+        EngineHost.Step();
+        return battle;
+    }
+
+    [Fact]
+    public void RevivedForGoldThePlayerFightsOnAndWins()
+    {
+        var battle = FirstStoryBattle(30);
+        ReviveCharacterDialog dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
+        Assert.Equal("25", dialog.GoldCostText.text);
+        Assert.True(Sent("Death_Window_Open_1"));
+
+        dialog.ForGold();
+        Assert.True(EngineHost.RunUntil(() => dialog == null, 60));
+        HumanCharacter player = battle.Wariors[0][0];
+        Assert.Equal(player.MaxHealth, player.CurrentHealth);
+        Assert.Equal(50, ReviveCharacterDialog.GoldCost);
+        Assert.True(Sent("Death_Window_1_Gold_50"));
+        Assert.Null(StaticBattleGenerator.LastResult);
+
+        EngineHost.RunFrames(30);
+        Kill(player, battle.Wariors[1][0]);
+        Assert.True(EngineHost.RunUntil(() => StaticBattleGenerator.LastResult != null, 120));
+        Assert.True(StaticBattleGenerator.LastResult.IsPlayerAlive);
+        Assert.Equal(5 + 50, GameData.GetGameData().CurrentGold);
+    }
+
+    [Fact]
+    public void ReviveForAnAdOnceThenTooLittleGoldOpensTheStoreAndRefusingLoses()
+    {
+        var battle = FirstStoryBattle(10);
+        HumanCharacter player = battle.Wariors[0][0];
+        ReviveCharacterDialog dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
+        Assert.True(dialog.ForAdsButton.gameObject.activeSelf);
+
+        dialog.ForGold();
+        Assert.Equal(15, InAppsManager.difficitGold);
+        Assert.True(InAppsManager.showDificitGoldMessage);
+        Assert.NotNull(Object.FindObjectOfType<InAppsManager>());
+        Assert.True(player.CurrentHealth <= 0);
+
+        dialog.ForAd();
+        Assert.True(EngineHost.RunUntil(() => dialog == null, 60));
+        Assert.Equal(player.MaxHealth, player.CurrentHealth);
+        Assert.True(Sent("Death_Window_Ads_1_1"));
+        HumanAdapter adapter = Body(player).ObjTransform.GetComponent<HumanAdapter>();
+        Assert.True(adapter.UndeadDelay > 0);
+
+        Assert.True(EngineHost.RunUntil(() => adapter.UndeadDelay < 0, 600));
+        Kill(battle.Wariors[1][0], player);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ReviveCharacterDialog>() != null, 120));
+        EngineHost.Step();
+        dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
+        Assert.False(dialog.ForAdsButton.gameObject.activeSelf);
+
+        dialog.OnRejected();
+        Assert.False(StaticBattleGenerator.LastResult.IsPlayerAlive);
+        Assert.True(Sent("Death_Window_Close_1") && Sent("Story_Lose_1"));
+        Assert.True(EngineHost.RunUntil(() => GameObject.Find("DefeatPanel(Clone)") != null, 300));
+        Assert.Equal((10, 0), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress));
+    }
 }
