@@ -479,4 +479,164 @@ public class BattlesTests : GameTest
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("DefeatPanel(Clone)") != null, 300));
         Assert.Equal((10, 0), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress));
     }
+
+    // ---- J29 deathmatch setup, J30 the deathmatch ----
+
+    // The deathmatch window as the menu holds it, opened (OnEnable) once its fields are set.
+    private static DeathMatchSettings DeathmatchWindow()
+    {
+        GameObject window = new GameObject("Deathmatch");
+        window.SetActive(false);
+        DeathMatchSettings settings = window.AddComponent<DeathMatchSettings>();
+        foreach (string name in new[] { "_maximumWinningCounterText", "_text" })
+        {
+            Text t = new GameObject(name).AddComponent<Text>();
+            t.transform.SetParent(window.transform);
+            Set(settings, name, t);
+        }
+        foreach (string name in new[] { "_btnFight", "_betPanel", "_betForAdsPanel", "_maxBetMessage", "_notEnoughGoldDialog", "_adWatchedDialog", "_biggerRewardText" })
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(window.transform);
+            Set(settings, name, go);
+        }
+        GameObject fight = Get<GameObject>(settings, "_btnFight");
+        fight.AddComponent<Image>();
+        new GameObject("Label").AddComponent<Text>().transform.SetParent(fight.transform);
+        Get<GameObject>(settings, "_notEnoughGoldDialog").SetActive(false);
+        Get<GameObject>(settings, "_adWatchedDialog").SetActive(false);
+        Get<GameObject>(settings, "_maxBetMessage").SetActive(false);
+        window.SetActive(true);
+        return settings;
+    }
+
+    [Fact]
+    public void DeathmatchSetupStartsABattleWithTheBetAndDifficulty()
+    {
+        Saved(50);
+        DeathMatchSettings settings = DeathmatchWindow();
+        Assert.Equal(("10", "50"), (Get<Text>(settings, "_text").text, Get<Text>(settings, "_maximumWinningCounterText").text));
+        settings.AddBet(100);
+        settings.GrowDifficult();
+        Assert.Equal(("50", "500"), (Get<Text>(settings, "_text").text, Get<Text>(settings, "_maximumWinningCounterText").text));
+        settings.ShowMaxBet();
+        Assert.True(Get<GameObject>(settings, "_maxBetMessage").activeSelf);
+        EngineHost.RunFrames(200);
+        Assert.False(Get<GameObject>(settings, "_maxBetMessage").activeSelf);
+
+        settings.StartDeathMatch();
+        Assert.True(SceneIs(2));
+        var battle = Assert.IsType<BattleSPDeathMatch>(StaticBattleGenerator.CurrentBattleParams);
+        Assert.Equal((100, 0, 2, 0), (battle.ResultHandler.FragsGoldMultiplier, battle.ResultHandler.GoldForWin, battle.ResultHandler.Difficulty, battle.ResultHandler.GameProgress));
+        Assert.Equal(5, battle.EnemiesCount);
+        Assert.True(battle.Wariors[0].ControlledByPlayer);
+        Assert.All(battle.Wariors.Skip(1), h => Assert.Contains(h.Name, new[] { "Servius", "Sextus", "Appius", "Spurius" }));
+        Assert.True(Sent("DM_Start_medium"));
+    }
+
+    [Theory]
+    [InlineData(5, 0, 10)]
+    [InlineData(50, 100, 50)]
+    [InlineData(500, 100, 100)]
+    [InlineData(500, -100, 10)]
+    public void BetStaysBetweenTenAndTheGoldUpToAHundred(int gold, int add, int bet)
+    {
+        Saved(gold);
+        DeathMatchSettings settings = DeathmatchWindow();
+        settings.AddBet(add);
+        Assert.Equal(bet, DeathMatchSettings.CurrentBet);
+    }
+
+    [Fact]
+    public void DifficultyCyclesThroughThreeLevelsAndIsShownByName()
+    {
+        Saved(100);
+        DeathMatchSettings settings = DeathmatchWindow();
+        Text label = new GameObject("Difficulty").AddComponent<Text>();
+        DeathmatchDificultShower shower = label.gameObject.AddComponent<DeathmatchDificultShower>();
+        settings.DownDifficult();
+        EngineHost.Step();
+        Assert.Equal((3, "Hard", "150"), (DeathMatchSettings.DifficultMultiplier, label.text, Get<Text>(settings, "_maximumWinningCounterText").text));
+        settings.GrowDifficult();
+        shower.Show();
+        Assert.Equal((1, "Easy"), (DeathMatchSettings.DifficultMultiplier, label.text));
+    }
+
+    [Fact]
+    public void BrokePlayerGetsTenGoldForAnAd()
+    {
+        Saved(5);
+        DeathMatchSettings settings = DeathmatchWindow();
+        GameObject fight = Get<GameObject>(settings, "_btnFight");
+        Assert.Equal(0.5f, fight.GetComponent<Image>().color.a);
+        Assert.Equal((false, true), (Get<GameObject>(settings, "_betPanel").activeSelf, Get<GameObject>(settings, "_betForAdsPanel").activeSelf));
+        Assert.Equal(10, InAppsManager.difficitGold);
+
+        settings.StartDeathMatch();
+        Assert.True(Get<GameObject>(settings, "_notEnoughGoldDialog").activeSelf);
+        Assert.Null(StaticBattleGenerator.LastResult);
+
+        settings.ShowAd();
+        Assert.True(EngineHost.RunUntil(() => Sent("RV_noMoneyDM"), 10));
+        Assert.Equal(10, GameData.GetGameData().CurrentGold);
+        Assert.Equal((false, true), (Get<GameObject>(settings, "_notEnoughGoldDialog").activeSelf, Get<GameObject>(settings, "_adWatchedDialog").activeSelf));
+        Assert.Equal((1f, true, 0), (fight.GetComponent<Image>().color.a, Get<GameObject>(settings, "_betPanel").activeSelf, InAppsManager.difficitGold));
+        settings.CloseDialog();
+        Assert.False(Get<GameObject>(settings, "_adWatchedDialog").activeSelf);
+    }
+
+    private BattleSPDeathMatch Deathmatch(int gold, int bet)
+    {
+        Saved(gold);
+        Arenas();
+        DeathMatchSettings settings = DeathmatchWindow();
+        settings.AddBet(bet - 10);
+        settings.StartDeathMatch();
+        Assert.True(SceneIs(1));
+        EngineHost.RunFrames(3);
+        return (BattleSPDeathMatch)StaticBattleGenerator.CurrentBattleParams;
+    }
+
+    [Fact]
+    public void DeathmatchIsWonByKillingEveryWarriorAsTheyCome()
+    {
+        UnityEngine.Random.InitState(5);
+        var battle = Deathmatch(100, 20);
+        HumanCharacter player = battle.Wariors[0];
+        Assert.Equal(new[] { player }, Spawned());
+        int most = 0;
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            HumanCharacter[] alive = Spawned().Where(h => h != player && h.CurrentHealth > 0).ToArray();
+            most = Math.Max(most, alive.Length);
+            foreach (HumanCharacter enemy in alive.Take(1))
+            {
+                Kill(player, enemy);
+            }
+            return StaticBattleGenerator.LastResult != null;
+        }, 3000));
+        Assert.True(most >= 1 && most <= 3);
+
+        Assert.Equal(6, Spawned().Length);
+        Assert.True(StaticBattleGenerator.LastResult.IsPlayerAlive);
+        Assert.Equal(5, StaticBattleGenerator.LastResult.KillingCount);
+        Assert.Equal(100 - 20 + 5 * 20, GameData.GetGameData().CurrentGold);
+        Assert.True(Sent("DM_Win_low"));
+    }
+
+    // A deathmatch's GoldForWin is 0, so the revive dialog (whose gold price divides by it) is never
+    // offered there: the player's death ends the battle.
+    [Fact]
+    public void DeathmatchLossCostsTheBetWithoutARevive()
+    {
+        var battle = Deathmatch(100, 30);
+        HumanCharacter player = battle.Wariors[0];
+        Assert.True(EngineHost.RunUntil(() => Spawned().Length == 2, 600));
+        Kill(Spawned().Single(h => h != player), player);
+        Assert.False(StaticBattleGenerator.LastResult.IsPlayerAlive);
+        Assert.Equal(70, GameData.GetGameData().CurrentGold);
+        Assert.True(Sent("DM_Lose_low"));
+        EngineHost.RunFrames(120);
+        Assert.Null(Object.FindObjectOfType<ReviveCharacterDialog>());
+    }
 }
