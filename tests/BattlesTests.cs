@@ -639,4 +639,64 @@ public class BattlesTests : GameTest
         EngineHost.RunFrames(120);
         Assert.Null(Object.FindObjectOfType<ReviveCharacterDialog>());
     }
+
+    // ---- J28 boosters ----
+
+    private static BoosterBtn Booster(BoostersTypes type)
+    {
+        return Object.FindObjectsOfType<BoosterBtn>().Single(b => Get<BoostersTypes>(b, "_bType") == type);
+    }
+
+    [Fact]
+    public void BoostersForAnAdStrengthenThePlayerInTheFight()
+    {
+        Saved(0, progress: 0);
+        Arenas();
+        Make(out StartTournamentButton button, "Fight");
+        button.OnClick();
+        EngineHost.Step();
+        Object.FindObjectOfType<BoosterForAdsBtn>().OnPointerClick(null);
+        Assert.True(EngineHost.RunUntil(() => Sent("Boost_Story_Ads_0"), 10));
+        Assert.True(Booster(BoostersTypes.block).transform.Find("Completed").gameObject.activeSelf);
+        Assert.Null(Object.FindObjectOfType<BoosterForAdsBtn>());
+
+        Object.FindObjectOfType<BoostersWindow>().GoToFightInvoke();
+        Assert.True(SceneIs(1));
+        EngineHost.RunFrames(70);
+        Human player = Body(((BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams).Wariors[0][0]);
+        BlockInteraction block = player.ActiveInteractions.OfType<BlockInteraction>().Single(b => b.MasterObject == player);
+        Assert.Equal((0.5f, 1.5f), (block.ClothArmor.BlockPower, block.Multiplier));
+        Assert.Equal(1f, BoostersControllerOnSingleBtl.AttackMultiplier);
+        Assert.Equal(1.2f, Get<float>(Object.FindObjectOfType<BoostersControllerOnSingleBtl>(), "_activeAttackMultiplier"));
+    }
+
+    [Fact]
+    public void BoosterForGoldOrTheStoreWhenGoldIsShort()
+    {
+        Saved(20, progress: 0);
+        bool fought = false, closed = false;
+        BoostersWindow.Show(() => fought = true, () => closed = true);
+        EngineHost.Step();
+        BoosterBtn attack = Booster(BoostersTypes.attack), block = Booster(BoostersTypes.block);
+        Assert.Equal("12", attack.GetComponentInChildren<BoosterPriceText>().GetComponent<Text>().text);
+
+        attack.OnPointerClick(null);
+        Assert.Equal(8, GameData.GetGameData().CurrentGold);
+        Assert.True(attack.transform.Find("Completed").gameObject.activeSelf && Sent("Boost_Strength_Story_Gold_0"));
+        Assert.True(block.transform.Find("NeedGold").gameObject.activeSelf);
+        block.OnPointerClick(null);
+        Assert.Equal((4, 8), (InAppsManager.difficitGold, GameData.GetGameData().CurrentGold));
+        Assert.NotNull(Object.FindObjectOfType<InAppsManager>());
+
+        BoostersWindow window = Object.FindObjectOfType<BoostersWindow>();
+        window.CloseWindowIvoke();
+        Assert.True(closed && window.transform.Find("Window/ClosePanel").gameObject.activeSelf);
+        window.GoToFightInvoke();
+        Assert.True(fought);
+        Assert.Equal((1.2f, 1f), (BoostersControllerOnSingleBtl.AttackMultiplier, BoostersControllerOnSingleBtl.BlockMultiplier));
+        Assert.Equal(0, PlayerPrefs.GetInt("BoostersTypeattack", 0));
+        window.CloseWindowIvoke();
+        EngineHost.Step();
+        Assert.True(window == null);
+    }
 }
