@@ -71,6 +71,7 @@ public class BattlesTests : GameTest
         TPCGlobalEventSystem.OnDamage = null;
         TPCGlobalEventSystem.OnBlock = null;
         Time.timeScale = 1f;
+        SetStatic(typeof(StaticCharacterCustomizator), "_human", null);
     }
 
     // ---- helpers ----
@@ -698,5 +699,133 @@ public class BattlesTests : GameTest
         window.CloseWindowIvoke();
         EngineHost.Step();
         Assert.True(window == null);
+    }
+
+    // ---- J34 pause ----
+
+    [Fact]
+    public void PauseOpensAndClosesAndItsMenuButtonLeavesTheStoryBattle()
+    {
+        Saved(0, progress: 0);
+        Arenas();
+        TournamentAdapterStatic.GetCurrentBattle().Start();
+        Assert.True(SceneIs(1));
+        EngineHost.RunFrames(3);
+        GameEndController end = Object.FindObjectOfType<GameEndController>();
+        end.TogglePause();
+        Object.FindObjectOfType<GamePauseBackBtn>().Back();
+        EngineHost.Step();
+        Assert.Null(Object.FindObjectOfType<GamePauseBackBtn>());
+
+        end.TogglePause();
+        Object.FindObjectOfType<AnalyticEventMenuFromPause>().OnPointerUp(null);
+        Object.FindObjectOfType<GamePauseMenuBtn>().OnPointerUp(null);
+        Assert.True(SceneIs((int)Scene.MainMenu));
+        Assert.Equal(2, Analytics.RecordedEvents.Count(e => e.name == "Menu_Story_1"));
+    }
+
+    [Fact]
+    public void LeavingADeathmatchFromPauseCostsTheBet()
+    {
+        Deathmatch(100, 40);
+        Object.FindObjectOfType<GameEndController>().TogglePause();
+        Object.FindObjectOfType<GamePauseMenuBtn>().OnPointerUp(null);
+        Assert.False(GameObject.Find("Buttons") != null);
+        Object.FindObjectOfType<GamePauseLeaveDmConfirmBtn>().OnPointerClick(null);
+        Assert.True(SceneIs((int)Scene.MainMenu));
+        Assert.Equal(60, GameData.GetGameData().CurrentGold);
+        Assert.True(Sent("Menu_DM_low"));
+    }
+
+    [Fact]
+    public void ButtonAnalyticsEventOncePerUserIsSentOnce()
+    {
+        GameObject go = new GameObject("Button");
+        go.SetActive(false);
+        AnalyticEventOnBtnUp analytic = go.AddComponent<AnalyticEventOnBtnUp>();
+        Set(analytic, "_oncePerUser", true);
+        go.SetActive(true);
+        analytic.OnPointerUp(null);
+        Assert.False(analytic.enabled);
+        go.SetActive(false);
+        go.SetActive(true);
+        Assert.False(analytic.enabled);
+        Assert.Single(Analytics.RecordedEvents, e => e.name == "Open_Story");
+    }
+
+    // ---- J35 debug launchers and cheats ----
+
+    [Fact]
+    public void DebugLaunchersStartTutorialTeamMatchAndDeathmatch()
+    {
+        Saved(0);
+        Arenas();
+        Make(out GenerateBattle generate, "Debug");
+        generate.Tutorial();
+        Assert.True(SceneIs((int)Scene.TutorialArena));
+        Assert.IsType<BattleTutorial>(StaticBattleGenerator.CurrentBattleParams);
+
+        generate = new GameObject("Debug").AddComponent<GenerateBattle>();
+        generate.SetWarriorsCount(2);
+        generate.CommandMatch(3);
+        Assert.True(SceneIs(3));
+        EngineHost.RunFrames(3);
+        var team = (BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams;
+        Assert.Equal(4, Spawned().Length);
+        Kill(team.Wariors[0][0], team.Wariors[1][0]);
+        Kill(team.Wariors[0][0], team.Wariors[1][1]);
+        Assert.True(EngineHost.RunUntil(() => StaticBattleGenerator.LastResult != null, 120));
+        Assert.True(StaticBattleGenerator.LastResult.IsPlayerAlive);
+
+        generate = new GameObject("Debug").AddComponent<GenerateBattle>();
+        generate.DeathMatch(2);
+        Assert.True(SceneIs(2));
+        Assert.Equal(4, StaticBattleGenerator.CurrentBattleParams.EnemiesCount);
+        Assert.True(EngineHost.RunUntil(() => Spawned().Length == 2, 300));
+    }
+
+    [Fact]
+    public void SpawnPointSpawnsItsFraction()
+    {
+        GameObject floor = new GameObject("Floor");
+        floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        Make(out SpawnPoint point, "SpawnPoint");
+        Set(point, "_fraction", 2);
+        point.transform.position = new Vector3(10f, 0f, 0f);
+        EngineHost.Step();
+        Assert.Equal(2, Spawned().Length);
+        Assert.All(Spawned(), h => Assert.Equal(2, h.FractionMask));
+        Assert.All(Spawned(), h => Assert.True(Vector3.Distance(h.Position, point.transform.position) < 5f));
+    }
+
+    [Theory]
+    [InlineData(10, true)]
+    [InlineData(9, false)]
+    public void TenQuickClicksAddGoldOrProgress(int clicks, bool added)
+    {
+        Saved(0, progress: 0);
+        Make(out AddGoldForSomeClicks gold, "Gold");
+        AddProgressForSomeClicks progress = gold.gameObject.AddComponent<AddProgressForSomeClicks>();
+        for (int i = 0; i < clicks; i++)
+        {
+            gold.OnPointerDown(null);
+            progress.OnPointerDown(null);
+            EngineHost.Step();
+        }
+        EngineHost.RunFrames(70);
+        Assert.Equal(added ? (10000, 1) : (0, 0), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress));
+    }
+
+    [Fact]
+    public void TestCharacterDressesTheMenuCharacterInCatalogueItems()
+    {
+        Saved(0);
+        var before = GameData.GetGameData().MainCharacter.ClosedOnHuman.AllCarringObjects.Select(c => c.CarredRPGGameObject).ToArray();
+        Make(out TestCharacterC _, "Character");
+        EngineHost.RunFrames(70);
+        Assert.Single(Spawned());
+        var after = GameData.GetGameData().MainCharacter.ClosedOnHuman.AllCarringObjects.Select(c => c.CarredRPGGameObject).ToArray();
+        Assert.NotEqual(before, after);
     }
 }

@@ -38,7 +38,7 @@ public class GenerateBattle : MonoBehaviour {
 						w = 3;
 					characters[i][j]=new HumanCharacter(Vector3.zero, default(Quaternion), Random.Range(0,5), 10, 80);
 					characters[i][j].ClosedOnHuman.TryCarryObject(CarringType.RightHand, RPGObjectsAsset.Instance.GetWeapon(Random.Range(0,3), WeaponType.Melee));
-					characters[i][j].ClosedOnHuman.TryCarryObject(CarringType.Back, RPGObjectsAsset.Instance.GetWeapon(Random.Range(0,3)+w, WeaponType.Range));
+					characters[i][j].ClosedOnHuman.TryCarryObject(CarringType.ShoulderBack, RPGObjectsAsset.Instance.GetWeapon(Random.Range(0,3)+w, WeaponType.Range));
 				}
 			}
 		}
@@ -59,7 +59,7 @@ public class GenerateBattle : MonoBehaviour {
 		{
 			characters[i]=new HumanCharacter(Vector3.zero, default(Quaternion), Random.Range(0,5), 10, 80);
 			characters[i].ClosedOnHuman.TryCarryObject(CarringType.RightHand, RPGObjectsAsset.Instance.GetWeapon(Random.Range(0,3), WeaponType.Melee));
-			characters[i].ClosedOnHuman.TryCarryObject(CarringType.Back, RPGObjectsAsset.Instance.GetWeapon(Random.Range(0,3), WeaponType.Range));
+			characters[i].ClosedOnHuman.TryCarryObject(CarringType.ShoulderBack, RPGObjectsAsset.Instance.GetWeapon(Random.Range(0,3), WeaponType.Range));
 		}
 		
 		StaticBattleGenerator.Start( new BattleSPDeathMatch(sceneIndex, null, characters) );
