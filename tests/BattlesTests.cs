@@ -70,6 +70,7 @@ public class BattlesTests : GameTest
         ((IDictionary)typeof(RPGGOTransformsManager).GetField("_registeredRpgGOs", Any).GetValue(null)).Clear();
         TPCGlobalEventSystem.OnDamage = null;
         TPCGlobalEventSystem.OnBlock = null;
+        ((IList)typeof(DZTimeScale.TimeScaleManager).GetField("_limits", Any).GetValue(null)).Clear();
         Time.timeScale = 1f;
         SetStatic(typeof(StaticCharacterCustomizator), "_human", null);
     }
@@ -781,7 +782,8 @@ public class BattlesTests : GameTest
         generate.DeathMatch(2);
         Assert.True(SceneIs(2));
         Assert.Equal(4, StaticBattleGenerator.CurrentBattleParams.EnemiesCount);
-        Assert.True(EngineHost.RunUntil(() => Spawned().Length == 2, 300));
+        EngineHost.RunFrames(150);
+        Assert.Equal(2, Spawned().Length);
     }
 
     [Fact]
@@ -827,5 +829,40 @@ public class BattlesTests : GameTest
         Assert.Single(Spawned());
         var after = GameData.GetGameData().MainCharacter.ClosedOnHuman.AllCarringObjects.Select(c => c.CarredRPGGameObject).ToArray();
         Assert.NotEqual(before, after);
+    }
+
+    // ---- J32 result rules ----
+
+    [Theory]
+    [InlineData(20, 0, false, 3, 1f, 60)]
+    [InlineData(20, 0, true, 3, 1f, 100)]
+    [InlineData(0, 50, false, 3, 2f, 100)]
+    [InlineData(7, 10, false, 1, 1.5f, 25)]
+    public void GoldForAResultPaysFragsOrAllEnemiesPlusTheWin(int perFrag, int forWin, bool allEnemies, int kills, float multiplier, int gold)
+    {
+        var handler = new BattleResultHandler(perFrag, forWin, 1, 0) { RewardForAllEnemies = allEnemies, RewardMultiplier = multiplier };
+        var battle = new BattleSPDeathMatch(1, handler, new HumanCharacter[6]);
+        Assert.Equal(gold, handler.AllGoldForResult(new BattleResult(battle, true, kills)));
+    }
+
+    [Fact]
+    public void ExecutePaysAndAdvancesTheStoryAndReverseTakesItBack()
+    {
+        GameData data = Saved(10, progress: 3);
+        var handler = new BattleResultHandler(0, 50, 1, 1);
+        var win = new BattleResult(new BattleSPDeathMatch(2, handler, new HumanCharacter[2]), true, 1);
+        handler.Execute(win);
+        Assert.Equal((60, 4), (data.CurrentGold, data.CurrentProgress));
+        handler.Reverse();
+        handler.Reverse();
+        Assert.Equal((10, 3), (data.CurrentGold, data.CurrentProgress));
+        handler.Execute(win);
+        Assert.Single(Analytics.RecordedEvents, e => e.name.StartsWith("Story_Win_"));
+
+        handler = new BattleResultHandler(0, 50, 1, 1, restarted: true);
+        handler.Execute(new BattleResult(win.StartParams, false, 0));
+        Assert.Equal((60, 4), (data.CurrentGold, data.CurrentProgress));
+        handler.Execute(win);
+        Assert.Equal((110, 4), (data.CurrentGold, data.CurrentProgress));
     }
 }
