@@ -229,34 +229,27 @@ public class BattlesTests : GameTest
         Assert.Equal(3, asset.BattlesAfterStory.Length);
     }
 
+    private static G Label<G, S>(GameObject card) where G : Component where S : Component
+    {
+        GameObject go = new GameObject(typeof(S).Name);
+        go.transform.SetParent(card.transform);
+        go.AddComponent<S>();
+        return go.AddComponent<G>();
+    }
+
     [Fact]
     public void TournamentLabelsShowTheCurrentBattle()
     {
         Saved(0, progress: 7);
         GameObject card = new GameObject("Card");
         card.SetActive(false);
-        Text name = new GameObject("Name").AddComponent<Text>();
-        name.gameObject.AddComponent<TournamentShowName>();
-        Text gold = new GameObject("Gold").AddComponent<Text>();
-        gold.gameObject.AddComponent<TournamentShowGold>();
-        Text story = new GameObject("Story").AddComponent<Text>();
-        story.gameObject.AddComponent<TournamentShowText>();
-        Image icon = new GameObject("Icon").AddComponent<Image>();
-        icon.gameObject.AddComponent<TournamentShowIcon>();
-        Text mine = new GameObject("Mine").AddComponent<Text>();
-        Set(mine.gameObject.AddComponent<TournamentShowCmdCount>(), "_cmd", 1);
-        Text theirs = new GameObject("Theirs").AddComponent<Text>();
-        theirs.gameObject.AddComponent<TournamentShowCmdCount>();
-        Image fill = new GameObject("League").AddComponent<Image>();
-        TournamentLigaProgressShower shower = fill.gameObject.AddComponent<TournamentLigaProgressShower>();
-        Text index = new GameObject("Index").AddComponent<Text>();
-        Text count = new GameObject("Count").AddComponent<Text>();
-        Set(shower, "_text", index);
-        Set(shower, "_text1", count);
-        foreach (Component c in new Component[] { name, gold, story, icon, mine, theirs, fill, index, count })
-        {
-            c.transform.SetParent(card.transform);
-        }
+        Text name = Label<Text, TournamentShowName>(card), gold = Label<Text, TournamentShowGold>(card);
+        Text story = Label<Text, TournamentShowText>(card), theirs = Label<Text, TournamentShowCmdCount>(card);
+        Text mine = Label<Text, TournamentShowCmdCount>(card), index = new GameObject().AddComponent<Text>(), count = new GameObject().AddComponent<Text>();
+        Set(mine.GetComponent<TournamentShowCmdCount>(), "_cmd", 1);
+        Image icon = Label<Image, TournamentShowIcon>(card), fill = Label<Image, TournamentLigaProgressShower>(card);
+        Set(fill.GetComponent<TournamentLigaProgressShower>(), "_text", index);
+        Set(fill.GetComponent<TournamentLigaProgressShower>(), "_text1", count);
         card.SetActive(true);
 
         Assert.Equal("Golden arena", name.text);
@@ -276,9 +269,7 @@ public class BattlesTests : GameTest
     {
         _arena = index =>
         {
-            GameObject floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            Floor();
 
             GameObject points = new GameObject("SpawnPoints");
             if (StaticBattleGenerator.CurrentBattleParams is BattleSPDeathMatch)
@@ -317,6 +308,24 @@ public class BattlesTests : GameTest
         };
     }
 
+    private static void Floor()
+    {
+        GameObject floor = new GameObject("Floor");
+        floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+    }
+
+    // The tournament's current battle started and its fighters in the arena.
+    private BattleStartParams StoryBattle(int gold, int progress, int afterStory = -1)
+    {
+        Saved(gold, progress, afterStory);
+        Arenas();
+        TournamentAdapterStatic.GetCurrentBattle().Start();
+        Assert.True(SceneIs(TournamentAdapterStatic.GetCurrentBattle().ArenaNum));
+        EngineHost.RunFrames(3);
+        return StaticBattleGenerator.CurrentBattleParams;
+    }
+
     private static void Point(Transform parent, Vector3 position)
     {
         Transform point = new GameObject("Point").transform;
@@ -352,13 +361,7 @@ public class BattlesTests : GameTest
     [Fact]
     public void TeamMatchIsWonByKillingTheEnemyTeam()
     {
-        GameData data = Saved(0, progress: 1);
-        Arenas();
-        TournamentAdapterStatic.GetCurrentBattle().Start();
-        Assert.True(SceneIs(1));
-        EngineHost.RunFrames(3);
-
-        var battle = (BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams;
+        var battle = (BattleSPCommandMatch)StoryBattle(0, 1);
         HumanCharacter player = battle.Wariors[0][0];
         Assert.Equal(4, Spawned().Length);
         Assert.Equal(new[] { 1, 1, 2, 2 }, battle.Wariors.SelectMany(t => t).Select(h => h.FractionMask));
@@ -374,7 +377,7 @@ public class BattlesTests : GameTest
         Assert.True(result.IsPlayerAlive);
         Assert.Equal(1, result.KillingCount);
         GameData.Unload();
-        data = GameData.GetGameData();
+        GameData data = GameData.GetGameData();
         Assert.Equal((60, 2), (data.CurrentGold, data.CurrentProgress));
         Assert.True(Sent("Story_Win_2"));
         Assert.Equal(0.3f, Time.timeScale);
@@ -385,12 +388,7 @@ public class BattlesTests : GameTest
     [Fact]
     public void DoubleGoldForAnAdAfterAnAfterStoryBattleDoublesOnlyTheGold()
     {
-        Saved(0, progress: 9, afterStory: 0);
-        Arenas();
-        TournamentAdapterStatic.GetCurrentBattle().Start();
-        Assert.True(SceneIs(1));
-        EngineHost.RunFrames(3);
-        var battle = (BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams;
+        var battle = (BattleSPCommandMatch)StoryBattle(0, 9, 0);
         Kill(battle.Wariors[0][0], battle.Wariors[1][0]);
         Kill(battle.Wariors[0][0], battle.Wariors[1][1]);
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BtnDoubleGoldForAds>() != null, 400));
@@ -410,14 +408,9 @@ public class BattlesTests : GameTest
 
     // ---- J33 revive ----
 
-    private BattleSPCommandMatch FirstStoryBattle(int gold)
+    private BattleSPCommandMatch PlayerKilledInFirstBattle(int gold)
     {
-        Saved(gold, progress: 0);
-        Arenas();
-        TournamentAdapterStatic.GetCurrentBattle().Start();
-        Assert.True(SceneIs(1));
-        EngineHost.RunFrames(3);
-        var battle = (BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams;
+        var battle = (BattleSPCommandMatch)StoryBattle(gold, 0);
         Kill(battle.Wariors[1][0], battle.Wariors[0][0]);
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ReviveCharacterDialog>() != null, 120));
         EngineHost.Step();
@@ -427,7 +420,7 @@ public class BattlesTests : GameTest
     [Fact]
     public void RevivedForGoldThePlayerFightsOnAndWins()
     {
-        var battle = FirstStoryBattle(30);
+        var battle = PlayerKilledInFirstBattle(30);
         ReviveCharacterDialog dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
         Assert.Equal("25", dialog.GoldCostText.text);
         Assert.True(Sent("Death_Window_Open_1"));
@@ -450,7 +443,7 @@ public class BattlesTests : GameTest
     [Fact]
     public void ReviveForAnAdOnceThenTooLittleGoldOpensTheStoreAndRefusingLoses()
     {
-        var battle = FirstStoryBattle(10);
+        var battle = PlayerKilledInFirstBattle(10);
         HumanCharacter player = battle.Wariors[0][0];
         ReviveCharacterDialog dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
         Assert.True(dialog.ForAdsButton.gameObject.activeSelf);
@@ -490,24 +483,16 @@ public class BattlesTests : GameTest
         GameObject window = new GameObject("Deathmatch");
         window.SetActive(false);
         DeathMatchSettings settings = window.AddComponent<DeathMatchSettings>();
-        foreach (string name in new[] { "_maximumWinningCounterText", "_text" })
+        foreach (FieldInfo f in typeof(DeathMatchSettings).GetFields(Any | BindingFlags.DeclaredOnly).Where(f => !f.IsStatic && !f.IsLiteral))
         {
-            Text t = new GameObject(name).AddComponent<Text>();
-            t.transform.SetParent(window.transform);
-            Set(settings, name, t);
-        }
-        foreach (string name in new[] { "_btnFight", "_betPanel", "_betForAdsPanel", "_maxBetMessage", "_notEnoughGoldDialog", "_adWatchedDialog", "_biggerRewardText" })
-        {
-            GameObject go = new GameObject(name);
+            GameObject go = new GameObject(f.Name);
             go.transform.SetParent(window.transform);
-            Set(settings, name, go);
+            go.SetActive(!f.Name.EndsWith("Dialog") && f.Name != "_maxBetMessage");
+            f.SetValue(settings, f.FieldType == typeof(Text) ? go.AddComponent<Text>() : go);
         }
         GameObject fight = Get<GameObject>(settings, "_btnFight");
         fight.AddComponent<Image>();
         new GameObject("Label").AddComponent<Text>().transform.SetParent(fight.transform);
-        Get<GameObject>(settings, "_notEnoughGoldDialog").SetActive(false);
-        Get<GameObject>(settings, "_adWatchedDialog").SetActive(false);
-        Get<GameObject>(settings, "_maxBetMessage").SetActive(false);
         window.SetActive(true);
         return settings;
     }
@@ -707,11 +692,7 @@ public class BattlesTests : GameTest
     [Fact]
     public void PauseOpensAndClosesAndItsMenuButtonLeavesTheStoryBattle()
     {
-        Saved(0, progress: 0);
-        Arenas();
-        TournamentAdapterStatic.GetCurrentBattle().Start();
-        Assert.True(SceneIs(1));
-        EngineHost.RunFrames(3);
+        StoryBattle(0, 0);
         GameEndController end = Object.FindObjectOfType<GameEndController>();
         end.TogglePause();
         Object.FindObjectOfType<GamePauseBackBtn>().Back();
@@ -789,9 +770,7 @@ public class BattlesTests : GameTest
     [Fact]
     public void SpawnPointSpawnsItsFraction()
     {
-        GameObject floor = new GameObject("Floor");
-        floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
-        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        Floor();
         Make(out SpawnPoint point, "SpawnPoint");
         Set(point, "_fraction", 2);
         point.transform.position = new Vector3(10f, 0f, 0f);
