@@ -39,6 +39,20 @@ public class CharacterRuleTests : CharacterTest
         Assert.InRange(playerData.CurrentEndurence, 10f - 1.1f * 5f - 0.84f, 10f - 1f * 5f - 0.84f);
     }
 
+    // After a revive the character takes no damage until the delay has counted down each second.
+    [Fact]
+    public void RevivedCharacterIsUnhurtUntilItsUndeadDelayRunsOut()
+    {
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+        npc.ObjTransform.GetComponent<HumanAdapter>().UndeadDelay = 3;
+
+        Swing(player);
+        Assert.Equal(20f, npcData.CurrentHealth);
+        EngineHost.RunFrames(200);
+        Swing(player);
+        Assert.True(npcData.CurrentHealth < 20f);
+    }
+
     // Locked on a near enemy, a flick of the stick up kicks only past 1.5 stick ranges.
     [Theory]
     [InlineData(120f, false)]
