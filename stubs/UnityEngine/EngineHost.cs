@@ -359,9 +359,17 @@ namespace UnityEngine
             }
         }
 
-        // Reset: everything is gone at once, without messages (loaded and created assets too).
+        // Reset: everything is gone (loaded and created assets too).
         internal static void Clear()
         {
+            // As when the player quits, live objects get OnDisable and OnDestroy first.
+            foreach (GameObject go in Objects.ToArray())
+            {
+                if (!go.destroyed && go._transform._parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
             foreach (GameObject go in Objects)
             {
                 go.destroyed = true;
