@@ -13,13 +13,12 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using ClothArmor = DZ_RPG_Engine.ClothArmor;
 using Xunit;
+using static Reflect;
 
 // The armory screen as the menu scene holds it: the ArmoryManager, the card list with its card,
 // previous/next buttons and counters, the four category tabs and the three filter tabs.
 public class ArmoryScene
 {
-    public const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
     public GameObject Root;
     public ArmoryManager Manager;
     public ItemCardPanelManager Panel;
@@ -93,21 +92,6 @@ public class ArmoryScene
                 f.SetValue(owner, c);
             }
         }
-    }
-
-    public static void Set(object owner, string field, object value)
-    {
-        owner.GetType().GetField(field, Any).SetValue(owner, value);
-    }
-
-    public static T Get<T>(object owner, string field, Type type = null) where T : class
-    {
-        return (type ?? owner.GetType()).GetField(field, Any).GetValue(owner) as T;
-    }
-
-    public static void SetStatic(Type type, string field, object value)
-    {
-        type.GetField(field, Any).SetValue(null, value);
     }
 
     // The tournament's current battle is on this arena (stands for the battles' TournamentAsset).
@@ -390,10 +374,10 @@ public class ArmoryTests : GameTest
         s.Health.Click();
         EngineHost.Step();
         s.Strength.Click();
-        Assert.Equal("12", ArmoryScene.Get<Text>(s.Health, "_value").text);
-        Assert.Equal("300", ArmoryScene.Get<Text>(s.Health, "_price").text);
-        Assert.Equal("400", ArmoryScene.Get<Text>(s.Card, "_totalText").text);
-        Assert.Equal("2", ArmoryScene.Get<Text>(s.Card, "_healthCounterText").text);
+        Assert.Equal("12", Get<Text>(s.Health, "_value").text);
+        Assert.Equal("300", Get<Text>(s.Health, "_price").text);
+        Assert.Equal("400", Get<Text>(s.Card, "_totalText").text);
+        Assert.Equal("2", Get<Text>(s.Card, "_healthCounterText").text);
 
         s.Card.ConfirmPurchaseStat();
         Assert.True(upgraded);
@@ -415,13 +399,13 @@ public class ArmoryTests : GameTest
         StatsScene s = new StatsScene().Open();
         s.Health.Click();
         EngineHost.Step();
-        Assert.True(ArmoryScene.Get<Image>(s.Health, "_buttonMoney").gameObject.activeSelf);
-        Assert.False(ArmoryScene.Get<GameObject>(s.Health, "_buttonPlus").activeSelf);
+        Assert.True(Get<Image>(s.Health, "_buttonMoney").gameObject.activeSelf);
+        Assert.False(Get<GameObject>(s.Health, "_buttonPlus").activeSelf);
 
         s.Health.Click();
-        GameObject popup = ArmoryScene.Get<GameObject>(s.InApp, "_inAppPanel");
+        GameObject popup = Get<GameObject>(s.InApp, "_inAppPanel");
         Assert.True(popup.activeSelf);
-        Assert.Equal("150", ArmoryScene.Get<Text>(s.InApp, "_amountText").text);
+        Assert.Equal("150", Get<Text>(s.InApp, "_amountText").text);
         Assert.Equal(150, InAppsManager.difficitGold);
         EngineHost.RunFrames(30);
         Input.mousePosition = new Vector3(500f, 500f, 0f);
@@ -432,8 +416,8 @@ public class ArmoryTests : GameTest
 
         s.Card.CancelPurchaseStat();
         Assert.Equal(10f, GameData.GetGameData().MainCharacter.MaxHealth);
-        Assert.Equal("10", ArmoryScene.Get<Text>(s.Health, "_value").text);
-        Assert.False(ArmoryScene.Get<GameObject>(s.Card, "_totalCard").activeSelf);
+        Assert.Equal("10", Get<Text>(s.Health, "_value").text);
+        Assert.False(Get<GameObject>(s.Card, "_totalCard").activeSelf);
     }
 
     // A stat at 29 costs (29 - 9) x 100; at 30 it is capped: no price, no more points.
@@ -443,16 +427,16 @@ public class ArmoryTests : GameTest
         GameData.GetGameData().MainCharacter.MaxSterngth = 29;
         ArmoryScene.Gold(5000);
         StatsScene s = new StatsScene().Open();
-        Assert.Equal("2000", ArmoryScene.Get<Text>(s.Strength, "_price").text);
+        Assert.Equal("2000", Get<Text>(s.Strength, "_price").text);
 
         s.Strength.Click();
         EngineHost.Step();
         s.Strength.Click();
 
         Assert.Equal(30f, GameData.GetGameData().MainCharacter.MaxSterngth);
-        Assert.Equal("1", ArmoryScene.Get<Text>(s.Card, "_strengthCounterText").text);
-        Assert.False(ArmoryScene.Get<Text>(s.Strength, "_price").enabled);
-        Assert.True(ArmoryScene.Get<Text>(s.Strength, "_atMaxText").gameObject.activeSelf);
+        Assert.Equal("1", Get<Text>(s.Card, "_strengthCounterText").text);
+        Assert.False(Get<Text>(s.Strength, "_price").enabled);
+        Assert.True(Get<Text>(s.Strength, "_atMaxText").gameObject.activeSelf);
         Assert.False(s.Strength.GetComponent<Button>().interactable);
     }
 
@@ -486,7 +470,7 @@ public class ArmoryTests : GameTest
 
         GameData.GetGameData().MainCharacter.MaxSterngth = 20f;
         EngineHost.RunFrames(40);
-        Image saved = ArmoryScene.Get<Image>(bar, "_saved"), current = ArmoryScene.Get<Image>(bar, "_current");
+        Image saved = Get<Image>(bar, "_saved"), current = Get<Image>(bar, "_current");
         Assert.Equal(0.168f, saved.fillAmount, 3);
         Assert.Equal(0.336f, current.fillAmount, 3);
         Assert.Equal(new Color(0, 0.5f, 0, 1), current.color);
@@ -536,8 +520,8 @@ public class StatsScene
         StartView = new GameObject("Start").transform;
         StatView = new GameObject("Stat").transform;
         StatView.position = new Vector3(1f, 2f, 3f);
-        ArmoryScene.Set(Camera.GetComponent<ArmoryMenuCameraController>(), "_startPoint", StartView);
-        ArmoryScene.Set(Camera.GetComponent<ArmoryMenuCameraController>(), "_charStatPoint", StatView);
+        Set(Camera.GetComponent<ArmoryMenuCameraController>(), "_startPoint", StartView);
+        Set(Camera.GetComponent<ArmoryMenuCameraController>(), "_charStatPoint", StatView);
         InApp = ArmoryScene.Child<CharacterParamsInAppPanel>(Root, "InApp");
         ArmoryScene.Fill(InApp);
         Card = ArmoryScene.Child<CharacterParamsCard>(Root, "Card");
@@ -552,7 +536,7 @@ public class StatsScene
         RectTransform rect = ArmoryScene.Child<RectTransform>(Card.gameObject, type);
         rect.gameObject.AddComponent<Button>();
         CharacterParamsSetting setting = rect.gameObject.AddComponent<CharacterParamsSetting>();
-        FieldInfo f = typeof(CharacterParamsSetting).GetField("_type", ArmoryScene.Any);
+        FieldInfo f = typeof(CharacterParamsSetting).GetField("_type", Any);
         f.SetValue(setting, Enum.Parse(f.FieldType, type));
         ArmoryScene.Fill(setting);
         return setting;

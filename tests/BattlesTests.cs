@@ -14,13 +14,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Reflect;
 
 // Battles: the story tournament (J27), boosters (J28), deathmatch setup (J29), the deathmatch and team
 // match (J30, J31), the battle's end (J32), revive (J33), pause (J34), debug launchers (J35).
 public class BattlesTests : GameTest
 {
-    private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-
     // What the arena scene (build index 1..3) holds; the loader scene (0) is built by the test.
     private Action<int> _arena;
 
@@ -76,21 +75,6 @@ public class BattlesTests : GameTest
     }
 
     // ---- helpers ----
-
-    private static void SetStatic(Type type, string name, object value)
-    {
-        type.GetField(name, Any).SetValue(null, value);
-    }
-
-    private static void Set(object target, string name, object value)
-    {
-        target.GetType().GetField(name, Any).SetValue(target, value);
-    }
-
-    private static T Get<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, Any).GetValue(target);
-    }
 
     private static GameData Saved(int gold, int progress = 0, int afterStory = -1)
     {

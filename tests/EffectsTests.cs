@@ -10,12 +10,11 @@ using TPC_Controller;
 using TPC_Controller.DZInteractiveObject;
 using UnityEngine;
 using Xunit;
+using static Reflect;
 
 // J39 effects and J40 gravity.
 public class EffectsTests : GameTest
 {
-    private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-
     // Objects under this inactive holder stand for prefab assets: they never run, their clones do.
     private readonly Transform _assets;
 
@@ -45,18 +44,6 @@ public class EffectsTests : GameTest
         initializer.GetField("_initCompleted", Any).SetValue(null, false);
         ((IList)initializer.GetField("_allObjects", Any).GetValue(null)).Clear();
         ((IDictionary)typeof(InteractiveObject).GetField("_allIntrObjs", Any).GetValue(null)).Clear();
-    }
-
-    internal static void Set(object target, string field, object value)
-    {
-        Type type = target.GetType();
-        FieldInfo info = null;
-        while (info == null)
-        {
-            info = type.GetField(field, Any);
-            type = type.BaseType;
-        }
-        info.SetValue(target, value);
     }
 
     private T Asset<T>(string name) where T : Component

@@ -8,6 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Quests = QuestSystem.QuestSystem;
+using static Reflect;
 
 // A quest scene as the menu holds it: a QuestSystem with Quest children (each with its tracker and
 // conditions), the quest list with its button prefab, the notifier and the menu button flasher.
@@ -70,20 +71,6 @@ public static class QuestScene
         Button b = button.GetComponent<Button>();
         b.onClick.AddListener(button.ClaimReward);
         b.OnPointerClick(new PointerEventData(null));
-    }
-
-    public static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     private static T Child<T>(GameObject parent, string name) where T : Component

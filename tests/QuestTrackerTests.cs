@@ -9,6 +9,7 @@ using TPC_Controller;
 using TPC_Controller.DZInteractiveObject;
 using UnityEngine;
 using Xunit;
+using static Reflect;
 
 public class QuestTrackerTests : GameTest
 {
@@ -37,16 +38,11 @@ public class QuestTrackerTests : GameTest
         SetStatic(typeof(StaticBattleGenerator), "_currentBattleParams", null);
     }
 
-    private static void SetStatic(Type type, string field, object value)
-    {
-        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-    }
-
     // A story of two battles, and a market of two items (one of them the sword a new game owns).
     private static void StoryAndMarket()
     {
         TournamentAsset tournament = ScriptableObject.CreateInstance<TournamentAsset>();
-        QuestScene.Set(tournament, "_battles", new TournamentAsset.BattleParameters[2]);
+        Set(tournament, "_battles", new TournamentAsset.BattleParameters[2]);
         SetStatic(typeof(TournamentAsset), "_instance", tournament);
         RemoteSettings.SetForHost("remoteSettingsVersion", 1);
         RemoteSettings.SetForHost("item0", "0|0|0|sword|0");

@@ -7,12 +7,11 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Reflect;
 
 // The in-app store (J23), restore and daily gold (J24), gold for an ad (J25), an armory item for an ad (J26).
 public class StoreTests : GameTest
 {
-    private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-
     public StoreTests()
     {
         ResetStatics();
@@ -50,16 +49,6 @@ public class StoreTests : GameTest
     }
 
     // ---- helpers ----
-
-    private static void SetStatic(Type type, string name, object value)
-    {
-        type.GetField(name, Any).SetValue(null, value);
-    }
-
-    private static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, Any).GetValue(target);
-    }
 
     // The tournament's current battle is on this arena (stands for the battles' TournamentAsset).
     private static void SetArena(int arena)
@@ -119,14 +108,14 @@ public class StoreTests : GameTest
     private static string RewardCardText()
     {
         InAppsCompletePanel card = Object.FindObjectOfType<InAppsCompletePanel>();
-        return card == null ? null : Field<Text>(card, "_inAppText").text;
+        return card == null ? null : Get<Text>(card, "_inAppText").text;
     }
 
     private static string DialogTitle()
     {
         MessagesManager messages = Object.FindObjectOfType<MessagesManager>();
-        RectTransform dialog = messages == null ? null : Field<RectTransform>(messages, "_dialog");
-        return dialog != null && dialog.gameObject.activeSelf ? Field<Text>(messages, "_dialogTitle").text : null;
+        RectTransform dialog = messages == null ? null : Get<RectTransform>(messages, "_dialog");
+        return dialog != null && dialog.gameObject.activeSelf ? Get<Text>(messages, "_dialogTitle").text : null;
     }
 
     // Gives every GameObject and UI field of c a new child, as the scene would.
@@ -160,9 +149,9 @@ public class StoreTests : GameTest
 
         InAppsErrorPanel panel = Object.FindObjectOfType<InAppsErrorPanel>();
         Assert.NotNull(panel);
-        Assert.Equal("No internet connection", Field<Text>(panel, "_errorTitleText").text);
-        Assert.True(Field<GameObject>(panel, "_okeyButton").activeSelf);
-        Assert.False(Field<IAPButton>(panel, "_repeatButton").gameObject.activeSelf);
+        Assert.Equal("No internet connection", Get<Text>(panel, "_errorTitleText").text);
+        Assert.True(Get<GameObject>(panel, "_okeyButton").activeSelf);
+        Assert.False(Get<IAPButton>(panel, "_repeatButton").gameObject.activeSelf);
         Assert.Equal(0, ended);
         Assert.False(Child(store, "Spinner/Wheel").activeSelf);
         Assert.Equal(100, Gold);
@@ -224,11 +213,11 @@ public class StoreTests : GameTest
         EngineHost.RunFrames(10);
 
         InAppsErrorPanel panel = Object.FindObjectOfType<InAppsErrorPanel>();
-        IAPButton repeat = Field<IAPButton>(panel, "_repeatButton");
-        Assert.Equal("Purchase failed", Field<Text>(panel, "_errorTitleText").text);
+        IAPButton repeat = Get<IAPButton>(panel, "_repeatButton");
+        Assert.Equal("Purchase failed", Get<Text>(panel, "_errorTitleText").text);
         Assert.True(repeat.gameObject.activeSelf);
-        Assert.True(Field<GameObject>(panel, "_closeButton").activeSelf);
-        Assert.False(Field<GameObject>(panel, "_okeyButton").activeSelf);
+        Assert.True(Get<GameObject>(panel, "_closeButton").activeSelf);
+        Assert.False(Get<GameObject>(panel, "_okeyButton").activeSelf);
         Assert.Equal("gold1000", repeat.productId);
 
         repeat.onPurchaseComplete.AddListener(panel.OnCompletePurchased);
@@ -248,7 +237,7 @@ public class StoreTests : GameTest
 
         BuyDificitGoldPanel panel = store.GetComponentInChildren<BuyDificitGoldPanel>();
         Assert.NotNull(panel);
-        Assert.Equal("You need 1200 more gold.", Field<Text>(panel, "_description").text);
+        Assert.Equal("You need 1200 more gold.", Get<Text>(panel, "_description").text);
         Assert.Equal("gold5000", Child(panel, "Buy").GetComponent<IAPButton>().productId);
         Assert.False(Child(store, "Gold5000").GetComponent<IAPButton>().enabled);
 
@@ -374,7 +363,7 @@ public class StoreTests : GameTest
         reward.OnRewardError();
         EngineHost.Step();
         InAppsAdErrorPanel panel = Object.FindObjectOfType<InAppsAdErrorPanel>();
-        Assert.StartsWith("The next free gold will be ready in 02:59:", Field<Text>(panel, "_errorDescriptionText").text);
+        Assert.StartsWith("The next free gold will be ready in 02:59:", Get<Text>(panel, "_errorDescriptionText").text);
     }
 
     [Theory]
@@ -384,7 +373,7 @@ public class StoreTests : GameTest
     {
         SetArena(arena);
         InAppsAdReward reward = OpenStore().GetComponentInChildren<InAppsAdReward>();
-        Assert.Equal(gold.ToString(), Field<Text>(reward, "_titleText").text);
+        Assert.Equal(gold.ToString(), Get<Text>(reward, "_titleText").text);
         reward.ShowRewardVideo();
         EngineHost.RunFrames(3);
         Assert.Equal(gold, Gold);
@@ -416,7 +405,7 @@ public class StoreTests : GameTest
         Assert.Equal(cause == "timer", Child(reward, "Lock").activeSelf);
 
         reward.OnRewardError();
-        Assert.Equal(title, Field<Text>(Object.FindObjectOfType<InAppsAdErrorPanel>(), "_errorTitleText").text);
+        Assert.Equal(title, Get<Text>(Object.FindObjectOfType<InAppsAdErrorPanel>(), "_errorTitleText").text);
     }
 
     [Fact]
@@ -460,7 +449,7 @@ public class StoreTests : GameTest
     public void ItemForAnAdFillsTheShortfallAndBuys()
     {
         ItemCardBase card = ShortCard(320);
-        Assert.True(Field<GameObject>(card, "_rewardButton").activeSelf);
+        Assert.True(Get<GameObject>(card, "_rewardButton").activeSelf);
         Assert.Equal(180, InAppsManager.difficitGold);
         bool bought = false;
         ItemCardBase.OnItemBougth += () => bought = true;
@@ -471,8 +460,8 @@ public class StoreTests : GameTest
         Assert.True(bought);
         Assert.Equal(0, Gold);
         Assert.Equal(2, GameData.GetGameData().GetPurchasedItems().Count());
-        Assert.Equal("Equipped", Field<Text>(card, "_notFoundInfoText").text);
-        Assert.False(Field<GameObject>(card, "_rewardButton").activeSelf);
+        Assert.Equal("Equipped", Get<Text>(card, "_notFoundInfoText").text);
+        Assert.False(Get<GameObject>(card, "_rewardButton").activeSelf);
     }
 
     [Theory]

@@ -9,6 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
+using static Reflect;
 
 // J38: the tutorial arena, its step chain, hints, comics and the scene switches out of it.
 public class TutorialTests : CharacterTest
@@ -609,25 +610,4 @@ public class TutorialTests : CharacterTest
         go.SetActive(false);
         return go;
     }
-
-    private static FieldInfo Field(Type type, string name, BindingFlags flags)
-    {
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, flags | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new MissingFieldException(type.Name, name);
-    }
-
-    private static void Set(object o, string name, object value) => Field(o.GetType(), name, BindingFlags.Instance).SetValue(o, value);
-
-    private static object Get(object o, string name) => Field(o.GetType(), name, BindingFlags.Instance).GetValue(o);
-
-    private static void SetStatic(Type type, string name, object value) => Field(type, name, BindingFlags.Static).SetValue(null, value);
-
-    private static object GetStatic(Type type, string name) => Field(type, name, BindingFlags.Static).GetValue(null);
 }
