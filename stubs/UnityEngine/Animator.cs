@@ -174,11 +174,6 @@ namespace UnityEngine
             _bools[StringToHash(name)] = true;
         }
 
-        public void ResetTrigger(string name)
-        {
-            _bools[StringToHash(name)] = false;
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimatorStateInfo info;

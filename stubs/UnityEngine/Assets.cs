@@ -1,5 +1,5 @@
 // Stand-in for Unity's asset types (not Unity's code): Sprite, Texture, Texture2D, AudioClip, Font,
-// Material, Mesh, Shader, TextAsset. Art loaded by Resources is a blank placeholder named after its path.
+// Material, Mesh, TextAsset. Art loaded by Resources is a blank placeholder named after its path.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -19,10 +19,6 @@ namespace UnityEngine
     }
 
     public class Font : Object
-    {
-    }
-
-    public class Shader : Object
     {
     }
 

@@ -10,18 +10,6 @@ namespace UnityEngine
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
 
-        public float fieldOfView
-        {
-            get { return m_FieldOfView; }
-            set { m_FieldOfView = value; }
-        }
-
-        public float nearClipPlane
-        {
-            get { return m_NearClipPlane; }
-            set { m_NearClipPlane = value; }
-        }
-
         // The first enabled camera tagged "MainCamera" among the active ones, else the first enabled
         // camera, else null.
         public static Camera main

@@ -41,17 +41,6 @@ namespace UnityEngine
             get { return GetComponentInParent<Rigidbody>(); }
         }
 
-        // World-space axis-aligned box around the shape.
-        public Bounds bounds
-        {
-            get { return GetWorldShape().GetBounds(); }
-        }
-
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return GetWorldShape().ClosestPoint(position);
-        }
-
         // Takes part in physics queries: not destroyed, enabled and its object active in the hierarchy.
         internal bool IsLive
         {
@@ -76,12 +65,6 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private Vector3 m_Size = Vector3.one;
-
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
 
         public Vector3 size
         {
@@ -108,18 +91,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private float m_Radius = 0.5f;
 
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
-        public float radius
-        {
-            get { return m_Radius; }
-            set { m_Radius = value; }
-        }
-
         // The radius grows with the largest axis scale.
         internal override WorldShape GetWorldShape()
         {
@@ -134,7 +105,7 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private float m_Radius = 0.5f;
         [SerializeField] private float m_Height = 2f;
-        [SerializeField] private int m_Direction = 1;
+        [SerializeField] private int m_Direction = 1; // axis: 0 = X, 1 = Y, 2 = Z
 
         public Vector3 center
         {
@@ -152,13 +123,6 @@ namespace UnityEngine
         {
             get { return m_Height; }
             set { m_Height = value; }
-        }
-
-        // Axis of the capsule: 0 = X, 1 = Y, 2 = Z.
-        public int direction
-        {
-            get { return m_Direction; }
-            set { m_Direction = value; }
         }
 
         // The height scales with the axis, the radius with the largest of the two other axes.

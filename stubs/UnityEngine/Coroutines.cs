@@ -19,7 +19,6 @@ namespace UnityEngine
         internal bool done;
         internal Scheduler.WaitKind wait;
         internal int yieldFrame;
-        internal double until;
         internal Func<bool> ready;
 
         internal Coroutine()
@@ -203,17 +202,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in Running)
-            {
-                if (c.owner == owner && c.routine == routine)
-                {
-                    c.done = true;
-                }
-            }
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in Running)
@@ -241,11 +229,6 @@ namespace UnityEngine
                     e.cancelled = true;
                 }
             }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return Invokes.Exists(e => !e.cancelled && ReferenceEquals(e.owner, owner) && e.method == method);
         }
 
         internal static void RunInvokes()

@@ -84,11 +84,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _tag == tag;
-        }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value)
@@ -208,11 +203,6 @@ namespace UnityEngine
             return c is T t ? t : default(T);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !isAsset && !activeInHierarchy)
@@ -286,11 +276,6 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             foreach (Component c in components.ToArray())
@@ -328,30 +313,6 @@ namespace UnityEngine
         {
             Transform p = go._transform._parent;
             return p == null ? go.name : PathOf(p._gameObject) + "/" + go.name;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> found = new List<GameObject>();
-            foreach (GameObject go in World.Objects)
-            {
-                if (!go.destroyed && go.activeInHierarchy && go._tag == tag)
-                {
-                    found.Add(go);
-                }
-            }
-            return found.ToArray();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Input, Touch, TouchPhase and KeyCode (not Unity's code).
+// Stand-in for Unity's UnityEngine.Input, Touch and KeyCode (not Unity's code).
 // Nothing generates input: a host or test sets the state with the Set* members (not Unity's API).
 // A change made at frame N (Time.frameCount) is a "Down"/"Up" during frame N + 1, the next frame the game runs.
 using System.Collections.Generic;
@@ -11,20 +11,10 @@ namespace UnityEngine
         Escape = 27
     }
 
-    public enum TouchPhase
-    {
-        Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
-    }
-
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -53,42 +43,16 @@ namespace UnityEngine
             get { return (Touch[])_touches.Clone(); }
         }
 
-        public static int touchCount
-        {
-            get { return _touches.Length; }
-        }
-
-        public static Touch GetTouch(int index)
-        {
-            return _touches[index];
-        }
-
         public static float GetAxis(string axisName)
         {
             float v;
             return _axes.TryGetValue(axisName, out v) ? v : 0f;
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return Get(_keys, key).held;
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             ButtonState s = Get(_keys, key);
             return s.held && IsThisFrame(s);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            ButtonState s = Get(_keys, key);
-            return !s.held && IsThisFrame(s);
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return Get(_mouseButtons, button).held;
         }
 
         public static bool GetMouseButtonDown(int button)

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.MonoBehaviour (not Unity's code): messages found by reflection on any
-// access level and in base classes, Invoke/InvokeRepeating/CancelInvoke, coroutines, print.
+// access level and in base classes, Invoke/InvokeRepeating/CancelInvoke, coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,19 +56,9 @@ namespace UnityEngine
             Scheduler.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Scheduler.CancelInvoke(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Scheduler.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Scheduler.IsInvoking(this, methodName);
         }
 
         // ---- coroutines ----
@@ -83,30 +73,14 @@ namespace UnityEngine
             return Scheduler.StartCoroutine(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = Messages.Find(GetType(), methodName, 0);
-            return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             Scheduler.Stop(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Scheduler.Stop(this, routine);
-        }
-
         public void StopAllCoroutines()
         {
             Scheduler.StopAll(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 

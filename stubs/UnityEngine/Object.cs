@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Object (not Unity's code): name, instance id, the null rule for
+// Stand-in for Unity's UnityEngine.Object (not Unity's code): name, the null rule for
 // destroyed objects, Instantiate, Destroy, DontDestroyOnLoad and FindObject(s)OfType over the live world.
 using System;
 using System.Collections.Generic;
@@ -7,9 +7,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int _lastInstanceId;
-
-        private int _instanceId;
         private string _name;
         internal bool destroyed;
 
@@ -17,15 +14,6 @@ namespace UnityEngine
         {
             get { return _name; }
             set { _name = value; }
-        }
-
-        public int GetInstanceID()
-        {
-            if (_instanceId == 0)
-            {
-                _instanceId = ++_lastInstanceId;
-            }
-            return _instanceId;
         }
 
         public override string ToString()
@@ -76,26 +64,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, null, true, null, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Instantiate(original, null, true, null, null);
@@ -142,20 +110,6 @@ namespace UnityEngine
             World.QueueDestroy(obj, Time.timeAsDouble + Math.Max(0f, t));
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj))
-            {
-                return;
-            }
-            if (IsAsset(obj))
-            {
-                Debug.LogError("Destroying assets is not permitted: " + obj.name);
-                return;
-            }
-            World.DestroyNow(obj);
-        }
-
         private static bool IsAsset(Object obj)
         {
             GameObject go = obj is Component c ? c._gameObject : obj as GameObject;
@@ -199,11 +153,6 @@ namespace UnityEngine
                 return o;
             }
             return null;
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(World.FindLive(type, false)).ToArray();
         }
     }
 }

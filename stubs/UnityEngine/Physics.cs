@@ -24,7 +24,6 @@ namespace UnityEngine
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
         public Collider collider { get { return m_Collider; } }
-        public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 
         // The hit rigidbody's transform if there is one, else the collider's.
         public Transform transform
@@ -52,24 +51,6 @@ namespace UnityEngine
         {
             get { return m_Mask; }
             set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.m_Mask;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask = new LayerMask();
-            mask.m_Mask = intVal;
-            return mask;
-        }
-
-        // Built-in layer names only (layers 0, 1, 2, 4 and 5).
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < DefaultNames.Length ? DefaultNames[layer] : "";
         }
 
         public static int NameToLayer(string layerName)
@@ -221,11 +202,6 @@ namespace UnityEngine
             {
                 _ignoredPairs.Add(new KeyValuePair<Collider, Collider>(collider1, collider2));
             }
-        }
-
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-        {
-            return _ignoredPairs.Exists(p => (p.Key == collider1 && p.Value == collider2) || (p.Key == collider2 && p.Value == collider1));
         }
 
         private static List<Collider> LiveColliders(int layerMask)

@@ -43,31 +43,6 @@ namespace UnityEngine
             return i == 0 ? axis0 : i == 1 ? axis1 : axis2;
         }
 
-        public Bounds GetBounds()
-        {
-            Bounds bounds = new Bounds();
-            switch (kind)
-            {
-                case ShapeKind.Sphere:
-                    bounds = new Bounds(center, Vector3.one * (radius * 2f));
-                    break;
-                case ShapeKind.Capsule:
-                    Vector3 r = Vector3.one * radius;
-                    bounds.SetMinMax(Vector3.Min(a, b) - r, Vector3.Max(a, b) + r);
-                    break;
-                default:
-                    Vector3 e = Abs(axis0) * half.x + Abs(axis1) * half.y + Abs(axis2) * half.z;
-                    bounds = new Bounds(center, e * 2f);
-                    break;
-            }
-            return bounds;
-        }
-
-        private static Vector3 Abs(Vector3 v)
-        {
-            return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
-        }
-
         // Closest point of the solid shape to p (p itself when inside).
         public Vector3 ClosestPoint(Vector3 p)
         {

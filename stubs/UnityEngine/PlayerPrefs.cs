@@ -98,11 +98,6 @@ namespace UnityEngine
             Values.Remove(key);
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
-
         public static void Save()
         {
             Dictionary<string, Dictionary<string, object>> file = new Dictionary<string, Dictionary<string, object>>();

@@ -22,39 +22,11 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-        }
-
         public Vector3 eulerAngles
         {
             get { return ToEuler(this); }
             set { this = Euler(value); }
         }
-
-        public Quaternion normalized { get { return Normalize(this); } }
 
         public static Quaternion Normalize(Quaternion q)
         {
@@ -64,19 +36,6 @@ namespace UnityEngine
                 return identity;
             }
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-        }
-
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
         }
 
         public static float Dot(Quaternion a, Quaternion b)
@@ -174,11 +133,6 @@ namespace UnityEngine
             return LookRotation(forward, Vector3.up);
         }
 
-        public void SetLookRotation(Vector3 view, Vector3 up)
-        {
-            this = LookRotation(view, up);
-        }
-
         // From the columns of a rotation matrix.
         internal static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
         {
@@ -229,11 +183,6 @@ namespace UnityEngine
                 return AngleAxis(180f, axis);
             }
             return AngleAxis(Vector3.Angle(a, b), Vector3.Cross(a, b));
-        }
-
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            this = FromToRotation(fromDirection, toDirection);
         }
 
         public static Quaternion Inverse(Quaternion q)

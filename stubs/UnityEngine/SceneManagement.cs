@@ -8,8 +8,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
@@ -20,11 +19,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public int buildIndex { get; }
-
-        public string name
-        {
-            get { return "Scene" + buildIndex; }
-        }
     }
 
     public static class SceneManager
@@ -84,7 +78,6 @@ namespace UnityEngine.SceneManagement
         {
             World.DestroySceneObjects();
             _active = new Scene(buildIndex);
-            Time.levelLoadTime = Time.timeAsDouble;
             EngineHost.RaiseSceneLoading(buildIndex);
             sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
         }

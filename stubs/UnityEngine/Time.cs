@@ -6,7 +6,6 @@ namespace UnityEngine
         internal static double timeAsDouble;
         internal static double fixedTimeAsDouble;
         internal static double unscaledTimeAsDouble;
-        internal static double levelLoadTime;
         internal static float frameDeltaTime;
         internal static float frameUnscaledDeltaTime;
         internal static bool inFixedStep;
@@ -51,16 +50,6 @@ namespace UnityEngine
             set { _timeScale = value; }
         }
 
-        public static float realtimeSinceStartup
-        {
-            get { return (float)unscaledTimeAsDouble; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)(timeAsDouble - levelLoadTime); }
-        }
-
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
@@ -68,7 +57,6 @@ namespace UnityEngine
             timeAsDouble = 0;
             fixedTimeAsDouble = 0;
             unscaledTimeAsDouble = 0;
-            levelLoadTime = 0;
             frameDeltaTime = 0f;
             frameUnscaledDeltaTime = 0f;
             inFixedStep = false;

@@ -1,8 +1,8 @@
 // Stand-in for Unity Standard Assets' CrossPlatformInputManager (not its code): virtual axes and
 // buttons by name, written from the game's callers. Nothing generates input: a host or test sets
-// axes (SetAxis or a registered VirtualAxis) and buttons (SetButtonDown/SetButtonUp). A press or
-// release made during frame N (or between frames, after frame N ran) is seen by GetButtonDown /
-// GetButtonUp during frame N + 1, so every reader of that frame sees it whatever its order.
+// axes (SetAxis or a registered VirtualAxis) and buttons (SetButtonDown/SetButtonUp). A press
+// made during frame N (or between frames, after frame N ran) is seen by GetButtonDown during
+// frame N + 1, so every reader of that frame sees it whatever its order.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -65,12 +65,6 @@ namespace UnityStandardAssets.CrossPlatformInput
             return _buttons.TryGetValue(name, out button) && button.GetButtonDown;
         }
 
-        public static bool GetButtonUp(string name)
-        {
-            VirtualButton button;
-            return _buttons.TryGetValue(name, out button) && button.GetButtonUp;
-        }
-
         // Host/test entry: sets an axis, registering it first when it is not there yet.
         public static void SetAxis(string name, float value)
         {
@@ -89,7 +83,7 @@ namespace UnityStandardAssets.CrossPlatformInput
             GetOrAddButton(name).Pressed();
         }
 
-        // Host/test entry: releases a button (GetButtonUp is true during the next frame only).
+        // Host/test entry: releases a button (GetButton turns false).
         public static void SetButtonUp(string name)
         {
             GetOrAddButton(name).Released();
@@ -141,7 +135,6 @@ namespace UnityStandardAssets.CrossPlatformInput
         {
             private bool _pressed;
             private int _pressedFrame = int.MinValue;
-            private int _releasedFrame = int.MinValue;
 
             public VirtualButton(string name)
             {
@@ -167,7 +160,6 @@ namespace UnityStandardAssets.CrossPlatformInput
                     return;
                 }
                 _pressed = false;
-                _releasedFrame = Time.frameCount;
             }
 
             public bool GetButton
@@ -178,11 +170,6 @@ namespace UnityStandardAssets.CrossPlatformInput
             public bool GetButtonDown
             {
                 get { return _pressedFrame == Time.frameCount - 1; }
-            }
-
-            public bool GetButtonUp
-            {
-                get { return _releasedFrame == Time.frameCount - 1; }
             }
         }
     }

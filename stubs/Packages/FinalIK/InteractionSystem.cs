@@ -72,12 +72,6 @@ namespace RootMotion.FinalIK
             return true;
         }
 
-        // Not called by the game; lets a host or test see an effector's state.
-        public bool IsInInteraction(FullBodyBipedEffector effectorType)
-        {
-            return Find(effectorType) != null;
-        }
-
         private void Update()
         {
             foreach (Running r in _running.ToArray())

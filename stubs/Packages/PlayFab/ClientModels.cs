@@ -9,7 +9,6 @@ namespace PlayFab.ClientModels
     public enum UserDataPermission
     {
         Private,
-        Public,
     }
 
     public class UserDataRecord

@@ -11,7 +11,6 @@ namespace UnityStandardAssets.Cameras
         {
             FixedUpdate,
             LateUpdate,
-            ManualUpdate,
         }
 
         [SerializeField] protected Transform m_Target;
@@ -48,15 +47,6 @@ namespace UnityStandardAssets.Cameras
         {
             RetargetIfLost();
             if (m_UpdateType == UpdateType.LateUpdate)
-            {
-                FollowTarget(Time.deltaTime);
-            }
-        }
-
-        public void ManualUpdate()
-        {
-            RetargetIfLost();
-            if (m_UpdateType == UpdateType.ManualUpdate)
             {
                 FollowTarget(Time.deltaTime);
             }

@@ -5,7 +5,6 @@ namespace UnityEngine.AI
     public enum NavMeshPathStatus
     {
         PathComplete = 0,
-        PathPartial = 1,
         PathInvalid = 2
     }
 
@@ -32,11 +31,6 @@ namespace UnityEngine.AI
 
         public NavMeshPathStatus status { get; private set; } = NavMeshPathStatus.PathInvalid;
 
-        public void ClearCorners()
-        {
-            _corners = new Vector3[0];
-        }
-
         internal void SetStraight(Vector3 from, Vector3 to)
         {
             _corners = new[] { from, to };
@@ -46,7 +40,6 @@ namespace UnityEngine.AI
 
     public static class NavMesh
     {
-        public const int AllAreas = -1;
 
         // The source point itself is on the mesh.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)

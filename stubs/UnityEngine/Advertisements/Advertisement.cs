@@ -8,7 +8,6 @@ namespace UnityEngine.Advertisements
     public enum ShowResult
     {
         Failed,
-        Skipped,
         Finished
     }
 
@@ -26,11 +25,6 @@ namespace UnityEngine.Advertisements
                 isInitialized = false;
                 isShowing = false;
             };
-        }
-
-        public static bool isSupported
-        {
-            get { return true; }
         }
 
         public static bool isInitialized { get; private set; }

@@ -28,11 +28,6 @@ namespace UnityEngine.Analytics
             EngineHost.Resetting += () => RecordedEvents.Clear();
         }
 
-        public static AnalyticsResult CustomEvent(string customEventName)
-        {
-            return CustomEvent(customEventName, null);
-        }
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             if (string.IsNullOrEmpty(customEventName))

@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP's products (not Unity's code): Product, ProductDefinition, ProductMetadata,
-// ProductType, ProductCollection, IDs and the store names. The stand-in has no store catalogue, so a
+// ProductType, IDs and the store names. The stand-in has no store catalogue, so a
 // product's metadata is built from its id.
 using System;
 using System.Collections;
@@ -10,9 +10,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public class ProductDefinition
@@ -78,26 +76,6 @@ namespace UnityEngine.Purchasing
         {
             transactionID = transaction;
             receipt = "{\"Store\":\"" + store + "\",\"TransactionID\":\"" + transaction + "\",\"Payload\":\"\"}";
-        }
-    }
-
-    public class ProductCollection
-    {
-        private readonly List<Product> m_Products;
-
-        internal ProductCollection(List<Product> products)
-        {
-            m_Products = products;
-        }
-
-        public Product[] all
-        {
-            get { return m_Products.ToArray(); }
-        }
-
-        public Product WithID(string id)
-        {
-            return m_Products.Find(p => p.definition.id == id);
         }
     }
 

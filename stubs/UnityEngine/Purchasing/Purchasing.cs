@@ -19,7 +19,6 @@ namespace UnityEngine.Purchasing
     {
         NotSpecified,
         GooglePlay,
-        AmazonAppStore,
         CloudMoolah,
         SamsungApps,
         MacAppStore,
@@ -30,8 +29,7 @@ namespace UnityEngine.Purchasing
     public enum InitializationFailureReason
     {
         PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public enum PurchaseFailureReason
@@ -48,8 +46,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum RestoreTransactionIDState
@@ -127,11 +124,6 @@ namespace UnityEngine.Purchasing
             get { return m_Products; }
         }
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProduct(id, type, null);
-        }
-
         // The store-specific id is the one given for the module's store, else the product id.
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
@@ -167,9 +159,6 @@ namespace UnityEngine.Purchasing
 
     public interface IStoreController
     {
-        ProductCollection products { get; }
-        void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreExtension
@@ -238,11 +227,6 @@ namespace UnityEngine.Purchasing
             m_Listener = listener;
             m_Products = products;
             m_AnyId = anyId;
-        }
-
-        public ProductCollection products
-        {
-            get { return new ProductCollection(m_Products); }
         }
 
         public Product Find(string productId)

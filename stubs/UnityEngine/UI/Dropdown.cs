@@ -47,22 +47,10 @@ namespace UnityEngine.UI
         [SerializeField]
         private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public Text captionText
-        {
-            get { return m_CaptionText; }
-            set { m_CaptionText = value; }
-        }
-
         public List<OptionData> options
         {
             get { return m_Options; }
             set { m_Options = value; RefreshShownValue(); }
-        }
-
-        public DropdownEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         // Kept between 0 and the last option; a change shows the option and raises onValueChanged.
