@@ -154,8 +154,7 @@ public class MenuTests : GameTest
         Assert.Equal("OK", Child<Text>("Dialog/ButtonsClose/OkButton/Text").text);
         Assert.Equal("Title", Child<Text>("Dialog/Title").text);
         Assert.True(Child<RectTransform>("Dialog/ButtonsClose").gameObject.activeSelf);
-        var manager = GameObject.FindObjectOfType<MessagesManager>();
-        manager.CloseDialog();
+        Child<Button>("Dialog/ButtonsClose/OkButton").onClick.Invoke();
         Assert.False(Child<RectTransform>("Dialog").gameObject.activeSelf);
 
         var answers = new List<bool>();
@@ -166,12 +165,15 @@ public class MenuTests : GameTest
         MessagesManager.ShowDialog("Sure?", "Again", "Go", "Stay", answers.Add);
         Child<Button>("Dialog/ButtonsChoose/OkButton").onClick.Invoke();
         Assert.Equal(new[] { false, true }, answers);
+        Assert.False(Child<RectTransform>("Dialog").gameObject.activeSelf);
 
         Sprite gold = new Sprite();
         MessagesManager.ShowReward(gold, "+100", true);
         Assert.Equal("+100", Child<Text>("RewardPanel/Text").text);
         Assert.Same(gold, Child<Image>("RewardPanel/Image").sprite);
         Assert.True(Child<Text>("RewardPanel/AdRewardText").gameObject.activeSelf);
+        Child<Button>("RewardPanel/CheckButton").onClick.Invoke();
+        Assert.False(Child<Text>("RewardPanel/AdRewardText").gameObject.activeInHierarchy);
         Assert.Single(GameObject.FindObjectsOfType<MessagesManager>());
     }
 
