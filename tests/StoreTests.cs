@@ -347,7 +347,7 @@ public class StoreTests : GameTest
         Assert.Equal(AdButtonState.FullActive, reward.CurrentAdButtonState);
         Assert.True(Child(reward, "Watch").activeSelf);
 
-        reward.ShowRewardVideo();
+        Child(reward, "Watch").GetComponent<Button>().onClick.Invoke();
         Assert.NotNull(GameObject.Find("CanvasAddWaiting(Clone)"));
         EngineHost.RunFrames(3);
 
@@ -360,10 +360,11 @@ public class StoreTests : GameTest
         Assert.InRange(reward.BenchmarkTimer, DateTime.Now.AddHours(3).AddMinutes(-1), DateTime.Now.AddHours(3));
         Assert.NotNull(NotifyController.GetNotificationStatic(NotificationType.adsInApp));
 
-        reward.OnRewardError();
-        EngineHost.Step();
+        Click(reward, "Unavailable");
         InAppsAdErrorPanel panel = Object.FindObjectOfType<InAppsAdErrorPanel>();
         Assert.StartsWith("The next free gold will be ready in 02:59:", Get<Text>(panel, "_errorDescriptionText").text);
+        Click(panel, "Close");
+        Assert.True(panel == null);
     }
 
     [Theory]
@@ -374,8 +375,7 @@ public class StoreTests : GameTest
         SetArena(arena);
         InAppsAdReward reward = OpenStore().GetComponentInChildren<InAppsAdReward>();
         Assert.Equal(gold.ToString(), Get<Text>(reward, "_titleText").text);
-        reward.ShowRewardVideo();
-        EngineHost.RunFrames(3);
+        Click(reward, "Watch");
         Assert.Equal(gold, Gold);
     }
 
@@ -404,7 +404,7 @@ public class StoreTests : GameTest
         Assert.True(Child(reward, "Unavailable").activeSelf);
         Assert.Equal(cause == "timer", Child(reward, "Lock").activeSelf);
 
-        reward.OnRewardError();
+        Click(reward, "Unavailable");
         Assert.Equal(title, Get<Text>(Object.FindObjectOfType<InAppsAdErrorPanel>(), "_errorTitleText").text);
     }
 
