@@ -68,23 +68,14 @@ public class StoreTests : GameTest
         ads.SetActive(true);
     }
 
-    // The menu's store button opens the window; the test wires the product buttons' purchase
-    // events to the store as the scene's inspector does.
-    private static InAppsManager OpenStore(bool deficit = false, bool wire = true)
+    // The menu's store button opens the window.
+    private static InAppsManager OpenStore(bool deficit = false)
     {
         Make(out OpenInAppsPanelButton open, "OpenStore");
         open.Prefub = Resources.Load<Transform>("InApps/CanvasInApps");
         open.ShowDeficit = deficit;
         open.OnPointerClick(null);
         InAppsManager store = InAppsManager.Instance;
-        if (wire && store != null)
-        {
-            foreach (IAPButton b in store.GetComponentsInChildren<IAPButton>(true))
-            {
-                b.onPurchaseComplete.AddListener(store.OnCompletePurchased);
-                b.onPurchaseFailed.AddListener(store.OnFailPurchase);
-            }
-        }
         EngineHost.Step();
         return store;
     }
@@ -142,10 +133,9 @@ public class StoreTests : GameTest
         InAppsManager store = OpenStore();
         int ended = -1;
         InAppsManager.OnEndPurchase += g => ended = g;
-        InAppsLoadingSpinner spinner = store.GetComponentInChildren<InAppsLoadingSpinner>();
-        spinner.StartSpin();
-
-        Click(store, "Gold5000");
+        Child(store, "Gold5000").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Child(store, "Spinner/Wheel").activeSelf);
+        EngineHost.RunFrames(20);
 
         InAppsErrorPanel panel = Object.FindObjectOfType<InAppsErrorPanel>();
         Assert.NotNull(panel);
@@ -156,10 +146,9 @@ public class StoreTests : GameTest
         Assert.False(Child(store, "Spinner/Wheel").activeSelf);
         Assert.Equal(100, Gold);
 
-        panel.OnClose();
-        store.OnCloseInAppPanel();
-        EngineHost.Step();
-        Assert.True(Object.FindObjectOfType<InAppsErrorPanel>() == null);
+        Click(panel, "Ok");
+        Assert.True(panel == null);
+        Click(store, "Close");
         Assert.True(Object.FindObjectOfType<InAppsManager>() == null);
     }
 
@@ -169,6 +158,8 @@ public class StoreTests : GameTest
         BillingStandIn.Paid = true;
         float strength = GameData.GetGameData().MainCharacter.MaxSterngth;
         InAppsManager store = OpenStore();
+        // The first opening of the session shows the starter packs.
+        Assert.True(Child(store, "StarterPacks").activeSelf);
 
         Click(store, "Gold10000");
         Assert.Equal(10000, Gold);
@@ -177,8 +168,6 @@ public class StoreTests : GameTest
         Object.FindObjectOfType<InAppsCompletePanel>().CloseCard();
         Assert.False(CurrentGoldShower.Frozen);
 
-        Child(store, "StarterPacks").SetActive(true);
-        EngineHost.Step();
         Click(store, "StarterPacks/StarterPackLow");
         GameData data = GameData.GetGameData();
         Assert.Contains("com.lornemex.gg.start.pack.low", data.ComplitedNonConcumeblePurchases);
@@ -198,8 +187,7 @@ public class StoreTests : GameTest
         Assert.Equal(15, GameData.GetGameData().RewardsByDates.Count);
 
         // The starter pack is one purchase: the next opening hides its button.
-        store.OnCloseInAppPanel();
-        EngineHost.Step();
+        Click(store, "Close");
         store = OpenStore();
         Assert.False(Child(store, "StarterPackButton").activeSelf);
     }
@@ -207,9 +195,9 @@ public class StoreTests : GameTest
     [Fact]
     public void DeclinedPaymentOffersRetryThatGrants()
     {
-        InAppsManager store = OpenStore(wire: false);
+        InAppsManager store = OpenStore();
         Product product = IAPButton.IAPButtonStoreManager.Instance.GetProduct("gold1000");
-        store.OnFailPurchase(product, PurchaseFailureReason.PaymentDeclined);
+        Child(store, "Gold1000").GetComponent<IAPButton>().onPurchaseFailed.Invoke(product, PurchaseFailureReason.PaymentDeclined);
         EngineHost.RunFrames(10);
 
         InAppsErrorPanel panel = Object.FindObjectOfType<InAppsErrorPanel>();
@@ -220,10 +208,10 @@ public class StoreTests : GameTest
         Assert.False(Get<GameObject>(panel, "_okeyButton").activeSelf);
         Assert.Equal("gold1000", repeat.productId);
 
-        repeat.onPurchaseComplete.AddListener(panel.OnCompletePurchased);
         BillingStandIn.Paid = true;
         EngineHost.Step();
         Click(panel, "Repeat");
+        // The store's own gold1000 button hands the purchase on once; the repeat closes its panel.
         Assert.Equal(1000, Gold);
         Assert.True(panel == null);
     }

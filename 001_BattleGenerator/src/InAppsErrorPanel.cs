@@ -39,11 +39,6 @@ public class InAppsErrorPanel : MonoBehaviour
 
     public void OnCompletePurchased(Product product)
     {
-        if (product != null)
-        {
-            InAppsManager.Instance.OnCompletePurchased(product);
-        }
-
         OnClose();
     }
 
