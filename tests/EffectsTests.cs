@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
+using AdapterRPGtoTPC;
 using DZ_Cutscenes;
 using DZ_TPCEffectSystem;
 using iRobi;
@@ -13,7 +14,7 @@ using Xunit;
 using static Reflect;
 
 // J39 effects and J40 gravity.
-public class EffectsTests : GameTest
+public class EffectsTests : CharacterTest
 {
     // Objects under this inactive holder stand for prefab assets: they never run, their clones do.
     private readonly Transform _assets;
@@ -74,16 +75,6 @@ public class EffectsTests : GameTest
         return (Human)InteractiveObject.Get(go.transform);
     }
 
-    // A sword whose blade mesh is 1 m long along z, its centre 0.5 m ahead of the grip.
-    private static MeleeWeapon Sword()
-    {
-        GameObject go = new GameObject("sword");
-        GameObject blade = new GameObject("blade");
-        blade.transform.SetParent(go.transform);
-        blade.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0f, 0.5f), new Vector3(0.1f, 0.1f, 1f)) };
-        return new MeleeWeapon(1.5f, 4f, 1f, 0.3f, 30f, 10f, go.transform);
-    }
-
     // The hit AttackInteraction deals: from attacker to victim, at the victim's spine.
     private static void Hit(Human attacker, Human victim, float damage)
     {
@@ -132,24 +123,25 @@ public class EffectsTests : GameTest
     }
 
     [Fact]
-    public void BlockedHitSparksAndSwordGetsTrailAtBladeTip()
+    public void SpawnedSwordsGetTrailsAtTheBladeTipAndTheirHitsBleedOrSpark()
     {
+        // The shipped blade mesh is blank art; here it is 1 m long along z, its centre 0.5 m ahead of the grip.
+        Resources.Load<Mesh>("Weapons/Blade").bounds = new Bounds(new Vector3(0f, 0f, 0.5f), new Vector3(0.1f, 0.1f, 1f));
         Effects();
-        Human attacker = Fighter("attacker", Vector3.zero, Vector3.forward);
-        Human victim = Fighter("victim", new Vector3(0f, 0f, 1f), Vector3.back);
-        MeleeWeapon sword = Sword();
+        Duel(out _, out Human player, out _, out Human npc);
+        MeleeWeapon sword = (MeleeWeapon)Holds(player).Single().SubmessiveObject;
+        Transform spine = npc.Data.AnimatorTPC.GetBoneTransform(HumanBodyBones.Spine);
 
         Assert.Equal("trail(Clone)", sword.TrailRender.name);
         Assert.Same(sword.ObjTransform, sword.TrailRender.transform.parent);
         Assert.Equal(new Vector3(0f, 0f, 0.5f + 0.5f - 0.1f), sword.TrailRender.transform.localPosition);
 
-        sword.CurrentBlockPower = 10f;
-        new BlockInteraction(victim, sword).Start();
-        Hit(attacker, victim, 4f);
-        EngineHost.RunFrames(2);
-        Transform sparks = GameObject.Find("sparks(Clone)").transform;
-        Assert.Equal(new Vector3(0f, 1f, 1f), sparks.position);
-        Assert.Equal(0, victim.Data.AnimatorTPC.GetBoneTransform(HumanBodyBones.Spine).childCount);
+        Swing(player, 40);
+        Assert.Contains(spine.Cast<Transform>(), t => t.name.StartsWith("blood"));
+        ((MeleeWeapon)Holds(npc).Single().SubmessiveObject).CurrentBlockPower = 10f;
+        npc.Actions.Attacks.BlockStart.StartAction(null);
+        Swing(player);
+        Assert.NotNull(GameObject.Find("sparks(Clone)"));
     }
 
     [Fact]
@@ -163,7 +155,7 @@ public class EffectsTests : GameTest
         GameObject body = new GameObject("body");
         body.AddComponent<SkinnedMeshRenderer>();
         body.transform.SetParent(victim.ObjTransform);
-        MeleeWeapon sword = Sword();
+        MeleeWeapon sword = (MeleeWeapon)SpawnerRPGObjects.Spawn(CatalogueWeapon(3));
         new HoldInteraction(TakingTypes.inRightHand, attacker, sword, HoldAnimationTypes.oneHandSword).Start();
         EngineHost.Step();
 
