@@ -158,13 +158,13 @@ public class BattlesTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, 0, 0, 0f, 0, 3)]
-    [InlineData(4, 0, 1, 1f / 3, 1, 3)]
-    [InlineData(8, 0, 2, 2f / 3, 2, 3)]
-    [InlineData(9, 0, 3, 0f, 0, 20)]
-    [InlineData(9, 20, 3, 1f, 20, 20)]
-    [InlineData(9, 21, 4, 1f / 25, 1, 25)]
-    [InlineData(9, 50, 5, 5f / 30, 5, 30)]
+    [InlineData(0, 0, 0, 0f, 0, 7)]
+    [InlineData(8, 0, 1, 1f / 7, 1, 7)]
+    [InlineData(16, 0, 2, 2f / 6, 2, 6)]
+    [InlineData(20, 0, 3, 0f, 0, 20)]
+    [InlineData(20, 20, 3, 1f, 20, 20)]
+    [InlineData(20, 21, 4, 1f / 25, 1, 25)]
+    [InlineData(20, 50, 5, 5f / 30, 5, 30)]
     public void LeagueNumberAndProgress(int progress, int afterStory, int league, float fill, int index, int count)
     {
         Saved(0, progress, afterStory);
@@ -177,14 +177,14 @@ public class BattlesTests : GameTest
     [Fact]
     public void StoryEndsIntoRandomAfterStoryBattlesWithGrowingGold()
     {
-        GameData data = Saved(0, progress: 7);
+        GameData data = Saved(0, progress: 18);
         TournamentAdapterStatic.IncreaseGameProgress(1);
-        Assert.Equal((8, -1), (data.CurrentProgress, data.AfterStoryProgress));
+        Assert.Equal((19, -1), (data.CurrentProgress, data.AfterStoryProgress));
         TournamentAdapterStatic.IncreaseGameProgress(1);
-        Assert.Equal((9, 0), (data.CurrentProgress, data.AfterStoryProgress));
+        Assert.Equal((20, 0), (data.CurrentProgress, data.AfterStoryProgress));
         TournamentAdapterStatic.IncreaseGameProgress(1);
-        Assert.Equal((9, 1), (data.CurrentProgress, data.AfterStoryProgress));
-        Assert.Equal(8, TournamentAdapterStatic.GetCurrentBattleIndex());
+        Assert.Equal((20, 1), (data.CurrentProgress, data.AfterStoryProgress));
+        Assert.Equal(19, TournamentAdapterStatic.GetCurrentBattleIndex());
 
         UnityEngine.Random.InitState(3);
         Make(out TournamentAfterStoryIndexRandomizer _);
@@ -198,7 +198,7 @@ public class BattlesTests : GameTest
     public void RemoteSettingsReplaceTheStoryBattles()
     {
         Saved(0);
-        Assert.Equal(9, TournamentAsset.Instance.AllBattles.Length);
+        Assert.Equal(20, TournamentAsset.Instance.AllBattles.Length);
         RemoteSettings.SetForHost("remoteSettingsVersion", 1);
         RemoteSettings.SetForHost("battle0", "77|2||4:5|");
         RemoteSettings.SetForHost("battle1", "88|3|1|0|6:7");
@@ -224,7 +224,7 @@ public class BattlesTests : GameTest
     [Fact]
     public void TournamentLabelsShowTheCurrentBattle()
     {
-        Saved(0, progress: 7);
+        Saved(0, progress: 15);
         GameObject card = new GameObject("Card");
         card.SetActive(false);
         Text name = Label<Text, TournamentShowName>(card), gold = Label<Text, TournamentShowGold>(card);
@@ -237,12 +237,12 @@ public class BattlesTests : GameTest
         card.SetActive(true);
 
         Assert.Equal("Golden arena", name.text);
-        Assert.Equal("240", gold.text);
+        Assert.Equal("260", gold.text);
         Assert.Equal("Lead Tiberius and Publius against three champions.", story.text);
         Assert.Equal("icon03", icon.sprite.name);
         Assert.Equal(("3", "3"), (mine.text, theirs.text));
-        Assert.Equal(1f / 3, fill.fillAmount, 4);
-        Assert.Equal(("1", "3"), (index.text, count.text));
+        Assert.Equal(1f / 6, fill.fillAmount, 4);
+        Assert.Equal(("1", "6"), (index.text, count.text));
     }
 
     // ---- the arena ----
@@ -372,11 +372,11 @@ public class BattlesTests : GameTest
     [Fact]
     public void DoubleGoldForAnAdAfterAnAfterStoryBattleDoublesOnlyTheGold()
     {
-        var battle = (BattleSPCommandMatch)StoryBattle(0, 9, 0);
+        var battle = (BattleSPCommandMatch)StoryBattle(0, 20, 0);
         Kill(battle.Wariors[0][0], battle.Wariors[1][0]);
         Kill(battle.Wariors[0][0], battle.Wariors[1][1]);
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BtnDoubleGoldForAds>() != null, 400));
-        Assert.Equal((300, 9, 1), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress, GameData.GetGameData().AfterStoryProgress));
+        Assert.Equal((300, 20, 1), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress, GameData.GetGameData().AfterStoryProgress));
 
         BtnDoubleGoldForAds button = Object.FindObjectOfType<BtnDoubleGoldForAds>();
         button.OnPointerUp(null);
@@ -385,7 +385,7 @@ public class BattlesTests : GameTest
 
         GameData.Unload();
         GameData data = GameData.GetGameData();
-        Assert.Equal((600, 9, 1), (data.CurrentGold, data.CurrentProgress, data.AfterStoryProgress));
+        Assert.Equal((600, 20, 1), (data.CurrentGold, data.CurrentProgress, data.AfterStoryProgress));
         Assert.False(button.gameObject.activeSelf);
         Assert.True(GameObject.Find("Doubled") != null);
     }
