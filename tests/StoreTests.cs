@@ -237,7 +237,7 @@ public class StoreTests : GameTest
 
         BuyDificitGoldPanel panel = store.GetComponentInChildren<BuyDificitGoldPanel>();
         Assert.NotNull(panel);
-        Assert.Equal("You need 1200 more gold.", Get<Text>(panel, "_description").text);
+        Assert.Equal("You need 1200 more gold. Buy 5000 gold for 0.00 USD.", Get<Text>(panel, "_description").text);
         Assert.Equal("gold5000", Child(panel, "Buy").GetComponent<IAPButton>().productId);
         Assert.False(Child(store, "Gold5000").GetComponent<IAPButton>().enabled);
 
