@@ -746,9 +746,20 @@ public class BattlesTests : GameTest
         generate = new GameObject("Debug").AddComponent<GenerateBattle>();
         generate.DeathMatch(2);
         Assert.True(SceneIs(2));
-        Assert.Equal(4, StaticBattleGenerator.CurrentBattleParams.EnemiesCount);
+        var deathmatch = (BattleSPDeathMatch)StaticBattleGenerator.CurrentBattleParams;
+        Assert.Equal(4, deathmatch.EnemiesCount);
         EngineHost.RunFrames(150);
         Assert.Equal(2, Spawned().Length);
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            foreach (HumanCharacter enemy in Spawned().Where(h => h != deathmatch.Wariors[0] && h.CurrentHealth > 0).Take(1))
+            {
+                Kill(deathmatch.Wariors[0], enemy);
+            }
+            return StaticBattleGenerator.LastResult?.StartParams == deathmatch;
+        }, 3000));
+        Assert.True(StaticBattleGenerator.LastResult.IsPlayerAlive);
+        Assert.Equal(4, StaticBattleGenerator.LastResult.KillingCount);
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class GenerateBattle : MonoBehaviour {
 			}
 		}
 
-		StaticBattleGenerator.Start( new BattleSPCommandMatch(sceneIndex, null, characters) );
+		StaticBattleGenerator.Start( new BattleSPCommandMatch(sceneIndex, new BattleResultHandler(0, 0, 0, 0), characters) );
 	}
 	
 	public void DeathMatch(int sceneIndex = 1)	
@@ -62,6 +62,6 @@ public class GenerateBattle : MonoBehaviour {
 			characters[i].ClosedOnHuman.TryCarryObject(CarringType.ShoulderBack, RPGObjectsAsset.Instance.GetWeapon(Random.Range(0,3), WeaponType.Range));
 		}
 		
-		StaticBattleGenerator.Start( new BattleSPDeathMatch(sceneIndex, null, characters) );
+		StaticBattleGenerator.Start( new BattleSPDeathMatch(sceneIndex, new BattleResultHandler(0, 0, 0, 0), characters) );
 	}
 }
