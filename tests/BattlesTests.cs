@@ -501,7 +501,7 @@ public class BattlesTests : GameTest
         Assert.Equal((100, 0, 2, 0), (battle.ResultHandler.FragsGoldMultiplier, battle.ResultHandler.GoldForWin, battle.ResultHandler.Difficulty, battle.ResultHandler.GameProgress));
         Assert.Equal(5, battle.EnemiesCount);
         Assert.True(battle.Wariors[0].ControlledByPlayer);
-        Assert.All(battle.Wariors.Skip(1), h => Assert.Contains(h.Name, new[] { "Servius", "Sextus", "Appius", "Spurius" }));
+        Assert.All(battle.Wariors.Skip(1), h => Assert.Contains(h.Name, new[] { "Servius", "Aulus", "Gnaeus", "Sextus", "Appius", "Spurius" }));
         Assert.True(Sent("DM_Start_medium"));
     }
 
