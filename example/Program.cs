@@ -2,8 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// The start: creates the loader scene's objects, runs frames until the scene switch and prints what
-// happened. The geo-IP service is the local stand-in, answering the country given as the argument.
+// The start: creates the loader scene's objects, runs frames until the scene switch, quits as the app
+// does and prints what happened. The geo-IP service is the local stand-in, answering the country given
+// as the argument.
 public static class Program
 {
     public static int Main(string[] args)
@@ -31,6 +32,8 @@ public static class Program
                     gdpr.Accept();
                 }
             }
+            // Unity writes PlayerPrefs when the app quits, so the next start keeps the answers.
+            Application.Quit();
             Console.WriteLine("Country answered: " + country + "; GdprState: " + (GdprState)PlayerPrefs.GetInt("GdprState"));
             int loaded = SceneManager.GetActiveScene().buildIndex;
             if (loaded == 0)

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using DZ_RPG_Engine;
 using TPC_Controller.DZInteractiveObject;
@@ -28,6 +30,20 @@ public class StartTests : GameTest
         Assert.Equal(0, ActiveScene);
 
         UnityEngine.Object.FindObjectOfType<GdprDialog>().Accept();
+        Assert.True(EngineHost.RunUntil(() => ActiveScene != 0, 60));
+        Assert.Equal((int)Scene.TutorialArena, ActiveScene);
+
+        // The app quits and starts again: a new process finds only the files that were written.
+        Application.Quit();
+        var written = Directory.GetFiles(Application.persistentDataPath).ToDictionary(f => f, File.ReadAllBytes);
+        EngineHost.Reset();
+        foreach (var file in written)
+        {
+            File.WriteAllBytes(file.Key, file.Value);
+        }
+        typeof(SceneSwitcher).GetField("_sceneToSwitchTo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, (Scene)0);
+        Application.internetReachability = NetworkReachability.NotReachable;
+        LoaderScene.Build();
         Assert.True(EngineHost.RunUntil(() => ActiveScene != 0, 60));
         Assert.Equal((int)Scene.TutorialArena, ActiveScene);
     }

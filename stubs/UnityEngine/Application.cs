@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Application (not Unity's code): paths, platform and device facts that a
-// host or test may set, OpenURL and Quit recorded for the host; RuntimePlatform, SystemLanguage and
-// NetworkReachability enums with the values the game names.
+// host or test may set, OpenURL and Quit recorded for the host (Quit writes PlayerPrefs, as Unity does on
+// quitting); RuntimePlatform, SystemLanguage and NetworkReachability enums with the values the game names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,6 +79,7 @@ namespace UnityEngine
         {
             QuitRequested = true;
             Debug.Log("Application.Quit");
+            PlayerPrefs.Save();
         }
 
         // Host side: the app goes to the background / comes back (OnApplicationPause and OnApplicationFocus

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.PlayerPrefs (not Unity's code): int/float/string values by key, kept in
-// the file PlayerPrefs.json under Application.persistentDataPath (read on first use, written by Save).
+// the file PlayerPrefs.json under Application.persistentDataPath (read on first use, written by Save and
+// when the app quits).
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
