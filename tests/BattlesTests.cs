@@ -117,6 +117,12 @@ public class BattlesTests : GameTest
         switcher.GdprReady = true;
     }
 
+    // A click on a shipped prefab's own button.
+    private static void Click(Component root, string path)
+    {
+        root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
     private static bool SceneIs(int index)
     {
         return EngineHost.RunUntil(() => SceneManager.GetActiveScene().buildIndex == index, 300);
@@ -131,9 +137,12 @@ public class BattlesTests : GameTest
         Make(out StartTournamentButton button, "Fight");
         button.OnClick();
         BoostersWindow window = Object.FindObjectOfType<BoostersWindow>();
-        Assert.NotNull(window);
+        Click(window, "Window/Close");
+        EngineHost.Step();
+        Assert.True(window == null);
 
-        window.GoToFightInvoke();
+        button.OnClick();
+        Click(Object.FindObjectOfType<BoostersWindow>(), "Window/Fight");
         Assert.True(SceneIs(1));
 
         var battle = Assert.IsType<BattleSPCommandMatch>(StaticBattleGenerator.CurrentBattleParams);
@@ -631,7 +640,7 @@ public class BattlesTests : GameTest
         Assert.True(Booster(BoostersTypes.block).transform.Find("Completed").gameObject.activeSelf);
         Assert.Null(Object.FindObjectOfType<BoosterForAdsBtn>());
 
-        Object.FindObjectOfType<BoostersWindow>().GoToFightInvoke();
+        Click(Object.FindObjectOfType<BoostersWindow>(), "Window/Fight");
         Assert.True(SceneIs(1));
         EngineHost.RunFrames(70);
         Human player = Body(((BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams).Wariors[0][0]);
@@ -660,13 +669,13 @@ public class BattlesTests : GameTest
         Assert.NotNull(Object.FindObjectOfType<InAppsManager>());
 
         BoostersWindow window = Object.FindObjectOfType<BoostersWindow>();
-        window.CloseWindowIvoke();
+        Click(window, "Window/Close");
         Assert.True(closed && window.transform.Find("Window/ClosePanel").gameObject.activeSelf);
-        window.GoToFightInvoke();
+        Click(window, "Window/Fight");
         Assert.True(fought);
         Assert.Equal((1.2f, 1f), (BoostersControllerOnSingleBtl.AttackMultiplier, BoostersControllerOnSingleBtl.BlockMultiplier));
         Assert.Equal(0, PlayerPrefs.GetInt("BoostersTypeattack", 0));
-        window.CloseWindowIvoke();
+        Click(window, "Window/ClosePanel/Ok");
         EngineHost.Step();
         Assert.True(window == null);
     }
