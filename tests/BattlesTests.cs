@@ -418,7 +418,7 @@ public class BattlesTests : GameTest
         Assert.Equal("25", dialog.GoldCostText.text);
         Assert.True(Sent("Death_Window_Open_1"));
 
-        dialog.ForGold();
+        Click(dialog, "ForGold");
         Assert.True(EngineHost.RunUntil(() => dialog == null, 60));
         HumanCharacter player = battle.Wariors[0][0];
         Assert.Equal(player.MaxHealth, player.CurrentHealth);
@@ -441,13 +441,13 @@ public class BattlesTests : GameTest
         ReviveCharacterDialog dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
         Assert.True(dialog.ForAdsButton.gameObject.activeSelf);
 
-        dialog.ForGold();
+        Click(dialog, "ForGold");
         Assert.Equal(15, InAppsManager.difficitGold);
         Assert.True(InAppsManager.showDificitGoldMessage);
         Assert.NotNull(Object.FindObjectOfType<InAppsManager>());
         Assert.True(player.CurrentHealth <= 0);
 
-        dialog.ForAd();
+        Click(dialog, "ForAds");
         Assert.True(EngineHost.RunUntil(() => dialog == null, 60));
         Assert.Equal(player.MaxHealth, player.CurrentHealth);
         Assert.True(Sent("Death_Window_Ads_1_1"));
@@ -461,7 +461,7 @@ public class BattlesTests : GameTest
         dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
         Assert.False(dialog.ForAdsButton.gameObject.activeSelf);
 
-        dialog.OnRejected();
+        Click(dialog, "Refuse");
         Assert.False(StaticBattleGenerator.LastResult.IsPlayerAlive);
         Assert.True(Sent("Death_Window_Close_1") && Sent("Story_Lose_1"));
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("DefeatPanel(Clone)") != null, 300));
