@@ -376,6 +376,9 @@ public class BattlesTests : GameTest
         Assert.Equal(0.3f, Time.timeScale);
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("VictoryPanel(Clone)") != null, 300));
         Assert.False(GameObject.Find("HUD").transform.Find("Counters").gameObject.activeSelf);
+        EngineHost.Step();
+        Click(GameObject.Find("VictoryPanel(Clone)").transform, "Menu");
+        Assert.True(SceneIs((int)Scene.MainMenu));
     }
 
     [Fact]
@@ -466,6 +469,9 @@ public class BattlesTests : GameTest
         Assert.True(Sent("Death_Window_Close_1") && Sent("Story_Lose_1"));
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("DefeatPanel(Clone)") != null, 300));
         Assert.Equal((10, 0), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress));
+        EngineHost.Step();
+        Click(GameObject.Find("DefeatPanel(Clone)").transform, "Menu");
+        Assert.True(SceneIs((int)Scene.MainMenu));
     }
 
     // ---- J29 deathmatch setup, J30 the deathmatch ----
