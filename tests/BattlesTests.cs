@@ -694,7 +694,7 @@ public class BattlesTests : GameTest
         StoryBattle(0, 0);
         GameEndController end = Object.FindObjectOfType<GameEndController>();
         end.TogglePause();
-        Object.FindObjectOfType<GamePauseBackBtn>().Back();
+        Click(end, "PausePanel(Clone)/Buttons/Back");
         EngineHost.Step();
         Assert.Null(Object.FindObjectOfType<GamePauseBackBtn>());
 
@@ -709,9 +709,13 @@ public class BattlesTests : GameTest
     public void LeavingADeathmatchFromPauseCostsTheBet()
     {
         Deathmatch(100, 40);
-        Object.FindObjectOfType<GameEndController>().TogglePause();
+        GameEndController end = Object.FindObjectOfType<GameEndController>();
+        end.TogglePause();
         Object.FindObjectOfType<GamePauseMenuBtn>().OnPointerUp(null);
         Assert.False(GameObject.Find("Buttons") != null);
+        Click(end, "PausePanel(Clone)/LeaveDmConfirm/No");
+        Assert.True(GameObject.Find("Buttons") != null && GameObject.Find("LeaveDmConfirm") == null);
+        Object.FindObjectOfType<GamePauseMenuBtn>().OnPointerUp(null);
         Object.FindObjectOfType<GamePauseLeaveDmConfirmBtn>().OnPointerClick(null);
         Assert.True(SceneIs((int)Scene.MainMenu));
         Assert.Equal(60, GameData.GetGameData().CurrentGold);
