@@ -689,14 +689,19 @@ public class BattlesTests : GameTest
     // ---- J34 pause ----
 
     [Fact]
-    public void PauseOpensAndClosesAndItsMenuButtonLeavesTheStoryBattle()
+    public void PauseStopsTheFightAndItsMenuButtonLeavesTheStoryBattle()
     {
-        StoryBattle(0, 0);
+        var battle = (BattleSPCommandMatch)StoryBattle(0, 0);
+        HumanAdapter clock = Body(battle.Wariors[0][0]).ObjTransform.GetComponent<HumanAdapter>();
         GameEndController end = Object.FindObjectOfType<GameEndController>();
         end.TogglePause();
+        float paused = clock.UndeadDelay;
+        EngineHost.RunFrames(120);
+        Assert.Equal((0f, paused), (Time.timeScale, clock.UndeadDelay));
         Click(end, "PausePanel(Clone)/Buttons/Back");
-        EngineHost.Step();
+        EngineHost.RunFrames(120);
         Assert.Null(Object.FindObjectOfType<GamePauseBackBtn>());
+        Assert.True(Time.timeScale == 1f && clock.UndeadDelay < paused);
 
         end.TogglePause();
         Object.FindObjectOfType<AnalyticEventMenuFromPause>().OnPointerUp(null);
