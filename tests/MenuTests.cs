@@ -334,26 +334,18 @@ public class MenuTests : GameTest
         Assert.Equal(level, PlayerPrefs.GetInt("QualitySettings"));
     }
 
-    // A battle scene's GameEndController with its end panels and the rate-app dialog prefab
-    // (a root holding the dialog and its five stars); the battle finishes and the win panel comes.
+    // A battle scene's GameEndController with its end panels and the shipped rate-app dialog prefab;
+    // the battle finishes and the win panel comes.
     private static int RateDialogsAfterBattle(bool alive)
     {
         Make(out GameEndController end);
         SetField(end, "_vctrPanelPrefub", new GameObject("Victory").transform);
         SetField(end, "_deadPanelPrefub", new GameObject("Defeat").transform);
-        end.RateAppDialogPrefab = new GameObject("RateDialog");
-        var dialog = new GameObject("Dialog").AddComponent<RateAppDialog>();
-        dialog.transform.SetParent(end.RateAppDialogPrefab.transform);
-        dialog.LayoutStars = new GameObject("Stars");
-        dialog.LayoutStars.transform.SetParent(dialog.transform);
-        for (int i = 0; i < 5; i++)
-        {
-            new GameObject("Star").AddComponent<Image>().transform.SetParent(dialog.LayoutStars.transform);
-        }
+        end.RateAppDialogPrefab = Resources.Load<GameObject>("Battle/RateAppDialog");
         EngineHost.Step();
         BattleGenerator.StaticBattleGenerator.Finish(new BattleGenerator.BattleResult(new BattleGenerator.BattleTutorial(), alive, 3));
         EngineHost.RunFrames(240);
-        int count = GameObject.FindObjectsOfType<RateAppDialog>().Length - 1;
+        int count = GameObject.FindObjectsOfType<RateAppDialog>().Length;
         UnityEngine.Object.Destroy(end.gameObject);
         EngineHost.Step();
         typeof(BattleGenerator.StaticBattleGenerator).GetField("_lastResult", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -365,12 +357,11 @@ public class MenuTests : GameTest
     {
         GameData.GetGameData().CurrentProgress = 14;
         Assert.Equal(1, RateDialogsAfterBattle(true));
-        RateAppDialog dialog = GameObject.FindObjectsOfType<RateAppDialog>().Single(d => d.transform.parent.name == "RateDialog(Clone)");
-        dialog.StarActive = new Sprite();
-        dialog.Preview(3);
+        RateAppDialog dialog = GameObject.FindObjectOfType<RateAppDialog>();
+        dialog.transform.Find("Stars/Star3").GetComponent<EventTrigger>().OnPointerDown(null);
         Assert.Equal(new[] { true, true, true, false, false }, dialog.LayoutStars.GetComponentsInChildren<Image>().Select(i => i.sprite == dialog.StarActive));
 
-        dialog.Rate(4);
+        dialog.transform.Find("Stars/Star4").GetComponent<Button>().onClick.Invoke();
         EngineHost.Step();
         Assert.Equal("market://details?id=" + Application.identifier, Application.OpenedUrls.Single());
         Assert.Equal(1, PlayerPrefs.GetInt("AppRated"));
@@ -398,14 +389,13 @@ public class MenuTests : GameTest
     [Fact]
     public void RateAppDialogCloses()
     {
-        GameObject root = new GameObject("RateDialog");
-        var dialog = new GameObject("Dialog").AddComponent<RateAppDialog>();
-        dialog.transform.SetParent(root.transform);
+        GameData.GetGameData().CurrentProgress = 20;
+        Assert.Equal(1, RateDialogsAfterBattle(true));
+        RateAppDialog dialog = GameObject.FindObjectOfType<RateAppDialog>();
+        dialog.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
         EngineHost.Step();
-        dialog.Close();
-        EngineHost.Step();
-        Assert.True(root == null);
-        Assert.Equal(new[] { "Rating_Open_Story_0", "Rating_Close_Story_0" }, UnityEngine.Analytics.Analytics.RecordedEvents.Select(e => e.name));
+        Assert.True(dialog == null);
+        Assert.Equal(new[] { "Rating_Open_Story_20", "Rating_Close_Story_20" }, UnityEngine.Analytics.Analytics.RecordedEvents.Select(e => e.name).Where(n => n.StartsWith("Rating_")));
     }
 
     [Fact]
