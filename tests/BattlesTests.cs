@@ -117,6 +117,12 @@ public class BattlesTests : GameTest
         switcher.GdprReady = true;
     }
 
+    // A click on a shipped prefab's own button.
+    private static void Click(Component root, string path)
+    {
+        root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
     private static bool SceneIs(int index)
     {
         return EngineHost.RunUntil(() => SceneManager.GetActiveScene().buildIndex == index, 300);
@@ -131,9 +137,12 @@ public class BattlesTests : GameTest
         Make(out StartTournamentButton button, "Fight");
         button.OnClick();
         BoostersWindow window = Object.FindObjectOfType<BoostersWindow>();
-        Assert.NotNull(window);
+        Click(window, "Window/Close");
+        EngineHost.Step();
+        Assert.True(window == null);
 
-        window.GoToFightInvoke();
+        button.OnClick();
+        Click(Object.FindObjectOfType<BoostersWindow>(), "Window/Fight");
         Assert.True(SceneIs(1));
 
         var battle = Assert.IsType<BattleSPCommandMatch>(StaticBattleGenerator.CurrentBattleParams);
@@ -367,6 +376,9 @@ public class BattlesTests : GameTest
         Assert.Equal(0.3f, Time.timeScale);
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("VictoryPanel(Clone)") != null, 300));
         Assert.False(GameObject.Find("HUD").transform.Find("Counters").gameObject.activeSelf);
+        EngineHost.Step();
+        Click(GameObject.Find("VictoryPanel(Clone)").transform, "Menu");
+        Assert.True(SceneIs((int)Scene.MainMenu));
     }
 
     [Fact]
@@ -409,7 +421,7 @@ public class BattlesTests : GameTest
         Assert.Equal("25", dialog.GoldCostText.text);
         Assert.True(Sent("Death_Window_Open_1"));
 
-        dialog.ForGold();
+        Click(dialog, "ForGold");
         Assert.True(EngineHost.RunUntil(() => dialog == null, 60));
         HumanCharacter player = battle.Wariors[0][0];
         Assert.Equal(player.MaxHealth, player.CurrentHealth);
@@ -432,13 +444,13 @@ public class BattlesTests : GameTest
         ReviveCharacterDialog dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
         Assert.True(dialog.ForAdsButton.gameObject.activeSelf);
 
-        dialog.ForGold();
+        Click(dialog, "ForGold");
         Assert.Equal(15, InAppsManager.difficitGold);
         Assert.True(InAppsManager.showDificitGoldMessage);
         Assert.NotNull(Object.FindObjectOfType<InAppsManager>());
         Assert.True(player.CurrentHealth <= 0);
 
-        dialog.ForAd();
+        Click(dialog, "ForAds");
         Assert.True(EngineHost.RunUntil(() => dialog == null, 60));
         Assert.Equal(player.MaxHealth, player.CurrentHealth);
         Assert.True(Sent("Death_Window_Ads_1_1"));
@@ -452,11 +464,14 @@ public class BattlesTests : GameTest
         dialog = Object.FindObjectOfType<ReviveCharacterDialog>();
         Assert.False(dialog.ForAdsButton.gameObject.activeSelf);
 
-        dialog.OnRejected();
+        Click(dialog, "Refuse");
         Assert.False(StaticBattleGenerator.LastResult.IsPlayerAlive);
         Assert.True(Sent("Death_Window_Close_1") && Sent("Story_Lose_1"));
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("DefeatPanel(Clone)") != null, 300));
         Assert.Equal((10, 0), (GameData.GetGameData().CurrentGold, GameData.GetGameData().CurrentProgress));
+        EngineHost.Step();
+        Click(GameObject.Find("DefeatPanel(Clone)").transform, "Menu");
+        Assert.True(SceneIs((int)Scene.MainMenu));
     }
 
     // ---- J29 deathmatch setup, J30 the deathmatch ----
@@ -631,7 +646,7 @@ public class BattlesTests : GameTest
         Assert.True(Booster(BoostersTypes.block).transform.Find("Completed").gameObject.activeSelf);
         Assert.Null(Object.FindObjectOfType<BoosterForAdsBtn>());
 
-        Object.FindObjectOfType<BoostersWindow>().GoToFightInvoke();
+        Click(Object.FindObjectOfType<BoostersWindow>(), "Window/Fight");
         Assert.True(SceneIs(1));
         EngineHost.RunFrames(70);
         Human player = Body(((BattleSPCommandMatch)StaticBattleGenerator.CurrentBattleParams).Wariors[0][0]);
@@ -660,13 +675,13 @@ public class BattlesTests : GameTest
         Assert.NotNull(Object.FindObjectOfType<InAppsManager>());
 
         BoostersWindow window = Object.FindObjectOfType<BoostersWindow>();
-        window.CloseWindowIvoke();
+        Click(window, "Window/Close");
         Assert.True(closed && window.transform.Find("Window/ClosePanel").gameObject.activeSelf);
-        window.GoToFightInvoke();
+        Click(window, "Window/Fight");
         Assert.True(fought);
         Assert.Equal((1.2f, 1f), (BoostersControllerOnSingleBtl.AttackMultiplier, BoostersControllerOnSingleBtl.BlockMultiplier));
         Assert.Equal(0, PlayerPrefs.GetInt("BoostersTypeattack", 0));
-        window.CloseWindowIvoke();
+        Click(window, "Window/ClosePanel/Ok");
         EngineHost.Step();
         Assert.True(window == null);
     }
@@ -674,14 +689,19 @@ public class BattlesTests : GameTest
     // ---- J34 pause ----
 
     [Fact]
-    public void PauseOpensAndClosesAndItsMenuButtonLeavesTheStoryBattle()
+    public void PauseStopsTheFightAndItsMenuButtonLeavesTheStoryBattle()
     {
-        StoryBattle(0, 0);
+        var battle = (BattleSPCommandMatch)StoryBattle(0, 0);
+        HumanAdapter clock = Body(battle.Wariors[0][0]).ObjTransform.GetComponent<HumanAdapter>();
         GameEndController end = Object.FindObjectOfType<GameEndController>();
         end.TogglePause();
-        Object.FindObjectOfType<GamePauseBackBtn>().Back();
-        EngineHost.Step();
+        float paused = clock.UndeadDelay;
+        EngineHost.RunFrames(120);
+        Assert.Equal((0f, paused), (Time.timeScale, clock.UndeadDelay));
+        Click(end, "PausePanel(Clone)/Buttons/Back");
+        EngineHost.RunFrames(120);
         Assert.Null(Object.FindObjectOfType<GamePauseBackBtn>());
+        Assert.True(Time.timeScale == 1f && clock.UndeadDelay < paused);
 
         end.TogglePause();
         Object.FindObjectOfType<AnalyticEventMenuFromPause>().OnPointerUp(null);
@@ -694,9 +714,13 @@ public class BattlesTests : GameTest
     public void LeavingADeathmatchFromPauseCostsTheBet()
     {
         Deathmatch(100, 40);
-        Object.FindObjectOfType<GameEndController>().TogglePause();
+        GameEndController end = Object.FindObjectOfType<GameEndController>();
+        end.TogglePause();
         Object.FindObjectOfType<GamePauseMenuBtn>().OnPointerUp(null);
         Assert.False(GameObject.Find("Buttons") != null);
+        Click(end, "PausePanel(Clone)/LeaveDmConfirm/No");
+        Assert.True(GameObject.Find("Buttons") != null && GameObject.Find("LeaveDmConfirm") == null);
+        Object.FindObjectOfType<GamePauseMenuBtn>().OnPointerUp(null);
         Object.FindObjectOfType<GamePauseLeaveDmConfirmBtn>().OnPointerClick(null);
         Assert.True(SceneIs((int)Scene.MainMenu));
         Assert.Equal(60, GameData.GetGameData().CurrentGold);
