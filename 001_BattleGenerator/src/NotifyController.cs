@@ -46,8 +46,11 @@ public class NotifyController : MonoBehaviour {
 
     private void DisableNotification() {
 
-        // Replaces the whole in-memory list with the times stored in PlayerPrefs.
-        LoadNotication();
+        // Builds the in-memory list from the times stored in PlayerPrefs once; later calls keep
+        // what was set or cancelled since.
+        if (listNotification == null) {
+            LoadNotication();
+        }
 
         foreach (AppNotification.RuntimeNotification notificaton in listNotification) {
             // The type's integer value is the platform notification id, so sending and cancelling
@@ -166,6 +169,9 @@ public class NotifyController : MonoBehaviour {
         foreach (AppNotification.RuntimeNotification notia in list) {
             listNotification.Remove(notia);
         }
+
+        PlayerPrefs.DeleteKey(string.Format("TimeNotify_{0}", notificationType));
+        PlayerPrefs.Save();
     }
 
     public static AppNotification.RuntimeNotification GetNotificationStatic(NotificationType notificationType) {
