@@ -37,6 +37,21 @@ public class KeyboardBackButton : MonoBehaviour
 
     void OnDisable()
     {
-        _currentActiveButton = _previousActiveButton;
+        if (_currentActiveButton == this)
+        {
+            _currentActiveButton = _previousActiveButton;
+        }
+        else
+        {
+            // A button below the newest one leaves the chain: the one above it takes its predecessor.
+            for (var button = _currentActiveButton; button != null; button = button._previousActiveButton)
+            {
+                if (button._previousActiveButton == this)
+                {
+                    button._previousActiveButton = _previousActiveButton;
+                    break;
+                }
+            }
+        }
     }
 }
