@@ -65,7 +65,7 @@ public class ArmoryTabElement : MonoBehaviour
         LeanTween.moveX(gameObject.GetComponent<RectTransform>(), 166f, 0.1f);
     }
 
-    private void OnDestroy()
+    private void OnDisable()
     {
         var instance = ArmoryManager.Instance;
 
