@@ -206,6 +206,23 @@ public class ArmoryTests : GameTest
         Assert.Equal(new[] { 0f, 30f, 0f }, s.FilterTabs.Select(t => t.anchoredPosition.y));
     }
 
+    // Closing and reopening the armory leaves each category tab listening once to each event.
+    [Fact]
+    public void ReopenedArmoryTabsListenOnce()
+    {
+        ArmoryScene s = new ArmoryScene().Open();
+        s.Root.SetActive(false);
+        s.Root.SetActive(true);
+        s.Root.SetActive(false);
+
+        foreach (string e in new[] { "OnOneHandEvent", "OnTwoHandEvent", "OnShieldEvent", "OnArmorEvent" })
+        {
+            Assert.Null(Get<Delegate>(s.Manager, e));
+        }
+        s.Root.SetActive(true);
+        Assert.Equal(4, Get<Delegate>(s.Manager, "OnTwoHandEvent").GetInvocationList().Length);
+    }
+
     // ChangeArmoryState raises only the state's event and has the card list show that category.
     [Theory]
     [InlineData(ItemType.oneHand, "Legionary Sword")]

@@ -240,6 +240,31 @@ public class MenuTests : GameTest
         Assert.Equal(new[] { "Popup", "Window" }, pressed);
     }
 
+    // A button closed while a newer one is open leaves the chain: Escape stays with the newest,
+    // and once that closes, goes to the oldest still open.
+    [Fact]
+    public void KeyboardBackSkipsAButtonClosedBelowTheNewest()
+    {
+        var pressed = new List<string>();
+        foreach (string name in new[] { "Window", "Dialog", "Popup" })
+        {
+            Make(out Button button, name);
+            button.onClick.AddListener(() => pressed.Add(name));
+            button.gameObject.AddComponent<KeyboardBackButton>();
+        }
+        EngineHost.Step();
+
+        GameObject.Find("Dialog").SetActive(false);
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        GameObject.Find("Popup").SetActive(false);
+        Input.SetKey(KeyCode.Escape, false);
+        EngineHost.Step();
+        Input.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        Assert.Equal(new[] { "Popup", "Window" }, pressed);
+    }
+
     private static AudioMixerGroup Mixer()
     {
         return new AudioMixerGroup { audioMixer = new AudioMixer() };
@@ -418,6 +443,28 @@ public class MenuTests : GameTest
         Application.SetPausedForHost(false);
         Assert.Empty(LocalNotification.Scheduled);
         Assert.NotNull(NotifyController.GetNotificationStatic(NotificationType.adsInApp));
+    }
+
+    // Focus lost and regained without a pause (a system dialog) keeps a reminder set since the
+    // last pause; a reminder cancelled after it was stored stays cancelled on return and restart.
+    [Fact]
+    public void NotificationsSetOrCancelledSinceTheLastPauseSurviveFocusAndRestart()
+    {
+        NotifyController.SetNotificationStatic(NotificationType.starterPackInApp, 600);
+        EngineHost.Step();
+        Application.SetPausedForHost(true);
+        Application.SetPausedForHost(false);
+        NotifyController.CancelNotificationStatic(NotificationType.starterPackInApp);
+        NotifyController.SetNotificationStatic(NotificationType.adsInApp, 3600);
+        GameObject controller = GameObject.Find("NotificationController");
+        controller.SendMessage("OnApplicationFocus", false);
+        controller.SendMessage("OnApplicationFocus", true);
+        Assert.NotNull(NotifyController.GetNotificationStatic(NotificationType.adsInApp));
+        Assert.Null(NotifyController.GetNotificationStatic(NotificationType.starterPackInApp));
+
+        UnityEngine.Object.Destroy(controller);
+        EngineHost.Step();
+        Assert.Null(NotifyController.GetNotificationStatic(NotificationType.starterPackInApp));
     }
 
     [Fact]
