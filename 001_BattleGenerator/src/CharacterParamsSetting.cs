@@ -24,7 +24,7 @@ public class CharacterParamsSetting : MonoBehaviour
     private ParamType _type;
     private const int _limit = 30;
     private int _multiplier = 100;
-    private ParameterState _currentState;
+    private ParameterState? _currentState;
     private Button _button;
 
     private void OnEnable()

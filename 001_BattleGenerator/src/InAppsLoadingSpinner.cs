@@ -24,6 +24,10 @@ public class InAppsLoadingSpinner : MonoBehaviour
     public void StartSpin()
     {
         _spinner.gameObject.SetActive(true);
+        if (_spinCoroutine != null)
+        {
+            StopCoroutine(_spinCoroutine);
+        }
         _spinCoroutine = StartCoroutine(Spin());
     }
 

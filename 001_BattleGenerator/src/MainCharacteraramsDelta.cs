@@ -45,6 +45,7 @@ public class MainCharacteraramsDelta : MonoBehaviour
     private void OnDisable()
     {
         GameData.OnSaved -= SetSaved;
+        CancelInvoke("GetCurrent");
     }
 
     /// <summary>

@@ -58,7 +58,7 @@ public class ProgressBar : MonoBehaviour
     private void UpdateNotMarquee()
     {
         var progressItem = (int) (Progress * _images.Length);
-        progressItem = Mathf.Clamp(progressItem, 0, _images.Length - 1);
+        progressItem = Mathf.Clamp(progressItem, 0, _images.Length);
 
         if (progressItem == _currentProgress)
         {
