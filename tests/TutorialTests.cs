@@ -157,6 +157,21 @@ public class TutorialTests : CharacterTest
     }
 
     [Fact]
+    public void KillStepStaysWhenTheEnemyKillsThePlayer()
+    {
+        Arena arena = new Arena(a => a.Chain.Kill);
+        Assert.True(EngineHost.RunUntil(() => arena.Ui.Joystick.activeSelf, 300));
+        DZ_RPG_Engine.HumanCharacter player = arena.Player.GetComponent<AdapterRPGtoTPC.HumanAdapter>().HumanRPGObject;
+        player.CurrentHealth = 0.5f;
+
+        Assert.True(EngineHost.RunUntil(() => player.CurrentHealth <= 0f, 60 * 60));
+        EngineHost.RunFrames(400);
+        Assert.True(arena.Chain.Kill.gameObject.activeSelf);
+        Assert.False(arena.Chain.Final.gameObject.activeSelf);
+        Assert.False(Sent("Tutorial_Step_Finish"));
+    }
+
+    [Fact]
     public void FinalCutsceneControllerTakesThePlayerOffTheControlsAndWalksHim()
     {
         Arena arena = new Arena(a => MakeStep<TutorialStep>("Idle", out _));

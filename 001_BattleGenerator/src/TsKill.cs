@@ -72,6 +72,11 @@ public class TSKill : BattleGenerator.Tutorial.TutorialStep
 
     private void OnKillingHum(HumanCharacter humanCharacter, HumanCharacter character)
     {
+        if (character != _enemyCharacter)
+        {
+            return;
+        }
+
         MediatorUnityAnalytics.SendEvent("Tutorial_Step_Finish", AnalyticEventOnBtnUp.dictionryForAnalityc);
         StartCoroutine(SlowMoKillCoroutine());
     }
