@@ -10,9 +10,9 @@ namespace BattleGenerator.Tutorial
 		Transform _player;
 		HumanCharacter _enemie;
 
-		protected override void Start ()
+		protected override void OnStepStart ()
 		{
-			base.Start ();
+			base.OnStepStart ();
 
 			_enemie = new HumanCharacter(Vector3.zero, default(Quaternion), 0, 10, 80);
 			_enemie.ClosedOnHuman.TryCarryObject(CarringType.RightHand, RPGObjectsAsset.Instance.GetWeapon(5, WeaponType.Melee));
@@ -23,7 +23,7 @@ namespace BattleGenerator.Tutorial
 			io.ObjTransform.GetComponent<AICharacterAdapter>().enabled = false;
 		}
 
-			public override void UpdateStep (float deltaTime)
+			protected override void OnStepUpdate (float deltaTime)
 			{
 			if(_player == null)
 			{
@@ -43,7 +43,7 @@ namespace BattleGenerator.Tutorial
 			
 			if(_enemie.CurrentHealth<=0)
 			{
-				CompliteStep(true);
+				StepCompleted();
 			}
 		}
 	}
