@@ -154,7 +154,7 @@ public class InAppsManager : MonoBehaviour
     {
         if (product != null)
         {
-            Sprite sprite = new Sprite();
+            Sprite sprite = null;
             int goldRewardValue = 0;
             switch (product.definition.id)
             {
