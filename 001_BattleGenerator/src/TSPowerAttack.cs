@@ -193,7 +193,10 @@ public class TSPowerAttack : TutorialStep
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        _enemyCharacter.MaxHealth = _enemieMaxHealth;
-        _enemyCharacter.CurrentHealth = _enemieMaxHealth;
+        if (_enemyCharacter != null)
+        {
+            _enemyCharacter.MaxHealth = _enemieMaxHealth;
+            _enemyCharacter.CurrentHealth = _enemieMaxHealth;
+        }
     }
 }
