@@ -54,7 +54,8 @@ namespace BattleGenerator.Tutorial
 
         protected override void OnStepFinished()
         {
-            MediatorUnityAnalytics.SendEvent("CutScene2_Skip", AnalyticEventOnBtnUp.dictionryForAnalityc);
+            if (_timer < _duration)
+                MediatorUnityAnalytics.SendEvent("CutScene2_Skip", AnalyticEventOnBtnUp.dictionryForAnalityc);
             
             GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Clear();
             GladiatorMainMenu.MainMenuManager.WindowPrefubsStack.Push(_preloadedPanel);
