@@ -25,7 +25,7 @@ public class BtnForComixSkiping : MonoBehaviour, IPointerUpHandler
 
 	void InitStart()
 	{
-		_stratTime = 1f;
+		_stratTime = Time.unscaledTime;
 	}
 	
 	void Awake()
@@ -73,7 +73,7 @@ public class BtnForComixSkiping : MonoBehaviour, IPointerUpHandler
 		
 		_pressCount = _pressCount + 1;
 
-		if(_pressCount < 2)
+		if(_pressCount < 2 && transform.parent.GetComponentInChildren<Animator>())
 		{
 			transform.parent.GetComponentInChildren<Animator>().SetFloat("speed", 10);
 		}
