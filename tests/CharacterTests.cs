@@ -202,6 +202,23 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
+    public void J12_JumpAtAWallHangsFromTheTopOfItsLedge()
+    {
+        CameraRig();
+        GameObject wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 2f);
+        wall.transform.position = new Vector3(0f, 1.5f, 1.6f);
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        EngineHost.RunFrames(5);
+
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonDown("Jump");
+        Assert.True(EngineHost.RunUntil(() => player.Data.CurrentAnimationType == TPC_Animator.AnimationType.climbingHumanUpFromStay, 60));
+        // The hang: 1.5 below the ledge top at y 3, half a metre out from the wall face at z 0.6.
+        Assert.Equal(1.5f, player.ObjTransform.position.y, 2);
+        Assert.Equal(0.1f, player.ObjTransform.position.z, 2);
+    }
+
+    [Fact]
     public void J13_SwingHurtsByTheDamageRulesBlockLowersItAndTheLastHitKills()
     {
         Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);

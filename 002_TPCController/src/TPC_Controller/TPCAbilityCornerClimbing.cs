@@ -71,7 +71,7 @@ namespace TPC_Controller
 
 			characterLoockVector = Vector3.ProjectOnPlane(-wallNormal, -gravityVector).normalized;
 
-			cornerPoint = Vector3.Distance(Vector3.Project(hitUpPoint, gravityVector), Vector3.Project(hitDawnPoint, gravityVector)) * gravityVector + hitDawnPoint;
+			cornerPoint = Vector3.Project(hitUpPoint - hitDawnPoint, gravityVector) + hitDawnPoint;
 
 			return true;
 		}
