@@ -87,7 +87,7 @@ namespace TPC_Controller
 				distanceToSurface = maxLength;
 			}
 
-			if (_tpcData.isFootsOnGround && distanceToSurface != 0)
+			if (_tpcData.isFootsOnGround && distanceToSurface != 0 && checkedHit.collider != null)
 			{
 				_tpcData.TransformTPC.position = Vector3.MoveTowards(_tpcData.TransformTPC.position, checkedHit.point, alignSpeed * Mathf.Clamp(_tpcData.TargetVelocity.magnitude, 1, 1000));
 			}
