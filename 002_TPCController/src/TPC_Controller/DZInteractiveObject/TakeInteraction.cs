@@ -40,7 +40,7 @@ namespace TPC_Controller.DZInteractiveObject
             }
             Vector3 targetPos = (SubmessiveObject as TakebleObject).ObjTransform.position;
             targetPos = Vector3.ProjectOnPlane(targetPos, _masterData.TransformTPC.up);
-            Vector3 toTarget = targetPos - _masterData.TransformTPC.position;
+            Vector3 toTarget = targetPos - Vector3.ProjectOnPlane(_masterData.TransformTPC.position, _masterData.TransformTPC.up);
             _masterData.autoMoveTarget = new AutoMoveTarget((SubmessiveObject as TakebleObject).ObjTransform, 0.8f, 0.2f, 1, 2 + toTarget.magnitude / 2f);
             _masterData.autoMoveTarget.OnComplite += AutoMoveCompeted;
         }
