@@ -165,7 +165,7 @@ namespace TPC_Controller
 				else
 					_tpcData.MoveAxis.ForwardAxis = speedMultyplyer;
 			}
-			else if (vectorToTarget.normalized.z > 0.8 && vectorToTarget.sqrMagnitude > currentDist * 1.2f)
+			else if (vectorToTarget.normalized.z > 0.8 && vectorToTarget.magnitude > currentDist * 1.2f)
 			{
 				_tpcData.MoveAxis.ForwardAxis = speedMultyplyer;
 			}
