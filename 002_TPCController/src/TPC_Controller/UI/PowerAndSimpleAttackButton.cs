@@ -72,7 +72,12 @@ namespace TPC_Controller.UI
 
         protected override void BtnUp(PointerEventData data)
         {
-            if (TPCStaticActionListner.TPCHuman == null) return;
+            if (TPCStaticActionListner.TPCHuman == null)
+            {
+                _isPressed = false;
+
+                return;
+            }
 
             if (_pressedTime <= 0.2f)
             {
