@@ -27,6 +27,8 @@ namespace TPC_Controller.UI
 
         protected override void BtnDown(PointerEventData data)
         {
+            if (TPCStaticActionListner.TPCHuman == null) return;
+
             if (TPCStaticActionListner.TPCHuman.Actions.Attacks.StartPrepering != null)
             {
                 TPCStaticActionListner.TPCHuman.Actions.Attacks.StartPrepering.StartAction();
