@@ -381,6 +381,19 @@ public class BattlesTests : GameTest
         Assert.True(SceneIs((int)Scene.MainMenu));
     }
 
+    // A deadly blow from no character (a loose blade) takes the enemy off the count, with no frag.
+    [Fact]
+    public void TeamMatchCountsADeathWithoutAKillerAsNoFrag()
+    {
+        var battle = (BattleSPCommandMatch)StoryBattle(0, 1);
+        Human victim = Body(battle.Wariors[1][0]);
+        InteractiveObject blade = SpawnerRPGObjects.Spawn(RPGObjectsAsset.Instance.GetWeapon(1));
+
+        new DamageInteraction(null, new DamageParameters(blade, 1000f, Vector3.forward, victim.ObjTransform.position), Body(battle.Wariors[0][1]), victim).Start();
+        EngineHost.Step();
+        Assert.Equal(("1", "0"), (Text("Enemies"), Text("Frags")));
+    }
+
     [Fact]
     public void DoubleGoldForAnAdAfterAnAfterStoryBattleDoublesOnlyTheGold()
     {

@@ -224,6 +224,23 @@ public class CharacterTests : CharacterTest
         Assert.Equal(DataTPC.RagdollState.dead, npc.Data.CurrentRagdollState);
     }
 
+    // A deadly blow whose source is no character (a loose blade) still kills: no killer is named.
+    [Fact]
+    public void J13_BlowFromNoCharacterKillsWithoutAKiller()
+    {
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+        HumanCharacter killer = playerData, victim = null;
+        HumanAdapter.OnKillingHum = (k, v) => { killer = k; victim = v; };
+        InteractiveObject blade = SpawnerRPGObjects.Spawn(CatalogueWeapon(1));
+
+        new DamageInteraction(null, new DamageParameters(blade, 1000f, Vector3.forward, npc.ObjTransform.position), player, npc).Start();
+        EngineHost.RunFrames(5);
+
+        Assert.Null(killer);
+        Assert.Same(npcData, victim);
+        Assert.Equal(DataTPC.RagdollState.dead, npc.Data.CurrentRagdollState);
+    }
+
     [Fact]
     public void J14_PlayerLocksOnTheNearEnemyAndTheBarsShowHealthAndStamina()
     {

@@ -33,7 +33,7 @@ public class KillEnemiesProgressTracker : QuestSystem.ProgressTracker {
         int playerFraction = TPCStaticActionListner.TPCHuman.ObjTransform.GetComponent<HumanAdapter>().HumanRPGObject.FractionMask;
         bool isAlly = character.FractionMask == playerFraction;
 
-        if (character.ControlledByPlayer == false && source.ControlledByPlayer && isAlly == false) {
+        if (character.ControlledByPlayer == false && source != null && source.ControlledByPlayer && isAlly == false) {
             _enemiesKilled++;
         }
     }

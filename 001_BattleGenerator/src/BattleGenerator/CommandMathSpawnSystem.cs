@@ -91,7 +91,7 @@ namespace BattleGenerator
                 return;
             }
 
-            if (source.ControlledByPlayer)
+            if (source != null && source.ControlledByPlayer)
             {
                 StaticBattleGenerator.CurrentFragsCount++;
             }

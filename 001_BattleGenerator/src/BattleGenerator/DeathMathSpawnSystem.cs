@@ -77,7 +77,7 @@ namespace BattleGenerator
             {
                 _spawnedWariors.Remove(humTransform);
                 StaticBattleGenerator.CurrentEnemiesCount--;
-                if (source.ControlledByPlayer)
+                if (source != null && source.ControlledByPlayer)
                 {
                     StaticBattleGenerator.CurrentFragsCount++;
                 }

@@ -272,7 +272,7 @@ namespace AdapterRPGtoTPC
                         {
                             OnKillingHum(RPGGOTransformsManager.GetRPGGO((interaction as DamageInteraction).Damag.Source.ObjTransform) as DZ_RPG_Engine.HumanCharacter, _humanRPGObject);
                         }
-                        if ((RPGGOTransformsManager.GetRPGGO((interaction as DamageInteraction).Damag.Source.ObjTransform) as DZ_RPG_Engine.HumanCharacter).ControlledByPlayer ||
+                        if ((RPGGOTransformsManager.GetRPGGO((interaction as DamageInteraction).Damag.Source.ObjTransform) as DZ_RPG_Engine.HumanCharacter)?.ControlledByPlayer == true ||
                             _humanRPGObject.ControlledByPlayer)
                         {
                             CameraShowingInterestingEvents.OnHumanKilling(_humanIntrObj.ObjTransform);
