@@ -66,7 +66,7 @@ namespace AdapterRPGtoTPC
         {
             get
             {
-                if (_humanIntrObjCached == null)
+                if (_humanIntrObjCached == null && _humanRPGObject != null)
                 {
                     _humanIntrObjCached = InteractiveObject.Get(transform) as TPC_Controller.DZInteractiveObject.Human;
                     if (_humanIntrObjCached != null)
