@@ -21,6 +21,7 @@ public class HiderInTime : MonoBehaviour
 
     public void restore()
     {
+        StopAllCoroutines();
         GetComponent<WeaponHide>().turned = true;
     }
 }

@@ -19,7 +19,7 @@ public class HidingMachineBehaviour : StateMachineBehaviour
     {
         Debug.Log("OnStateExit");
         GameObject mesh = GameObject.Find(meshName);
-        // A hide still waiting on its delay will clear turned after this restore.
+        // Restoring also cancels a hide still waiting on its delay.
         mesh.GetComponent<HiderInTime>().restore();
     }
 
