@@ -113,6 +113,33 @@ public class CharacterRuleTests : CharacterTest
         }
     }
 
+    // A blow of 2 taken whole by a block: only the animated weapon block plays the sword reaction.
+    [Theory]
+    [InlineData("sword", true)]
+    [InlineData("attack", false)]
+    [InlineData("cloth", false)]
+    public void WholeBlockedBlowPlaysTheSwordReactionOnlyForTheAnimatedWeaponBlock(string block, bool reaction)
+    {
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        Human npc = Spawn(Fighter(new Vector3(0f, 0f, 1f), 180f, false, 2));
+        MeleeWeapon sword = new MeleeWeapon(2f, 1f, 1f, 0.5f, 40f, 3f, null);
+        sword.CurrentBlockPower = 3f;
+        if (block == "cloth")
+        {
+            new BlockInteraction(npc, new TPC_Controller.DZInteractiveObject.ClothArmor(0, 3f)).Start();
+        }
+        else
+        {
+            new BlockInteraction(npc, sword, block == "sword").Start();
+        }
+        DamageParameters blow = new DamageParameters(player, 2f, Vector3.forward, Vector3.zero);
+
+        new DamageInteraction(new AttackInteraction(player, sword, TPCActionAttack.AttackTypes.toLeft), blow, player, npc);
+
+        Assert.Equal(0f, blow.ValueDamag);
+        Assert.Equal(reaction, npc.Data.CurrentAnimationType == TPC_Animator.AnimationType.blockBySwordReaction);
+    }
+
     // Nothing in the game fills an object's available carrying types, so the test gives the sword
     // of GetPosibleCarrings' own example the hands and the body.
     [Fact]
