@@ -295,6 +295,33 @@ public class CharacterTests : CharacterTest
         Assert.Null(better.CarredBy);
     }
 
+    // The panel opened after the player came: once the player took the better sword, a worse one
+    // on the ground gets no button.
+    [Fact]
+    public void J15_PanelOpenedAfterThePlayerOffersNoWorseSwordThanTheTakenOne()
+    {
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        EngineHost.RunFrames(2);
+        GameObject buttonTemplate = new GameObject("UseButton");
+        buttonTemplate.AddComponent<UnityEngine.UI.Button>();
+        buttonTemplate.AddComponent<TPC_Controller.UI.UseObjectButton>();
+        Make(out TPC_Controller.UI.PanelUseObjects panel, "PanelUseObjects");
+        typeof(TPC_Controller.UI.PanelUseObjects).GetField("_btnPrefub", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, buttonTemplate.transform);
+        Weapon better = CatalogueWeapon(7);
+        better.Position = new Vector3(0f, 0f, 0.6f);
+        SpawnerRPGObjects.Spawn(better);
+        EngineHost.RunFrames(70);
+        panel.GetComponentsInChildren<TPC_Controller.UI.UseObjectButton>().Single().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineHost.RunFrames(60);
+        Assert.Single(Holds(player));
+
+        Weapon worse = CatalogueWeapon(0);
+        worse.Position = new Vector3(0f, 0f, 0.6f);
+        SpawnerRPGObjects.Spawn(worse);
+        EngineHost.RunFrames(70);
+        Assert.Empty(panel.GetComponentsInChildren<TPC_Controller.UI.UseObjectButton>());
+    }
+
     [Fact]
     public void J16_UnarmedNpcTakesTheWeaponOnTheGroundThenAttacksAnEnemyInSight()
     {

@@ -33,8 +33,8 @@ namespace TPC_Controller
 				}
 			}
 			
-			_human.OnAddActiveInteraction += OnAddInteraction;
-			_human.OnRemoveActiveInteraction += OnRemoveInterection;
+			_human.OnAddActiveInteraction += AddInteraction;
+			_human.OnRemoveActiveInteraction += RemoveInteraction;
 		}
 
 		void OnDestroy()
@@ -53,8 +53,8 @@ namespace TPC_Controller
 				}
 			}
 
-			_human.OnAddActiveInteraction -= OnAddInteraction;
-			_human.OnRemoveActiveInteraction -= OnRemoveInterection;
+			_human.OnAddActiveInteraction -= AddInteraction;
+			_human.OnRemoveActiveInteraction -= RemoveInteraction;
 			_human = null;
 		}
 		
@@ -88,6 +88,21 @@ namespace TPC_Controller
 			if(OnRemoveAction!=null)
 			{
 				OnRemoveAction(action);
+			}
+		}
+
+		void AddInteraction(Interaction intr)
+		{
+			if(OnAddInteraction!=null)
+			{
+				OnAddInteraction(intr);
+			}
+		}
+		void RemoveInteraction(Interaction intr)
+		{
+			if(OnRemoveInterection!=null)
+			{
+				OnRemoveInterection(intr);
 			}
 		}
 	}
