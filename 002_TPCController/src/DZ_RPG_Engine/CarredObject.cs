@@ -148,7 +148,7 @@ namespace DZ_RPG_Engine
         /// <summary>
         /// Defaults to 86400, the number of seconds in a day.
         /// </summary>
-        private float _savingTime = TimeSpan.SecondsPerDay;
+        private float _savingTime = 86400;
         private float _confidenseLevel = 1f;
     }
 
