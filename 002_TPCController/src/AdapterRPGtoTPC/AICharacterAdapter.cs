@@ -185,6 +185,7 @@ namespace AdapterRPGtoTPC
                                     atackJob1.Target = intrObj.ObjTransform;
                                     atackJob1.AttackDist = _attackDist;
                                     _aiController.ActiveJob = atackJob1;
+                                    currJob = atackJob1;
                                 }
                             }
                         }
