@@ -29,13 +29,13 @@ namespace DZ_RPG_Engine
                 if(_instance == null)
                 {
                     _instance = Resources.Load<RPGObjectsAsset>("RPGObjectsAsset");
+                    if (_instance == null)
+                        _instance = ScriptableObject.CreateInstance<RPGObjectsAsset>();
                     // Subscribed only on first access, because _instance stays set afterwards.
                     RemoteSettings.Updated += HandleRemoteUpdate;
                     // Applies Remote Settings already cached. Categories without a count key keep
                     // the loaded asset's arrays.
                     HandleRemoteUpdate();
-                    if (_instance == null)
-                        _instance = ScriptableObject.CreateInstance<RPGObjectsAsset>();
                 }
                 return _instance;
             }
