@@ -241,6 +241,23 @@ public class CharacterTests : CharacterTest
         Assert.Equal(DataTPC.RagdollState.dead, npc.Data.CurrentRagdollState);
     }
 
+    // A deadly blow whose source is no character (a loose blade) still kills: no killer is named.
+    [Fact]
+    public void J13_BlowFromNoCharacterKillsWithoutAKiller()
+    {
+        Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
+        HumanCharacter killer = playerData, victim = null;
+        HumanAdapter.OnKillingHum = (k, v) => { killer = k; victim = v; };
+        InteractiveObject blade = SpawnerRPGObjects.Spawn(CatalogueWeapon(1));
+
+        new DamageInteraction(null, new DamageParameters(blade, 1000f, Vector3.forward, npc.ObjTransform.position), player, npc).Start();
+        EngineHost.RunFrames(5);
+
+        Assert.Null(killer);
+        Assert.Same(npcData, victim);
+        Assert.Equal(DataTPC.RagdollState.dead, npc.Data.CurrentRagdollState);
+    }
+
     [Fact]
     public void J14_PlayerLocksOnTheNearEnemyAndTheBarsShowHealthAndStamina()
     {
@@ -293,6 +310,33 @@ public class CharacterTests : CharacterTest
         Assert.DoesNotContain(Holds(player), h => h.SubmessiveObject == ground);
         Assert.Null(ground.ObjTransform.parent);
         Assert.Null(better.CarredBy);
+    }
+
+    // The panel opened after the player came: once the player took the better sword, a worse one
+    // on the ground gets no button.
+    [Fact]
+    public void J15_PanelOpenedAfterThePlayerOffersNoWorseSwordThanTheTakenOne()
+    {
+        Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
+        EngineHost.RunFrames(2);
+        GameObject buttonTemplate = new GameObject("UseButton");
+        buttonTemplate.AddComponent<UnityEngine.UI.Button>();
+        buttonTemplate.AddComponent<TPC_Controller.UI.UseObjectButton>();
+        Make(out TPC_Controller.UI.PanelUseObjects panel, "PanelUseObjects");
+        typeof(TPC_Controller.UI.PanelUseObjects).GetField("_btnPrefub", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, buttonTemplate.transform);
+        Weapon better = CatalogueWeapon(7);
+        better.Position = new Vector3(0f, 0f, 0.6f);
+        SpawnerRPGObjects.Spawn(better);
+        EngineHost.RunFrames(70);
+        panel.GetComponentsInChildren<TPC_Controller.UI.UseObjectButton>().Single().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        EngineHost.RunFrames(60);
+        Assert.Single(Holds(player));
+
+        Weapon worse = CatalogueWeapon(0);
+        worse.Position = new Vector3(0f, 0f, 0.6f);
+        SpawnerRPGObjects.Spawn(worse);
+        EngineHost.RunFrames(70);
+        Assert.Empty(panel.GetComponentsInChildren<TPC_Controller.UI.UseObjectButton>());
     }
 
     [Fact]
