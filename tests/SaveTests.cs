@@ -72,7 +72,7 @@ public class SaveTests : GameTest
             data.CurrentGold = 50;
             data.CurrentProgress = 60;
             Assert.Equal(50, gold);
-            Assert.Equal(60, rating);
+            Assert.Equal(45, rating);
             Assert.Equal(45, data.CurrentProgress);
 
             GameData.Clear();

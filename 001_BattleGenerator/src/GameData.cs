@@ -101,13 +101,14 @@ public class GameData
         }
         set
         {
+            value = Mathf.Clamp(value, 0, 45);
             if (_currentProgress != value)
             {
                 if (OnRaitingChanged != null)
                     OnRaitingChanged(value);
             }
 
-            _currentProgress = Mathf.Clamp(value, 0, 45);
+            _currentProgress = value;
         }
     }
 
