@@ -290,6 +290,7 @@ public class GameData
                 {
                     _instance = new GameData();
                     MessagesManager.ShowDialog(string.Empty, XLocalization.Get("errorSavingMessage"));
+                    fs.Close();
                     _instance.Save();
                 }
                 else
