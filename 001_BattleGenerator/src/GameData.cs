@@ -374,7 +374,6 @@ public class GameData
                     ex is System.IO.EndOfStreamException ||
                     ex is System.IO.IOException)
                 {
-                    _instance = new GameData();
                     MessagesManager.ShowDialog(string.Empty, XLocalization.Get("errorSavingMessage"));
                 }
                 else
