@@ -126,8 +126,10 @@ public class MenuTests : GameTest
         SetField(menu, "_fightPit", panels[1]);
         SetField(menu, "_armory", panels[2]);
         SetField(menu, "_preferences", panels[3]);
+        GameData.GetGameData().CurrentGold = 500;
         go.SetActive(true);
         Assert.Same(menu, MainMenuManager.Instance);
+        Assert.Equal(500, GameData.GetGameData().CurrentGold);
 
         Action[] handlers = { menu.OnMainMenu, menu.OnFightPit, menu.OnArmory, menu.OnPreferences };
         for (int i = 0; i < 4; i++)

@@ -18,7 +18,6 @@ public class MainMenuManager : MonoBehaviour
 	{
 		Instance = this;
 
-		GameData.GetGameData().CurrentGold += 10000009;
 		GameData.GetGameData().Save();
 		CharacterUpdate();
 	}
