@@ -68,6 +68,7 @@ public class LoaderTests : GameTest
     [InlineData(GdprState.Rejected, "JP", true, GdprState.NotEuCountry)]
     [InlineData(GdprState.Accepted, "IT", true, GdprState.Accepted)]
     [InlineData(GdprState.NotEuCountry, null, true, GdprState.Accepted)]
+    [InlineData(GdprState.NotEuCountry, "DE", false, GdprState.Rejected)]
     [InlineData(GdprState.Accepted, "de", true, GdprState.NotEuCountry)]
     public void GdprStateFollowsTheSavedStateAndTheGeoAnswer(GdprState saved, string country, bool ready, GdprState after)
     {

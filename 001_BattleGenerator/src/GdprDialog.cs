@@ -21,9 +21,14 @@ public class GdprDialog : MonoBehaviour {
        switch (state)
         {
             case GdprState.Accepted:
-            case GdprState.NotEuCountry:
                 geo.OnCountryApproved += CountryApproved;
                 geo.OnGDPRCountryDetected += Accept;
+                geo.OnFailedDetectCountry += Accept;
+                break;
+
+            case GdprState.NotEuCountry:
+                geo.OnCountryApproved += CountryApproved;
+                geo.OnGDPRCountryDetected += CountryRejected;
                 geo.OnFailedDetectCountry += Accept;
                 break;
 
