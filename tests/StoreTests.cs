@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using BattleGenerator;
@@ -355,6 +356,29 @@ public class StoreTests : GameTest
         Assert.True(panel == null);
     }
 
+    [Fact]
+    public void AdCooldownOutlivesALanguageChange()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            InAppsManager store = OpenStore();
+            Click(store.GetComponentInChildren<InAppsAdReward>(), "Watch");
+            Click(store, "Close");
+
+            // The player switches the device to Thai before the next opening.
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            InAppsAdReward reward = OpenStore().GetComponentInChildren<InAppsAdReward>();
+            Assert.InRange(reward.BenchmarkTimer, DateTime.Now.AddHours(3).AddMinutes(-1), DateTime.Now.AddHours(3));
+            Assert.Equal(AdButtonState.TimerActive, reward.CurrentAdButtonState);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
     [Theory]
     [InlineData(1, 10)]
     [InlineData(3, 300)]
@@ -380,7 +404,7 @@ public class StoreTests : GameTest
         }
         if (cause == "timer")
         {
-            PlayerPrefs.SetString("RewardTimerID", DateTime.Now.AddHours(1).ToString());
+            PlayerPrefs.SetString("RewardTimerID", DateTime.Now.AddHours(1).ToString(CultureInfo.InvariantCulture));
         }
         InAppsAdReward reward = OpenStore().GetComponentInChildren<InAppsAdReward>();
         if (cause == "internet")

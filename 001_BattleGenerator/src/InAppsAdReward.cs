@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -64,11 +65,11 @@ public class InAppsAdReward : MonoBehaviour
 
         if (PlayerPrefs.GetString(_rewardTimerID) == string.Empty)
         {
-            String date = DateTime.Now.ToString();
+            String date = DateTime.Now.ToString(CultureInfo.InvariantCulture);
             PlayerPrefs.SetString(_rewardTimerID, date);
         }
 
-        _benchmarkTimer = Convert.ToDateTime(PlayerPrefs.GetString(_rewardTimerID));
+        _benchmarkTimer = Convert.ToDateTime(PlayerPrefs.GetString(_rewardTimerID), CultureInfo.InvariantCulture);
 
         if (_benchmarkTimer < DateTime.Now)
         {
@@ -158,7 +159,7 @@ public class InAppsAdReward : MonoBehaviour
 
         _benchmarkTimer = DateTime.Now;
         _benchmarkTimer = _benchmarkTimer.AddHours(timerMaxHours);
-        String time = _benchmarkTimer.ToString();
+        String time = _benchmarkTimer.ToString(CultureInfo.InvariantCulture);
         PlayerPrefs.SetString(_rewardTimerID, time);
 
         //Устанавливаем нотификатор
