@@ -9,7 +9,7 @@ public class AdsEventAdapter
     {
         _onAdCompleted = onAdCompleted;
         AdsManager.Instance.ShowRewardedVideo(OnAdComplited, currentPlacementIDs);
-        _addWaiting = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(@"AdWaitingUI\CanvasAddWaiting"));
+        _addWaiting = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AdWaitingUI/CanvasAddWaiting"));
     }
 
     public static void ClearEvent()

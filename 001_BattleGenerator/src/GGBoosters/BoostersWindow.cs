@@ -24,7 +24,7 @@ namespace GGBoosters
 
         public static void Show(System.Action onGoToFightClick, System.Action onCloseClick = null)
         {
-            Instantiate(Resources.Load<GameObject>("Boosters\\CanvasBoosters"));
+            Instantiate(Resources.Load<GameObject>("Boosters/CanvasBoosters"));
             _onCloseClick = onCloseClick;
             _onGoToFightClick = onGoToFightClick;
         }
