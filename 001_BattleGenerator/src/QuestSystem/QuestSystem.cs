@@ -34,7 +34,11 @@ namespace QuestSystem
         private void Awake()
         {
             if (Instance == null) Instance = this;
-            else Destroy(this);
+            else
+            {
+                Destroy(this);
+                return;
+            }
 
             Init();
         }
