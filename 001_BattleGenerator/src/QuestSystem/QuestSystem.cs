@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -223,7 +224,7 @@ namespace QuestSystem
 
         private void SaveFirstLaunch()
         {
-            string forSave = firstLaunch.ToString();
+            string forSave = firstLaunch.ToString(CultureInfo.InvariantCulture);
 
             PlayerPrefs.SetString(firstLaunchTimeKey, forSave);
         }
@@ -242,7 +243,7 @@ namespace QuestSystem
             }
 
             // On parse failure firstLaunch becomes DateTime.MinValue.
-            if(!DateTime.TryParse(forLoad, out firstLaunch))
+            if(!DateTime.TryParse(forLoad, CultureInfo.InvariantCulture, DateTimeStyles.None, out firstLaunch))
             {
                 Debug.LogError("Can't load first launch time");
             }
