@@ -40,7 +40,7 @@ namespace QuestSystem
             var isSuccess = true;
             foreach (var questId in QuestIds)
             {
-                if (QuestSystem.Instance.GetRegularQuest(questId) == null)
+                if (!QuestSystem.Instance.GetAllRegularQuests().Any(x => x.ID == questId))
                 {
                     isSuccess = false;
                     Debug.LogError(string.Format("{0} quest requred incorrect quest {1} to complete for activation", gameObject.name, questId));
