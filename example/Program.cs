@@ -23,7 +23,9 @@ public static class Program
             int frames = 0;
             while (SceneManager.GetActiveScene().buildIndex == 0 && frames < 600)
             {
+                // Frames come at 60 a second, as on a device, while the geo lookup runs beside them.
                 EngineHost.Step();
+                System.Threading.Thread.Sleep(16);
                 frames++;
                 if (gdpr.Dialog.activeSelf)
                 {

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using DZ_RPG_Engine;
 using PlayFab;
 using UnityEngine;
@@ -44,12 +48,22 @@ public class LoaderTests : GameTest
 
     private static GdprState SavedGdpr => (GdprState)PlayerPrefs.GetInt("GdprState");
 
+    // The geo answer arrives on a later frame, once the service has answered: frames run until then.
+    private static void RunUntilAnswered(GdprDialog gdpr)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!gdpr.Switcher.GdprReady && !gdpr.Dialog.activeSelf && clock.Elapsed.TotalSeconds < 10)
+        {
+            EngineHost.Step();
+        }
+    }
+
     [Fact]
     public void GdprDialogAsksInTheEuAndAcceptUnblocksTheLoader()
     {
         _geo.CountryCode = "DE";
         GdprDialog gdpr = MakeGdpr(out SceneSwitcher switcher);
-        EngineHost.RunFrames(2);
+        RunUntilAnswered(gdpr);
 
         Assert.True(gdpr.Dialog.activeSelf);
         Assert.False(switcher.GdprReady);
@@ -58,6 +72,35 @@ public class LoaderTests : GameTest
         gdpr.Dialog.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(GdprState.Accepted, SavedGdpr);
         Assert.True(switcher.GdprReady);
+    }
+
+    [Fact]
+    public void SlowGeoServiceLeavesTheFramesRunning()
+    {
+        // A service that takes the request and answers nothing until it is let go, then hangs up.
+        var slow = new TcpListener(IPAddress.Loopback, 0);
+        slow.Start();
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port);
+        var letGo = new ManualResetEventSlim();
+        bool waitedOut = false;
+        Task service = Task.Run(() =>
+        {
+            using (TcpClient client = slow.AcceptTcpClient())
+            {
+                waitedOut = !letGo.Wait(3000);
+            }
+            slow.Stop();
+        });
+        GdprDialog gdpr = MakeGdpr(out SceneSwitcher switcher);
+        EngineHost.RunFrames(10);
+        Assert.False(waitedOut);
+        Assert.False(gdpr.Dialog.activeSelf);
+
+        letGo.Set();
+        service.Wait();
+        RunUntilAnswered(gdpr);
+        Assert.True(gdpr.Dialog.activeSelf);
+        Assert.False(switcher.GdprReady);
     }
 
     [Theory]
@@ -75,7 +118,7 @@ public class LoaderTests : GameTest
         PlayerPrefs.SetInt("GdprState", (int)saved);
         _geo.CountryCode = country;
         GdprDialog gdpr = MakeGdpr(out SceneSwitcher switcher);
-        EngineHost.RunFrames(2);
+        RunUntilAnswered(gdpr);
 
         Assert.Equal(ready, switcher.GdprReady);
         Assert.Equal(!ready, gdpr.Dialog.activeSelf);

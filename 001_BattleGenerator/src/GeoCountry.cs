@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Net;
 using System.IO;
 using System.Text;
@@ -49,23 +50,27 @@ public class GeoCountry : MonoBehaviour
                                                                       "CY",
                                                                       "MT"};
 
-    private void Start()
+    private IEnumerator Start()
     {
         // With no network it reports failure without sending a request.
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             if (OnFailedDetectCountry != null) OnFailedDetectCountry();
-            return;
+            yield break;
         }
+
+        var request = WebRequest.Create("http://ip-api.com/json");
+        request.Method = "GET";
+        request.ContentType = "application/json; charset=utf-8";
+        // The request runs off the main thread; frames go on until the service answers or the
+        // request times out.
+        var pending = request.GetResponseAsync();
+        while (!pending.IsCompleted)
+            yield return null;
 
         try
         {
-            var request = WebRequest.Create("http://ip-api.com/json");
-            request.Method = "GET";
-            request.ContentType = "application/json; charset=utf-8";
-            // GetResponse blocks the calling thread until the service answers or the request times
-            // out.
-            WebResponse response = request.GetResponse();
+            WebResponse response = pending.Result;
 
             GeoData valuesLoadedJson = null;
 
@@ -95,7 +100,7 @@ public class GeoCountry : MonoBehaviour
                     {
                         if (OnFailedDetectCountry != null) OnFailedDetectCountry();
                         Debug.LogError("Unsuccessful geo data request: " + json);
-                        return;
+                        yield break;
                     }
 
                     Debug.Log("User's Country: \"" + valuesLoadedJson.Country + "\"; Query: \"" + valuesLoadedJson.IpAddress + "\"");
@@ -106,7 +111,7 @@ public class GeoCountry : MonoBehaviour
             if (valuesLoadedJson == null)
             {
                 if (OnFailedDetectCountry != null) OnFailedDetectCountry();
-                return;
+                yield break;
             }
 
             if (GDPRCountries.Contains(valuesLoadedJson.CountryCode))
