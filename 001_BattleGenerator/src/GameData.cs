@@ -101,13 +101,14 @@ public class GameData
         }
         set
         {
+            value = Mathf.Clamp(value, 0, 45);
             if (_currentProgress != value)
             {
                 if (OnRaitingChanged != null)
                     OnRaitingChanged(value);
             }
 
-            _currentProgress = Mathf.Clamp(value, 0, 45);
+            _currentProgress = value;
         }
     }
 
@@ -289,6 +290,7 @@ public class GameData
                 {
                     _instance = new GameData();
                     MessagesManager.ShowDialog(string.Empty, XLocalization.Get("errorSavingMessage"));
+                    fs.Close();
                     _instance.Save();
                 }
                 else
@@ -372,7 +374,6 @@ public class GameData
                     ex is System.IO.EndOfStreamException ||
                     ex is System.IO.IOException)
                 {
-                    _instance = new GameData();
                     MessagesManager.ShowDialog(string.Empty, XLocalization.Get("errorSavingMessage"));
                 }
                 else
