@@ -311,24 +311,8 @@ public class EffectsTests : CharacterTest
         animator.SetStateForHost(0, "Fight", 0f, "armed");
         EngineHost.Step();
         Assert.True(meshRenderer.enabled);
-    }
 
-    // The marked state left before its hide delay: the weapon stays shown.
-    [Fact]
-    public void WeaponMeshStaysShownWhenTheMarkedStateEndsBeforeTheHideDelay()
-    {
-        Make(out Animator animator, "fighter");
-        GameObject mesh = new GameObject("shield mesh");
-        SkinnedMeshRenderer meshRenderer = mesh.AddComponent<SkinnedMeshRenderer>();
-        WeaponHide weaponHide = mesh.AddComponent<WeaponHide>();
-        Set(weaponHide, "animator", animator);
-        Set(weaponHide, "tag", "armed");
-        mesh.AddComponent<HiderInTime>();
-        HidingMachineBehaviour hiding = ScriptableObject.CreateInstance<HidingMachineBehaviour>();
-        Set(hiding, "t", 0.5f);
-        Set(hiding, "meshName", "shield mesh");
-        animator.AddBehaviourForHost("Throw", hiding);
-
+        // The marked state left before its hide delay: the weapon stays shown.
         animator.SetStateForHost(0, "Throw", 0f, "armed");
         EngineHost.RunFrames(10);
         animator.SetStateForHost(0, "Fight", 0f, "armed");
