@@ -181,7 +181,7 @@ public class ArmoryTests : GameTest
         ArmoryScene.ResetStatics();
     }
 
-    // J18: the screen opens on one-handed weapons at the last unlocked card (the owned sword),
+    // The screen opens on one-handed weapons at the last unlocked card (the owned sword),
     // next steps to a locked card, a category tab and a filter tab change the list and slide.
     [Fact]
     public void BrowsingTheArmory()
@@ -294,7 +294,7 @@ public class ArmoryTests : GameTest
         Assert.Equal("1|2|4|item_two_hand_4|50", ItemManagerAsset.Instance.AllItems.Single().Serialize());
     }
 
-    // J19: buying takes the price, saves the item as owned, equips it and counts it.
+    // Buying takes the price, saves the item as owned, equips it and counts it.
     [Fact]
     public void BuyingAnItem()
     {
@@ -342,7 +342,7 @@ public class ArmoryTests : GameTest
         Assert.Equal(deficit, InAppsManager.difficitGold);
     }
 
-    // J20: an owned item's card offers Equip; equipping it puts it in its slot on the saved
+    // An owned item's card offers Equip; equipping it puts it in its slot on the saved
     // character, the shield beside the sword, armour on the body.
     [Fact]
     public void EquippingOwnedItems()
@@ -375,7 +375,7 @@ public class ArmoryTests : GameTest
         Assert.Equal(expected, weapon.ConvertToItemType());
         Assert.Equal(ItemType.armor, RPGObjectsAsset.Instance.GetCloth(0).ConvertToItemType());
     }
-    // J22: each + adds a point at (value - 9) x 100 gold to the pending total; confirm pays and
+    // Each + adds a point at (value - 9) x 100 gold to the pending total; confirm pays and
     // saves; the stats card moves the armory camera to the stats view and back when it closes.
     [Fact]
     public void UpgradingStats()
@@ -457,7 +457,7 @@ public class ArmoryTests : GameTest
         Assert.False(s.Strength.GetComponent<Button>().interactable);
     }
 
-    // J21: the menu character is the saved character with its sword in hand; a drag turns it,
+    // The menu character is the saved character with its sword in hand; a drag turns it,
     // releasing lets it turn back; the strength bar shows an unsaved rise.
     [Fact]
     public void MenuCharacterSpawnsTurnsAndShowsItsStats()
@@ -493,7 +493,7 @@ public class ArmoryTests : GameTest
         Assert.Equal(new Color(0, 0.5f, 0, 1), current.color);
     }
 
-    // J20 on the menu character: equipping a shield, then new armour, keeps the sword in the right
+    // On the menu character: equipping a shield, then new armour, keeps the sword in the right
     // hand and replaces the old armour, on the model and in the saved character.
     [Fact]
     public void EquippingOnTheMenuCharacterKeepsTheSword()

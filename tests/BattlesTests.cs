@@ -16,8 +16,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 using static Reflect;
 
-// Battles: the story tournament (J27), boosters (J28), deathmatch setup (J29), the deathmatch and team
-// match (J30, J31), the battle's end (J32), revive (J33), pause (J34), debug launchers (J35).
+// Battles: the story tournament, boosters, deathmatch setup, the deathmatch and team
+// match, the battle's end, revive, pause, debug launchers.
 public class BattlesTests : GameTest
 {
     // What the arena scene (build index 1..3) holds; the loader scene (0) is built by the test.
@@ -128,7 +128,7 @@ public class BattlesTests : GameTest
         return EngineHost.RunUntil(() => SceneManager.GetActiveScene().buildIndex == index, 300);
     }
 
-    // ---- J27 story tournament ----
+    // ---- story tournament ----
 
     [Fact]
     public void TournamentButtonStartsTheCurrentStoryBattleInItsArena()
@@ -349,7 +349,7 @@ public class BattlesTests : GameTest
         return GameObject.Find(name).GetComponent<Text>().text;
     }
 
-    // ---- J31 team match, J32 the battle's end ----
+    // ---- team match, the battle's end ----
 
     [Fact]
     public void TeamMatchIsWonByKillingTheEnemyTeam()
@@ -415,7 +415,7 @@ public class BattlesTests : GameTest
         Assert.True(GameObject.Find("Doubled") != null);
     }
 
-    // ---- J33 revive ----
+    // ---- revive ----
 
     private BattleSPCommandMatch PlayerKilledInFirstBattle(int gold)
     {
@@ -487,7 +487,7 @@ public class BattlesTests : GameTest
         Assert.True(SceneIs((int)Scene.MainMenu));
     }
 
-    // ---- J29 deathmatch setup, J30 the deathmatch ----
+    // ---- deathmatch setup, the deathmatch ----
 
     // The deathmatch window as the menu holds it, opened (OnEnable) once its fields are set.
     private static DeathMatchSettings DeathmatchWindow()
@@ -639,7 +639,7 @@ public class BattlesTests : GameTest
         Assert.Null(Object.FindObjectOfType<ReviveCharacterDialog>());
     }
 
-    // ---- J28 boosters ----
+    // ---- boosters ----
 
     private static BoosterBtn Booster(BoostersTypes type)
     {
@@ -699,7 +699,7 @@ public class BattlesTests : GameTest
         Assert.True(window == null);
     }
 
-    // ---- J34 pause ----
+    // ---- pause ----
 
     [Fact]
     public void PauseStopsTheFightAndItsMenuButtonLeavesTheStoryBattle()
@@ -756,7 +756,7 @@ public class BattlesTests : GameTest
         Assert.Single(Analytics.RecordedEvents, e => e.name == "Open_Story");
     }
 
-    // ---- J35 debug launchers and cheats ----
+    // ---- debug launchers and cheats ----
 
     [Fact]
     public void DebugLaunchersStartTutorialTeamMatchAndDeathmatch()
@@ -842,7 +842,7 @@ public class BattlesTests : GameTest
         Assert.NotEqual(before, after);
     }
 
-    // ---- J32 result rules ----
+    // ---- result rules ----
 
     [Theory]
     [InlineData(20, 0, false, 3, 1f, 60)]

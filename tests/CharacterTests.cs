@@ -143,7 +143,7 @@ public abstract class CharacterTest : GameTest
 public class CharacterTests : CharacterTest
 {
     [Fact]
-    public void J11_PlayerAndCatalogueNpcSpawnHoldingTheirThingsAndLeaveOnRemove()
+    public void PlayerAndCatalogueNpcSpawnHoldingTheirThingsAndLeaveOnRemove()
     {
         new GameObject("PlayerSpawnPoint").AddComponent<PlayerSpawnPoint>();
         HumanCharacter npcData = RPGObjectsAsset.Instance.Npcs[1].GetHuman(-1);
@@ -174,7 +174,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J12_StickWalksAndTurnsWithTheCameraAndJumpLeavesTheGround()
+    public void StickWalksAndTurnsWithTheCameraAndJumpLeavesTheGround()
     {
         Camera camera = CameraRig();
         CameraTurner turner = camera.transform.root.gameObject.AddComponent<CameraTurner>();
@@ -202,7 +202,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J12_JumpAtAWallHangsFromTheTopOfItsLedge()
+    public void JumpAtAWallHangsFromTheTopOfItsLedge()
     {
         CameraRig();
         GameObject wall = new GameObject("Wall");
@@ -219,7 +219,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J13_SwingHurtsByTheDamageRulesBlockLowersItAndTheLastHitKills()
+    public void SwingHurtsByTheDamageRulesBlockLowersItAndTheLastHitKills()
     {
         Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
         HumanCharacter killer = null, victim = null;
@@ -243,7 +243,7 @@ public class CharacterTests : CharacterTest
 
     // A deadly blow whose source is no character (a loose blade) still kills: no killer is named.
     [Fact]
-    public void J13_BlowFromNoCharacterKillsWithoutAKiller()
+    public void BlowFromNoCharacterKillsWithoutAKiller()
     {
         Duel(out HumanCharacter playerData, out Human player, out HumanCharacter npcData, out Human npc);
         HumanCharacter killer = playerData, victim = null;
@@ -259,7 +259,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J14_PlayerLocksOnTheNearEnemyAndTheBarsShowHealthAndStamina()
+    public void PlayerLocksOnTheNearEnemyAndTheBarsShowHealthAndStamina()
     {
         Make(out UnityEngine.UI.Image health, "HealthBar").AddComponent<HealthBar>();
         Make(out UnityEngine.UI.Image target, "TargetHealthBar").AddComponent<TargetHealthBar>();
@@ -279,7 +279,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J15_UseButtonSwapsForTheBetterSwordThenDropAndClothDresses()
+    public void UseButtonSwapsForTheBetterSwordThenDropAndClothDresses()
     {
         GameObject buttonTemplate = new GameObject("UseButton");
         buttonTemplate.AddComponent<UnityEngine.UI.Button>();
@@ -315,7 +315,7 @@ public class CharacterTests : CharacterTest
     // The panel opened after the player came: once the player took the better sword, a worse one
     // on the ground gets no button.
     [Fact]
-    public void J15_PanelOpenedAfterThePlayerOffersNoWorseSwordThanTheTakenOne()
+    public void PanelOpenedAfterThePlayerOffersNoWorseSwordThanTheTakenOne()
     {
         Human player = Spawn(Fighter(Vector3.zero, 0f, true, 1));
         EngineHost.RunFrames(2);
@@ -340,7 +340,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J16_UnarmedNpcTakesTheWeaponOnTheGroundThenAttacksAnEnemyInSight()
+    public void UnarmedNpcTakesTheWeaponOnTheGroundThenAttacksAnEnemyInSight()
     {
         HumanCharacter playerData = Fighter(new Vector3(0f, 0f, 1.6f), 180f, true, 1);
         HumanCharacter npcData = Fighter(Vector3.zero, 0f, false, 2);
@@ -362,7 +362,7 @@ public class CharacterTests : CharacterTest
     }
 
     [Fact]
-    public void J17_KillingBlowSlowsTimeAndTakesOverTheCamera()
+    public void KillingBlowSlowsTimeAndTakesOverTheCamera()
     {
         Camera camera = CameraRig();
         new GameObject("Predictor").AddComponent<PredictorHumanKillingByPlayer>();

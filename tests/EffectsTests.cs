@@ -13,7 +13,7 @@ using UnityEngine;
 using Xunit;
 using static Reflect;
 
-// J39 effects and J40 gravity.
+// Effects and gravity.
 public class EffectsTests : CharacterTest
 {
     // Objects under this inactive holder stand for prefab assets: they never run, their clones do.

@@ -12,7 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Loader scene: GDPR dialog with the geo lookup (J2), cloud save (J4), language (J7).
+// Loader scene: GDPR dialog with the geo lookup, cloud save, language.
 public class LoaderTests : GameTest
 {
     private readonly GeoIpStandInServer _geo = new GeoIpStandInServer(null);

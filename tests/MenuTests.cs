@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Menus (J5), messages (J6), settings and quality (J8), rate-app dialog (J9), notifications (J10).
+// Menus, messages, settings and quality, rate-app dialog, notifications.
 public class MenuTests : GameTest
 {
     private static void SetField(object target, string name, object value)

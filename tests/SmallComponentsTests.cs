@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J41: the small components, each doing its one thing.
+// The small components, each doing its one thing.
 public class SmallComponentsTests : GameTest
 {
     public SmallComponentsTests()

@@ -10,7 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 using static Reflect;
 
-// The in-app store (J23), restore and daily gold (J24), gold for an ad (J25), an armory item for an ad (J26).
+// The in-app store, restore and daily gold, gold for an ad, an armory item for an ad.
 public class StoreTests : GameTest
 {
     public StoreTests()
@@ -125,7 +125,7 @@ public class StoreTests : GameTest
         }
     }
 
-    // ---- J23: the store window ----
+    // ---- the store window ----
 
     [Fact]
     public void UnpaidPurchaseShowsErrorPanelAndWindowCloses()
@@ -259,7 +259,7 @@ public class StoreTests : GameTest
         Assert.True(Object.FindObjectOfType<InAppsManager>() == null);
     }
 
-    // ---- J24: restore and daily gold ----
+    // ---- restore and daily gold ----
 
     [Fact]
     public void DueStarterPackGoldIsPaidOnStart()
@@ -324,7 +324,7 @@ public class StoreTests : GameTest
         Assert.True(button.enabled);
     }
 
-    // ---- J25: gold for an ad ----
+    // ---- gold for an ad ----
 
     [Fact]
     public void WatchedAdGivesGoldThenCoolsDown()
@@ -439,7 +439,7 @@ public class StoreTests : GameTest
         Assert.False(rewarded);
     }
 
-    // ---- J26: an armory item for an ad ----
+    // ---- an armory item for an ad ----
 
     private static ItemCardBase ShortCard(int gold)
     {

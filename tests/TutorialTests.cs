@@ -11,7 +11,7 @@ using Xunit;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 using static Reflect;
 
-// J38: the tutorial arena, its step chain, hints, comics and the scene switches out of it.
+// The tutorial arena, its step chain, hints, comics and the scene switches out of it.
 public class TutorialTests : CharacterTest
 {
     private readonly Action<int> _loader;
