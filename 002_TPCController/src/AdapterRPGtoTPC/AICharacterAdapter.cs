@@ -181,11 +181,11 @@ namespace AdapterRPGtoTPC
                                 if (currJob == null ||
                                     Vector3.Distance(intrObj.ObjTransform.position, _aiController.transform.position) < Vector3.Distance(currJob.Target.position, _aiController.transform.position))
                                 {
-                                    AttackAIJob atackJob1 = new AttackAIJob(_humanRPGObject.AILevelMask);
-                                    atackJob1.Target = intrObj.ObjTransform;
-                                    atackJob1.AttackDist = _attackDist;
-                                    _aiController.ActiveJob = atackJob1;
-                                    currJob = atackJob1;
+                                    AttackAIJob attackJob = new AttackAIJob(_humanRPGObject.AILevelMask);
+                                    attackJob.Target = intrObj.ObjTransform;
+                                    attackJob.AttackDist = _attackDist;
+                                    _aiController.ActiveJob = attackJob;
+                                    currJob = attackJob;
                                 }
                             }
                         }
@@ -203,7 +203,7 @@ namespace AdapterRPGtoTPC
                 {
                     case AIState.CheckWeapon:
                         {
-                            bool isWeapok = false;
+                            bool hasWeapon = false;
                             foreach (CarredObject carredObj in _humanRPGObject.ClosedOnHuman.AllCarringObjects)
                             {
                                 if (carredObj.UsedClosingType == CarringType.inRightHand || carredObj.UsedClosingType == CarringType.inBothHands)
@@ -213,11 +213,11 @@ namespace AdapterRPGtoTPC
                                         _attackDist = 1f + (carredObj.CarredRPGGameObject as DZ_RPG_Engine.Weapon).Length;
                                     }
 
-                                    isWeapok = true;
+                                    hasWeapon = true;
                                     break;
                                 }
                             }
-                            if (isWeapok)
+                            if (hasWeapon)
                             {
                                 _currentState = AIState.FindEnemies;
                             }
@@ -246,15 +246,15 @@ namespace AdapterRPGtoTPC
                                     }
                                     else if ((rpgObj as DZ_RPG_Engine.Weapon).Weapon_Type == DZ_RPG_Engine.WeaponType.twoHand)
                                     {
-                                        bool isTrueWay = true;
+                                        bool isLeftHandFree = true;
                                         foreach (DZ_RPG_Engine.CarredObject carredObj in _humanRPGObject.ClosedOnHuman.AllCarringObjects)
                                         {
                                             if (carredObj.UsedClosingType == CarringType.inLeftHand)
                                             {
-                                                isTrueWay = false;
+                                                isLeftHandFree = false;
                                             }
                                         }
-                                        if (isTrueWay == false)
+                                        if (isLeftHandFree == false)
                                         {
                                             continue;
                                         }
@@ -262,15 +262,15 @@ namespace AdapterRPGtoTPC
                                     }
                                     else if ((rpgObj as DZ_RPG_Engine.Weapon).Weapon_Type == DZ_RPG_Engine.WeaponType.shield)
                                     {
-                                        bool isTrueWay = true;
+                                        bool isLeftHandFree = true;
                                         foreach (DZ_RPG_Engine.CarredObject carredObj in _humanRPGObject.ClosedOnHuman.AllCarringObjects)
                                         {
                                             if (carredObj.UsedClosingType == CarringType.inLeftHand)
                                             {
-                                                isTrueWay = false;
+                                                isLeftHandFree = false;
                                             }
                                         }
-                                        if (isTrueWay == false)
+                                        if (isLeftHandFree == false)
                                         {
                                             continue;
                                         }
@@ -317,10 +317,10 @@ namespace AdapterRPGtoTPC
                                 //Если объект – человек чужой
                                 if ((rpgObj is HumanCharacter) && (rpgObj as HumanCharacter).FractionMask != _humanRPGObject.FractionMask && (rpgObj as HumanCharacter).CurrentHealth > 0)
                                 {
-                                    AttackAIJob atackJob1 = new AttackAIJob(_humanRPGObject.AILevelMask);
-                                    atackJob1.Target = intrObj.ObjTransform;
-                                    atackJob1.AttackDist = _attackDist;
-                                    _aiController.ActiveJob = atackJob1;
+                                    AttackAIJob attackJob = new AttackAIJob(_humanRPGObject.AILevelMask);
+                                    attackJob.Target = intrObj.ObjTransform;
+                                    attackJob.AttackDist = _attackDist;
+                                    _aiController.ActiveJob = attackJob;
                                     return;
                                 }
                             }
