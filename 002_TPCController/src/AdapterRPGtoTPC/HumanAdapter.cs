@@ -159,7 +159,7 @@ namespace AdapterRPGtoTPC
                 HoldInteraction holdIntr = intr as HoldInteraction;
                 if (holdIntr != null)
                 {
-                    bool isExist = true;
+                    bool mustRemove = true;
                     //Определяем – может ли быть реализовано прикрепление у новой persona.
                     DZ_RPG_Engine.RPGGameObject intrRpgGo = RPGGOTransformsManager.GetRPGGO(holdIntr.SubmessiveObject.ObjTransform);
                     foreach (DZ_RPG_Engine.CarredObject carredObj in _newHuman.ClosedOnHuman.AllCarringObjects)
@@ -170,12 +170,12 @@ namespace AdapterRPGtoTPC
                             intrRpgGo.Appearance == carredObj.CarredRPGGameObject.Appearance)
                         {
                             RPGGOTransformsManager.Add(holdIntr.SubmessiveObject.ObjTransform, carredObj.CarredRPGGameObject);
-                            isExist = false;
+                            mustRemove = false;
                             break;
                         }
                     }
 
-                    if (isExist)
+                    if (mustRemove)
                     {
                         holdIntr.Break();
                         Destroy(holdIntr.SubmessiveObject.ObjTransform.gameObject);
