@@ -57,8 +57,7 @@ namespace AdapterRPGtoTPC {
 
                 foreach (var material in _rememberedMaterials[iter])
                 {
-                    var mat = material;
-                    newMaterials.Add(mat);
+                    newMaterials.Add(material);
                 }
                 iter.sharedMaterials = newMaterials.ToArray();
                 _effectMaterials.Add(iter, iter.sharedMaterials);
