@@ -29,9 +29,9 @@ namespace AdapterRPGtoTPC
                 return;
             }
 
-            var rpgObj = _userController.LookTarget;
+            var lookTarget = _userController.LookTarget;
 
-            var humanRpg = RPGGOTransformsManager.GetRPGGO(rpgObj) as DZ_RPG_Engine.HumanCharacter;
+            var humanRpg = RPGGOTransformsManager.GetRPGGO(lookTarget) as DZ_RPG_Engine.HumanCharacter;
 
             if (humanRpg != null)
             {
