@@ -11,7 +11,6 @@ public class HidingMachineBehaviour : StateMachineBehaviour
         // The mesh is looked up by name on every enter and exit, so it must exist and carry
         // HiderInTime.
         GameObject mesh = GameObject.Find(meshName);
-        HiderInTime cm = mesh.GetComponent<HiderInTime>();
         mesh.GetComponent<HiderInTime>().hide(t);
     }
 
