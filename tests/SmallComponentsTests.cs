@@ -27,7 +27,7 @@ public class SmallComponentsTests : GameTest
         typeof(CurrentGoldShower).GetField("_currentGold", flags).SetValue(null, -1);
         ((List<Text>)typeof(CurrentGoldShower).GetField("_textes", flags).GetValue(null)).Clear();
         typeof(CurrentGoldShower).GetField("Frozen").SetValue(null, false);
-        typeof(CurrentGloryShower).GetField("_currentGold", flags).SetValue(null, 0);
+        typeof(CurrentGloryShower).GetField("_currentGlory", flags).SetValue(null, 0);
         GameData.OnGoldChanged = null;
         GameData.OnRaitingChanged = null;
     }

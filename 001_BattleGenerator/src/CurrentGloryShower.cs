@@ -3,39 +3,39 @@ using UnityEngine.UI;
 
 public class CurrentGloryShower : MonoBehaviour
 {
-    private static int _currentGold = 0;
+    private static int _currentGlory = 0;
 
-    private int _targetGold;
+    private int _targetGlory;
 
     private Text txt;
 
     private void OnEnable()
     {
         txt = GetComponent<Text>();
-        txt.text = _currentGold.ToString();
-        _targetGold = GameData.GetGameData().CurrentProgress;
-        GameData.OnRaitingChanged += SetGold;
+        txt.text = _currentGlory.ToString();
+        _targetGlory = GameData.GetGameData().CurrentProgress;
+        GameData.OnRaitingChanged += SetGlory;
     }
 
     private void OnDisable()
     {
-        GameData.OnRaitingChanged -= SetGold;
+        GameData.OnRaitingChanged -= SetGlory;
     }
 
-    private void SetGold(int gold)
+    private void SetGlory(int glory)
     {
-        _targetGold = gold;
+        _targetGlory = glory;
     }
 
     private void FixedUpdate()
     {
-        if (_currentGold != _targetGold)
+        if (_currentGlory != _targetGlory)
         {
-            int difDelta = _targetGold - _currentGold;
+            int difDelta = _targetGlory - _currentGlory;
             int usedDelta = (int)(difDelta * Time.fixedDeltaTime * 2f);
             if (usedDelta == 0) usedDelta = difDelta;
-            _currentGold += usedDelta;
-            txt.text = _currentGold.ToString();
+            _currentGlory += usedDelta;
+            txt.text = _currentGlory.ToString();
         }
     }
 }
