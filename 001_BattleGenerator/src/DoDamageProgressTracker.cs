@@ -9,7 +9,7 @@ public class DoDamageProgressTracker : QuestSystem.ProgressTracker
     {
         if (!_initialized && TPCStaticActionListner.TPCHuman != null)
         {
-            ((InteractiveObject)TPCStaticActionListner.TPCHuman).OnAddActiveInteraction += OnAddActiveInteraction;
+            TPCStaticActionListner.TPCHuman.OnAddActiveInteraction += OnAddActiveInteraction;
             _initialized = true;
         }
     }
@@ -18,7 +18,7 @@ public class DoDamageProgressTracker : QuestSystem.ProgressTracker
     {
         if (TPCStaticActionListner.TPCHuman != null)
         {
-            ((InteractiveObject)TPCStaticActionListner.TPCHuman).OnAddActiveInteraction -= OnAddActiveInteraction;
+            TPCStaticActionListner.TPCHuman.OnAddActiveInteraction -= OnAddActiveInteraction;
         }
     }
 
