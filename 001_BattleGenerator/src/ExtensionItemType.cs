@@ -7,10 +7,8 @@ public static class ExtensionItemType
     /// </summary>
     public static ItemType ConvertToItemType(this RPGGameObject convert)
     {
-        if (convert is Weapon)
+        if (convert is Weapon weapon)
         {
-            var weapon = convert as Weapon;
-
             switch (weapon.Weapon_Type)
             {
                 case WeaponType.SmallHand:
