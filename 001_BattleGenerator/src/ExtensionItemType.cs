@@ -5,9 +5,9 @@ public static class ExtensionItemType
     /// <summary>
     /// Any non-Weapon, and any weapon type not listed, maps to armor.
     /// </summary>
-    public static ItemType ConvertToItemType(this RPGGameObject convert)
+    public static ItemType ConvertToItemType(this RPGGameObject rpgGameObject)
     {
-        if (convert is Weapon weapon)
+        if (rpgGameObject is Weapon weapon)
         {
             switch (weapon.Weapon_Type)
             {
