@@ -55,12 +55,12 @@ public class FinalCutsceneController : MonoBehaviour
 
     private void SetMove()
     {
-        Human humTest = InteractiveObject.Get(_player) as Human;
-        if(humTest.Actions.Moving.Move != null)
+        Human human = InteractiveObject.Get(_player) as Human;
+        if(human.Actions.Moving.Move != null)
         {
-            humTest.Actions.Moving.Move.ForwardAxis = .5f;
-            humTest.Actions.Moving.Move.TurnAxis = 0;
-            humTest.Actions.Moving.Move.StrafeAxis = 0;
+            human.Actions.Moving.Move.ForwardAxis = .5f;
+            human.Actions.Moving.Move.TurnAxis = 0;
+            human.Actions.Moving.Move.StrafeAxis = 0;
         }
     }
 
