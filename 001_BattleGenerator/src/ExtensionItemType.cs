@@ -5,12 +5,10 @@ public static class ExtensionItemType
     /// <summary>
     /// Any non-Weapon, and any weapon type not listed, maps to armor.
     /// </summary>
-    public static ItemType ConvertToItemType(this RPGGameObject convert)
+    public static ItemType ConvertToItemType(this RPGGameObject rpgGameObject)
     {
-        if (convert is Weapon)
+        if (rpgGameObject is Weapon weapon)
         {
-            var weapon = convert as Weapon;
-
             switch (weapon.Weapon_Type)
             {
                 case WeaponType.SmallHand:
