@@ -467,7 +467,7 @@ public class ArmoryTests : GameTest
         new GameObject("Rotater").AddComponent<MainCharacterRotater>();
         GameObject bars = new GameObject("Stats");
         bars.SetActive(false);
-        bars.AddComponent<MainCharacteraramsDelta>();
+        bars.AddComponent<MainCharacterParamsDelta>();
         ShowerCharParamDelta bar = ArmoryScene.Child<ShowerCharParamDelta>(bars, "Strength");
         ArmoryScene.Fill(bar);
         bars.SetActive(true);

@@ -14,7 +14,7 @@ public class ShowerCharParamDelta : MonoBehaviour
     Color _plusColor = new Color(0, 0.5f, 0, 1);
     [SerializeField]
     Color _minusColor = new Color(0.5f, 0, 0 , 1);
-    MainCharacteraramsDelta _data;
+    MainCharacterParamsDelta _data;
     [SerializeField]
     Image _saved, _current;
 
@@ -23,7 +23,7 @@ public class ShowerCharParamDelta : MonoBehaviour
 
     void Start ()
     {
-        _data = GetComponentInParent<MainCharacteraramsDelta>();
+        _data = GetComponentInParent<MainCharacterParamsDelta>();
         InvokeRepeating("ReDraw", 0, 0.5f);
     }
        

@@ -6,7 +6,7 @@ using DZ_RPG_Engine;
 using UnityEngine;
 using UnityEngine.Serialization;
 
-public class MainCharacteraramsDelta : MonoBehaviour
+public class MainCharacterParamsDelta : MonoBehaviour
 {
     #region deltaCharacterictics
 
