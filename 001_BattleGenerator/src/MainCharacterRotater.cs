@@ -33,7 +33,7 @@ public class MainCharacterRotater : MonoBehaviour
         // Wait until we have spawned the character.  With procedural generation this can sometimes happen after a frame or two.
         if (_character == null)
         {
-            _character = ((TPC_Controller.DZInteractiveObject.InteractiveObject)TPCStaticActionListner.TPCHuman).ObjTransform;
+            _character = TPCStaticActionListner.TPCHuman.ObjTransform;
             return;
         }
 
