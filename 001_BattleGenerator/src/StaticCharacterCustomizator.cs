@@ -7,13 +7,13 @@ public class StaticCharacterCustomizator
 {
     static Human _human;
 
-    static Vector3 loastPos;
-    static Quaternion loastRot;
+    static Vector3 lastPos;
+    static Quaternion lastRot;
 
     public static void LoadCharOnScene(Vector3 position, Quaternion rotation)
     {
-        loastPos = position;
-        loastRot = rotation;
+        lastPos = position;
+        lastRot = rotation;
         if(_human != null && _human.ObjTransform != null)
         {
             _human.ObjTransform.GetComponent<AdapterRPGtoTPC.HumanAdapter>().HumanRPGObject = GameData.GetGameData().MainCharacter;
@@ -55,11 +55,11 @@ public class StaticCharacterCustomizator
             if (hold == null)
                 continue;
 
-            var rpsObj = AdapterRPGtoTPC.RPGGOTransformsManager.GetRPGGO(hold.SubmessiveObject.ObjTransform) as ClothArmor;
-            if (rpsObj == null)
+            var heldCloth = AdapterRPGtoTPC.RPGGOTransformsManager.GetRPGGO(hold.SubmessiveObject.ObjTransform) as ClothArmor;
+            if (heldCloth == null)
                 continue;
 
-            if (rpsObj.Appearance == cloth.Appearance)
+            if (heldCloth.Appearance == cloth.Appearance)
             {
                 AdapterRPGtoTPC.RPGGOTransformsManager.Add(hold.SubmessiveObject.ObjTransform, cloth);
                 return true;
@@ -103,37 +103,37 @@ public class StaticCharacterCustomizator
             }
         }
 
-        var tt = (CarringType)takeType;
+        var carryType = (CarringType)takeType;
         if (takeType == TakingTypes.Belt)
-            tt = CarringType.Belt;
+            carryType = CarringType.Belt;
 
-        var wait = false;
-        while (!wait)
+        var done = false;
+        while (!done)
         {
-            wait = true;
+            done = true;
             foreach (var item in GameData.GetGameData().MainCharacter.ClosedOnHuman.AllCarringObjects)
             {
-                if (item.UsedClosingType == tt)
+                if (item.UsedClosingType == carryType)
                 {
                     GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(item.CarredRPGGameObject);
-                    wait = false;
+                    done = false;
                     break;
                 }
                 else if (item.UsedClosingType == CarringType.Belt)
                 {
-                    if (tt == CarringType.Side_Left || tt == CarringType.Side_Right)
+                    if (carryType == CarringType.Side_Left || carryType == CarringType.Side_Right)
                     {
                         GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(item.CarredRPGGameObject);
-                        wait = false;
+                        done = false;
                         break;
                     } 
                 } 
-                else if (tt == CarringType.Belt)
+                else if (carryType == CarringType.Belt)
                 {
                     if (item.UsedClosingType == CarringType.Side_Left || item.UsedClosingType == CarringType.Side_Right)
                     {
                         GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(item.CarredRPGGameObject);
-                        wait = false;
+                        done = false;
                         break;
                     }
                 }
@@ -196,22 +196,22 @@ public class StaticCharacterCustomizator
             if (weapon.Weapon_Type == WeaponType.Shield)
                 type = CarringType.Side_Left;
 
-            var wait = false;
-            while (!wait)
+            var done = false;
+            while (!done)
             {
-                wait = true;
+                done = true;
                 foreach (var item in GameData.GetGameData().MainCharacter.ClosedOnHuman.AllCarringObjects)
                 {
                     if (item.UsedClosingType == type)
                     {
                         GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(item.CarredRPGGameObject);
-                        wait = false;
+                        done = false;
                         break;
                     }
                     else if (item.UsedClosingType == CarringType.Belt)
                     {
                         GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(item.CarredRPGGameObject);
-                        wait = false;
+                        done = false;
                         break;
                     }
                     else if (type == CarringType.Belt)
@@ -219,13 +219,13 @@ public class StaticCharacterCustomizator
                         if (item.UsedClosingType == CarringType.Side_Left)
                         {
                             GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(item.CarredRPGGameObject);
-                            wait = false;
+                            done = false;
                             break;
                         } 
                         else if (item.UsedClosingType == CarringType.Side_Right)
                         {
                             GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(item.CarredRPGGameObject);
-                            wait = false;
+                            done = false;
                             break;
                         } 
                     }
@@ -254,9 +254,9 @@ public class StaticCharacterCustomizator
         }
         DestroyBlockedClosedObject(takeType);
 
-        var h = AdapterRPGtoTPC.SpawnerRPGObjects.Spawn(weapon) as MeleeWeapon;
-        h.ObjTransform.position = _human.ObjTransform.position;
-        h.StartTakeInteraction(_human, takeType, true);
+        var meleeWeapon = AdapterRPGtoTPC.SpawnerRPGObjects.Spawn(weapon) as MeleeWeapon;
+        meleeWeapon.ObjTransform.position = _human.ObjTransform.position;
+        meleeWeapon.StartTakeInteraction(_human, takeType, true);
 
         return true;
     }
@@ -266,6 +266,6 @@ public class StaticCharacterCustomizator
         if (_human == null || _human.ObjTransform == null)
             return;
 
-        LoadCharOnScene(loastPos, loastRot);
+        LoadCharOnScene(lastPos, lastRot);
     }
 }
