@@ -71,16 +71,16 @@ public class NotifyController : MonoBehaviour {
         foreach (AppNotification.TextDataNotification dataNotification in AppNotification.Instance.Notifications) {
             // A missing key defaults to the current time, which the check below drops. Parse reads
             // the current-culture format that ToString wrote.
-            DateTime dataNotify = DateTime.Parse(PlayerPrefs.GetString(string.Format("TimeNotify_{0}", dataNotification.Type), DateTime.Now.ToString()));
+            DateTime notifyTime = DateTime.Parse(PlayerPrefs.GetString(string.Format("TimeNotify_{0}", dataNotification.Type), DateTime.Now.ToString()));
 
             // Only times still in the future are kept.
-            if ((dataNotify - DateTime.Now).TotalSeconds < 0) {
+            if ((notifyTime - DateTime.Now).TotalSeconds < 0) {
                 continue;
             }
 
             AppNotification.RuntimeNotification notification = new AppNotification.RuntimeNotification();
             notification.TypeId = dataNotification.Type;
-            notification.DateTimeNotification = dataNotify;
+            notification.DateTimeNotification = notifyTime;
             listNotification.Add(notification);
         }
     }
@@ -166,8 +166,8 @@ public class NotifyController : MonoBehaviour {
         }
         );
 
-        foreach (AppNotification.RuntimeNotification notia in list) {
-            listNotification.Remove(notia);
+        foreach (AppNotification.RuntimeNotification notification in list) {
+            listNotification.Remove(notification);
         }
 
         PlayerPrefs.DeleteKey(string.Format("TimeNotify_{0}", notificationType));
