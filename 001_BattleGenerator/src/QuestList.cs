@@ -29,7 +29,7 @@ public class QuestList : MonoBehaviour
         QuestSystem.QuestSystem.Instance.OnQuestProgressChanged -= OnQuestActivated;
     }
 
-    private void OnQuestActivated(Quest quest1)
+    private void OnQuestActivated(Quest quest)
     {
         foreach(Transform child in transform)
         {
@@ -40,7 +40,7 @@ public class QuestList : MonoBehaviour
         SpawnButtons();
     }
 
-    private void OnQuestRewardCollected(Quest quest1, QuestData questData)
+    private void OnQuestRewardCollected(Quest quest, QuestData questData)
     {
         foreach (Transform child in transform)
         {
