@@ -46,9 +46,9 @@ public class QuestMenuButtonFlasher : MonoBehaviour
         Set(false);
     }
 
-    private void Set(bool vol)
+    private void Set(bool visible)
     {
-        _animator.enabled = vol;
-        _image.enabled = vol;
+        _animator.enabled = visible;
+        _image.enabled = visible;
     }
 }
