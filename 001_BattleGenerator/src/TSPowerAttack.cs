@@ -53,14 +53,14 @@ public class TSPowerAttack : TutorialStep
         StartCoroutine(StartStepCoroutine());
     }
 
-    private void OnAddActiveInteraction(Interaction obj)
+    private void OnAddActiveInteraction(Interaction interaction)
     {
         if (_pressed && _pressTime < 0.2f)
         {
             return;
         }
 
-        AttackInteraction attack = obj as AttackInteraction;
+        AttackInteraction attack = interaction as AttackInteraction;
         if (attack != null)
         {
             attack.PowerMultiplier = 3f;
