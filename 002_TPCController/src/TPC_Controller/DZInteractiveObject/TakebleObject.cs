@@ -194,9 +194,9 @@ namespace TPC_Controller.DZInteractiveObject
                     {
                         if (ai is TakeInteraction)
                         {
-                            if (((TakeInteraction)ai).SubmessiveObject == this)
+                            if (ai.SubmessiveObject == this)
                             {
-                                ((TakeInteraction)ai).Break();
+                                ai.Break();
                                 return;
                             }
                         }
