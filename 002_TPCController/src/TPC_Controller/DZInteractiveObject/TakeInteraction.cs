@@ -38,10 +38,10 @@ namespace TPC_Controller.DZInteractiveObject
                     return;
                 }
             }
-            Vector3 targetPos = (SubmessiveObject as TakebleObject).ObjTransform.position;
+            Vector3 targetPos = SubmessiveObject.ObjTransform.position;
             targetPos = Vector3.ProjectOnPlane(targetPos, _masterData.TransformTPC.up);
             Vector3 toTarget = targetPos - Vector3.ProjectOnPlane(_masterData.TransformTPC.position, _masterData.TransformTPC.up);
-            _masterData.autoMoveTarget = new AutoMoveTarget((SubmessiveObject as TakebleObject).ObjTransform, 0.8f, 0.2f, 1, 2 + toTarget.magnitude / 2f);
+            _masterData.autoMoveTarget = new AutoMoveTarget(SubmessiveObject.ObjTransform, 0.8f, 0.2f, 1, 2 + toTarget.magnitude / 2f);
             _masterData.autoMoveTarget.OnComplite += AutoMoveCompeted;
         }
 
