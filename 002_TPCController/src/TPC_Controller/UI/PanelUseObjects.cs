@@ -101,7 +101,7 @@ namespace TPC_Controller.UI
 			{
 				if( !_interOnBtns.ContainsKey(intr) )
 				{
-					Transform objBtn = Transform.Instantiate(_btnPrefub,transform) as Transform;
+					Transform objBtn = Transform.Instantiate(_btnPrefub,transform);
 					_interOnBtns.Add(intr,objBtn.GetComponent<UseObjectButton>());
 					objBtn.GetComponent<UseObjectButton>().InteractionOnClick = intr;
 
@@ -186,7 +186,7 @@ namespace TPC_Controller.UI
 			{
 				while(countUpdateBtn>=_spawnedBtns.Count)
 				{
-					Transform objBtn = Transform.Instantiate(_btnPrefub,transform) as Transform;
+					Transform objBtn = Transform.Instantiate(_btnPrefub,transform);
 					_spawnedBtns.Add(objBtn.GetComponent<UseObjectButton>());
 				}
 				_spawnedBtns[countUpdateBtn].InteractionOnClick = intrBest;
