@@ -41,8 +41,7 @@ namespace TPC_Controller.DZInteractiveObject
                 }
                 if (intr is AttackInteraction)
                 {
-                    var atak = intr as AttackInteraction;
-                    atak.Break();
+                    intr.Break();
                 }
             }
 
