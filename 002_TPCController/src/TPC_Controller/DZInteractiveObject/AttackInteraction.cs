@@ -204,8 +204,7 @@ namespace TPC_Controller.DZInteractiveObject
                         return;
                     }
 
-                    Transform receivor = null;
-                    receivor = GetClosestItemToDamage();
+                    Transform receivor = GetClosestItemToDamage();
 
                     if (receivor != null)
                     {
@@ -294,18 +293,13 @@ namespace TPC_Controller.DZInteractiveObject
 
 
             Vector3 vector = (human.ObjTransform.position - MasterObject.ObjTransform.position).normalized;
-            DamageParameters damag = null;
 
 
-            damag = new DamageParameters(MasterObject,
-                                         _meleeWeapon.AttackPower * _powerMultiplier,
-                                         vector,
-                                         human.Data.AnimatorTPC.GetBoneTransform(HumanBodyBones.Spine).position,
-                                         _meleeWeapon.PushPower * _powerMultiplier);
-
-
-
-            return damag;
+            return new DamageParameters(MasterObject,
+                                        _meleeWeapon.AttackPower * _powerMultiplier,
+                                        vector,
+                                        human.Data.AnimatorTPC.GetBoneTransform(HumanBodyBones.Spine).position,
+                                        _meleeWeapon.PushPower * _powerMultiplier);
         }
 
         public DamageParameters PredictDamageParams(
