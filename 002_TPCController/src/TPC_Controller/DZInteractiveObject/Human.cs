@@ -116,8 +116,8 @@ namespace TPC_Controller.DZInteractiveObject
             }
             _nextTimeCheckVisible = Time.time + 1;
 
-            Vector3 v1 = ObjTransform.position + ObjTransform.up;
-            Vector3 v2 = ObjTransform.forward;
+            Vector3 viewPoint = ObjTransform.position + ObjTransform.up;
+            Vector3 viewDirection = ObjTransform.forward;
             float maxDist = 15;
             float maxAngle = 60;
             float hardDist = 4;
@@ -126,17 +126,17 @@ namespace TPC_Controller.DZInteractiveObject
 
             foreach (InteractiveObject intrObj in InteractiveObject.GetAll())
             {
-                Vector3 v3 = intrObj.GetVisiblePos() - v1;
-                Vector3 v3N = v3.normalized;
-                float dist = v3.magnitude;
+                Vector3 toObject = intrObj.GetVisiblePos() - viewPoint;
+                Vector3 toObjectDir = toObject.normalized;
+                float dist = toObject.magnitude;
 
                 if (dist <= maxDist)
                 {
                     if (dist > hardDist)
                     {
-                        if (Vector3.Angle(v3N, v2) <= maxAngle)
+                        if (Vector3.Angle(toObjectDir, viewDirection) <= maxAngle)
                         {
-                            if (!Physics.Raycast(v1, v3N, dist - intrObj.GetVisibleRadius(), 1))
+                            if (!Physics.Raycast(viewPoint, toObjectDir, dist - intrObj.GetVisibleRadius(), 1))
                             {
                                 io.Add(intrObj);
                             }
@@ -144,7 +144,7 @@ namespace TPC_Controller.DZInteractiveObject
                     }
                     else if (dist > hardDist / 2f)
                     {
-                        if (Vector3.Angle(v3N, v2) <= (maxAngle * 2f))
+                        if (Vector3.Angle(toObjectDir, viewDirection) <= (maxAngle * 2f))
                         {
                             io.Add(intrObj);
                         }
