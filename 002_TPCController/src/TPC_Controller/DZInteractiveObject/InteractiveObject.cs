@@ -74,10 +74,10 @@ namespace TPC_Controller.DZInteractiveObject
 
         public static InteractiveObject[] GetAll()
         {
-            InteractiveObject[] array = new InteractiveObject[_allIntrObjs.Values.Count];
-            _allIntrObjs.Values.CopyTo(array, 0);
+            InteractiveObject[] all = new InteractiveObject[_allIntrObjs.Values.Count];
+            _allIntrObjs.Values.CopyTo(all, 0);
 
-            return array;
+            return all;
         }
 
 
