@@ -33,24 +33,24 @@ namespace TPC_Controller.DZInteractiveObject
                 if (_physicEnebled != value)
                 {
 
-                    foreach (Rigidbody rigidbodyA in ObjTransform.GetComponentsInChildren<Rigidbody>())
+                    foreach (Rigidbody body in ObjTransform.GetComponentsInChildren<Rigidbody>())
                     {
-                        rigidbodyA.isKinematic = !value;
-                        rigidbodyA.velocity = Vector3.zero;
-                        rigidbodyA.angularVelocity = Vector3.zero;
+                        body.isKinematic = !value;
+                        body.velocity = Vector3.zero;
+                        body.angularVelocity = Vector3.zero;
                     }
                             
                     foreach (Collider collider in ObjTransform.GetComponentsInChildren<Collider>())
                     {
                         if (value)
                         {
-                            foreach (Collider cm in Physics.OverlapBox(ObjTransform.position, Vector3.one))
+                            foreach (Collider nearCollider in Physics.OverlapBox(ObjTransform.position, Vector3.one))
                             {
-                                if (cm.gameObject.layer == 0)
+                                if (nearCollider.gameObject.layer == 0)
                                 {
                                     continue;
                                 }
-                                Physics.IgnoreCollision(cm, collider, true);
+                                Physics.IgnoreCollision(nearCollider, collider, true);
                             }
                         }
                         collider.enabled = value;
