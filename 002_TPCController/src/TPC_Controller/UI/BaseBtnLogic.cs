@@ -33,18 +33,18 @@ namespace TPC_Controller.UI
 			var eventTrigger = gameObject.AddComponent<EventTrigger>();
 
 
-			EventTrigger.Entry pointerDownEntry = new EventTrigger.Entry();
-			pointerDownEntry.eventID = EventTriggerType.PointerDown;
-			pointerDownEntry.callback.AddListener((BaseEventData data) => { BtnDown((PointerEventData)data); });
+			EventTrigger.Entry entry = new EventTrigger.Entry();
+			entry.eventID = EventTriggerType.PointerDown;
+			entry.callback.AddListener((BaseEventData data) => { BtnDown((PointerEventData)data); });
 
-			eventTrigger.triggers.Add(pointerDownEntry);
+			eventTrigger.triggers.Add(entry);
 
 
-			pointerDownEntry = new EventTrigger.Entry();
-			pointerDownEntry.eventID = EventTriggerType.PointerUp;
-			pointerDownEntry.callback.AddListener((BaseEventData data) => { BtnUp((PointerEventData)data); });
+			entry = new EventTrigger.Entry();
+			entry.eventID = EventTriggerType.PointerUp;
+			entry.callback.AddListener((BaseEventData data) => { BtnUp((PointerEventData)data); });
 
-			eventTrigger.triggers.Add(pointerDownEntry);
+			eventTrigger.triggers.Add(entry);
 		}
 
 		protected virtual void OnDestroy()
