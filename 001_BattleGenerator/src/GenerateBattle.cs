@@ -4,14 +4,14 @@ using DZ_RPG_Engine;
 
 public class GenerateBattle : MonoBehaviour {
 
-	int _wCount1 = 2;
+	int _warriorsCount = 2;
 	
 	void Start () {
 	}
 	
 	public void SetWarriorsCount(int count)
 	{
-		_wCount1 = Mathf.Clamp(count, 1, 10);
+		_warriorsCount = Mathf.Clamp(count, 1, 10);
 	}
 	
 	public void Tutorial()
@@ -22,8 +22,8 @@ public class GenerateBattle : MonoBehaviour {
 	public void CommandMatch(int sceneIndex = 1)
 	{
 		HumanCharacter[][] characters = new HumanCharacter[2][];
-		characters[0] = new HumanCharacter[_wCount1];
-		characters[1] = new HumanCharacter[_wCount1];
+		characters[0] = new HumanCharacter[_warriorsCount];
+		characters[1] = new HumanCharacter[_warriorsCount];
 		
 		characters[0][0]=GameData.GetGameData().MainCharacter;
 
