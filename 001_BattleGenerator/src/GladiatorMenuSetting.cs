@@ -38,13 +38,13 @@ public class GladiatorMenuSetting : MonoBehaviour
         SensitivitySlider.onValueChanged.RemoveListener(OnValueChange);
         CameraAngleSlider.onValueChanged.RemoveListener(OnValueChange);
     }
-    void OnValueChange(float vol)
+    void OnValueChange(float value)
     {
         PlayerPrefs.SetFloat(_sensitivitySaveString, SensitivitySlider.value);
         PlayerPrefs.SetFloat(_cameraAngleSaveString, CameraAngleSlider.value);
 
-        var offse = FindObjectOfType<TPC_Controller.CameraAutoOffseter>();
-        if (offse != null) offse.RepositionOffsets();
+        var autoOffseter = FindObjectOfType<TPC_Controller.CameraAutoOffseter>();
+        if (autoOffseter != null) autoOffseter.RepositionOffsets();
 
         var camera = FindObjectOfType<TPC_Controller.CameraTurner>();
         if (camera != null) camera.Sensitivity = SensitivitySlider.value;
