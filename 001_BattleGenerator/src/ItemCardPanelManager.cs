@@ -110,32 +110,32 @@ public class ItemCardPanelManager : MonoBehaviour
     public void ItemsCountCheck()
     {
         // oneHand count
-        var oneHandSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.oneHand);
-        int oneHandCounter1 = oneHandSpisok1.Count;
-        var oneHandSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.oneHand);
-        int oneHandCounter2 = oneHandSpisok2.Count;
-        _oneHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("one-handed_weapons"), oneHandCounter1, oneHandCounter2);
+        var oneHandPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.oneHand);
+        int oneHandPurchasedCount = oneHandPurchased.Count;
+        var oneHandAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.oneHand);
+        int oneHandAllCount = oneHandAll.Count;
+        _oneHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("one-handed_weapons"), oneHandPurchasedCount, oneHandAllCount);
 
         // twoHand count
-        var twoHandSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.twoHand);
-        int twoHandCounter1 = twoHandSpisok1.Count;
-        var twoHandSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.twoHand);
-        int twoHandCounter2 = twoHandSpisok2.Count;
-        _twoHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("two-handed_weapons"), twoHandCounter1, twoHandCounter2);
+        var twoHandPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.twoHand);
+        int twoHandPurchasedCount = twoHandPurchased.Count;
+        var twoHandAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.twoHand);
+        int twoHandAllCount = twoHandAll.Count;
+        _twoHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("two-handed_weapons"), twoHandPurchasedCount, twoHandAllCount);
 
         // shield count
-        var shieldSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.shield);
-        int shieldCounter1 = shieldSpisok1.Count;
-        var shieldSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.shield);
-        int shieldCounter2 = shieldSpisok2.Count;
-        _shieldCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("shields"), shieldCounter1, shieldCounter2);
+        var shieldPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.shield);
+        int shieldPurchasedCount = shieldPurchased.Count;
+        var shieldAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.shield);
+        int shieldAllCount = shieldAll.Count;
+        _shieldCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("shields"), shieldPurchasedCount, shieldAllCount);
 
         // armor count
-        var armorSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.armor);
-        int armorCounter1 = armorSpisok1.Count;
-        var armorSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.armor);
-        int armorCounter2 = armorSpisok2.Count;
-        _armorCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("armors"), armorCounter1, armorCounter2);
+        var armorPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.armor);
+        int armorPurchasedCount = armorPurchased.Count;
+        var armorAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.armor);
+        int armorAllCount = armorAll.Count;
+        _armorCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("armors"), armorPurchasedCount, armorAllCount);
     }
 
     /// <summary>
