@@ -42,7 +42,7 @@ public class ItemCardPanelManager : MonoBehaviour
     private Text _armorCounterText;
 
     private List<ItemManagerAsset.Items> _itemsList;
-    private int _listCount;
+    private int _cardIndex;
     private ItemCardPanelManagerStates _itemCardPanelManagerState;
 
     public static ItemCardPanelManager Instance;
@@ -69,7 +69,7 @@ public class ItemCardPanelManager : MonoBehaviour
     private void Awake()
     {
         _itemsList = new List<ItemManagerAsset.Items>();
-        _listCount = 1;
+        _cardIndex = 1;
         Instance = this;
     }
 
@@ -100,7 +100,7 @@ public class ItemCardPanelManager : MonoBehaviour
     public void OnUpdateStore()
     {
         // The decrement cancels ChangeCard's increment, so the same card is redrawn.
-        _listCount--;
+        _cardIndex--;
         ChangeCard(false);
     }
 
@@ -180,18 +180,18 @@ public class ItemCardPanelManager : MonoBehaviour
                 break;
         }
 
-        _listCount = 0;
+        _cardIndex = 0;
         int rating = BattleGenerator.TournamentAdapterStatic.GetCurrentBattle().ArenaNum;
 
         // Stops at the first item above the current arena. ChangeCard(true) then steps back one,
         // so the last unlocked item is shown. With ratings 1, 1, 2 in arena 1, index 1 is shown.
         // When the first item is locked, the first item is shown.
-        while (_listCount < _itemsList.Count && _itemsList[_listCount].RequiredRating <= rating)
+        while (_cardIndex < _itemsList.Count && _itemsList[_cardIndex].RequiredRating <= rating)
         {
-            _listCount++;
+            _cardIndex++;
         }
 
-        _listCount = Mathf.Max(_listCount, 1);
+        _cardIndex = Mathf.Max(_cardIndex, 1);
 
         ChangeCard(true);
     }
@@ -205,15 +205,15 @@ public class ItemCardPanelManager : MonoBehaviour
         // Only moves the index. The buttons and the card are then rebuilt from the new index.
         if (previous)
         {
-            _listCount--;
+            _cardIndex--;
         }
         else
         {
-            _listCount++;
+            _cardIndex++;
         }
 
-        _previousButton.SetActive(_listCount > 0);
-        _nextButton.SetActive(_listCount < _itemsList.Count - 1);
+        _previousButton.SetActive(_cardIndex > 0);
+        _nextButton.SetActive(_cardIndex < _itemsList.Count - 1);
 
         if (_itemsList.Count <= 0)
         {
@@ -221,7 +221,7 @@ public class ItemCardPanelManager : MonoBehaviour
         }
         else
         {
-            _cardInfo.CardConfiguration(_itemsList[_listCount]);
+            _cardInfo.CardConfiguration(_itemsList[_cardIndex]);
         }
     }
 
