@@ -152,7 +152,7 @@ public class ItemManagerAsset : ScriptableObject
 
 		foreach (var item in purchasedItems)
 		{
-			var temp = GetItem(item);
+			var catalogItem = GetItem(item);
 
 			bool alreadyContains = false;
 
@@ -160,16 +160,16 @@ public class ItemManagerAsset : ScriptableObject
 			foreach (var i in spisok)
 			{
 
-				if (i.ItemInnerType == temp.ItemInnerType && i.SubType == temp.SubType)
+				if (i.ItemInnerType == catalogItem.ItemInnerType && i.SubType == catalogItem.SubType)
 				{
 					alreadyContains = true;
 					break;
 				}
 			}
 
-			if (alreadyContains == false && temp.ItemInnerType == itemType)
+			if (alreadyContains == false && catalogItem.ItemInnerType == itemType)
 			{
-				spisok.Add(temp);
+				spisok.Add(catalogItem);
 			}
 		}
 
