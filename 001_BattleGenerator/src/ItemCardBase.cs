@@ -263,7 +263,7 @@ public class ItemCardBase : MonoBehaviour
         {
             foreach (var temp in GameData.GetGameData().GetPurchasedItems())
             {
-                if (temp is DZ_RPG_Engine.Weapon && (temp as DZ_RPG_Engine.Weapon).Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
+                if (temp is DZ_RPG_Engine.Weapon weapon && weapon.Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
                 {
                     StaticCharacterCustomizator.ClothObject(temp);
                 }
@@ -371,7 +371,7 @@ public class ItemCardBase : MonoBehaviour
         {
             foreach (var temp in GameData.GetGameData().GetPurchasedItems())
             {
-                if (temp is DZ_RPG_Engine.Weapon && (temp as DZ_RPG_Engine.Weapon).Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
+                if (temp is DZ_RPG_Engine.Weapon weapon && weapon.Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
                 {
                     StaticCharacterCustomizator.ClothObject(temp);
                 }
