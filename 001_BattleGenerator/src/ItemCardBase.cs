@@ -261,11 +261,11 @@ public class ItemCardBase : MonoBehaviour
         if (StaticCharacterCustomizator.HasObjectIn(DZ_RPG_Engine.CarringType.Shield) == null &&
             StaticCharacterCustomizator.HasObjectIn(DZ_RPG_Engine.CarringType.OneHand) == null)
         {
-            foreach (var temp in GameData.GetGameData().GetPurchasedItems())
+            foreach (var purchasedItem in GameData.GetGameData().GetPurchasedItems())
             {
-                if (temp is DZ_RPG_Engine.Weapon weapon && weapon.Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
+                if (purchasedItem is DZ_RPG_Engine.Weapon weapon && weapon.Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
                 {
-                    StaticCharacterCustomizator.ClothObject(temp);
+                    StaticCharacterCustomizator.ClothObject(purchasedItem);
                 }
             }
         }
@@ -369,11 +369,11 @@ public class ItemCardBase : MonoBehaviour
         if (StaticCharacterCustomizator.HasObjectIn(DZ_RPG_Engine.CarringType.Shield) == null &&
             StaticCharacterCustomizator.HasObjectIn(DZ_RPG_Engine.CarringType.OneHand) == null)
         {
-            foreach (var temp in GameData.GetGameData().GetPurchasedItems())
+            foreach (var purchasedItem in GameData.GetGameData().GetPurchasedItems())
             {
-                if (temp is DZ_RPG_Engine.Weapon weapon && weapon.Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
+                if (purchasedItem is DZ_RPG_Engine.Weapon weapon && weapon.Weapon_Type == DZ_RPG_Engine.WeaponType.SmallHand)
                 {
-                    StaticCharacterCustomizator.ClothObject(temp);
+                    StaticCharacterCustomizator.ClothObject(purchasedItem);
                 }
             }
         }
