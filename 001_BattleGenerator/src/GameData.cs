@@ -230,9 +230,9 @@ public class GameData
     {
         if(_rewardsByDates.Count > 0)
         {
-            var waitingSec = _rewardsByDates[0].Date - DateTime.Now;
-            int waitinghours = (int)waitingSec.TotalSeconds + DateTime.Now.Hour * 3600;
-            NotifyController.SetNotificationStatic(NotificationType.starterPackInApp, waitinghours);
+            var waitingTime = _rewardsByDates[0].Date - DateTime.Now;
+            int waitingSeconds = (int)waitingTime.TotalSeconds + DateTime.Now.Hour * 3600;
+            NotifyController.SetNotificationStatic(NotificationType.starterPackInApp, waitingSeconds);
         }
     }
 
