@@ -169,15 +169,15 @@ public class GameDataCloudSaverAdapter : ICloudSaverAdapter
 
     private CarredObject DeserializeCarried(string serialized)
     {
-        int lastDigitIndex = serialized.IndexOf("w", StringComparison.Ordinal);
-        if (lastDigitIndex < 0)
+        int rpgStartIndex = serialized.IndexOf("w", StringComparison.Ordinal);
+        if (rpgStartIndex < 0)
         {
-            lastDigitIndex = serialized.IndexOf("c", StringComparison.Ordinal);
+            rpgStartIndex = serialized.IndexOf("c", StringComparison.Ordinal);
         }
 
-        var carryingType = (CarringType)int.Parse(serialized.Substring(0, lastDigitIndex));
+        var carryingType = (CarringType)int.Parse(serialized.Substring(0, rpgStartIndex));
 
-        return new CarredObject(carryingType, DeserializeRPG(serialized.Substring(lastDigitIndex)));
+        return new CarredObject(carryingType, DeserializeRPG(serialized.Substring(rpgStartIndex)));
     }
 
     private IEnumerable<RPGGameObject> DeserializeRPGs(string serialized)
