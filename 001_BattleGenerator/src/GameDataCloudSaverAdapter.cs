@@ -224,7 +224,6 @@ public class GameDataCloudSaverAdapter : ICloudSaverAdapter
     private GameData.GoldRewardByDate DeserializeReward(string serialized)
     {
         var split = serialized.Split('|');
-        var invariantCulture = CultureInfo.InvariantCulture;
-        return new GameData.GoldRewardByDate(int.Parse(split[0]), DateTime.Parse(split[1], invariantCulture), split[2]);
+        return new GameData.GoldRewardByDate(int.Parse(split[0]), DateTime.Parse(split[1], CultureInfo.InvariantCulture), split[2]);
     }
 }
