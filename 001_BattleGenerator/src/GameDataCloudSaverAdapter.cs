@@ -169,15 +169,15 @@ public class GameDataCloudSaverAdapter : ICloudSaverAdapter
 
     private CarredObject DeserializeCarried(string serialized)
     {
-        int lastDigitIndex = serialized.IndexOf("w", StringComparison.Ordinal);
-        if (lastDigitIndex < 0)
+        int rpgStartIndex = serialized.IndexOf("w", StringComparison.Ordinal);
+        if (rpgStartIndex < 0)
         {
-            lastDigitIndex = serialized.IndexOf("c", StringComparison.Ordinal);
+            rpgStartIndex = serialized.IndexOf("c", StringComparison.Ordinal);
         }
 
-        var carryingType = (CarringType)int.Parse(serialized.Substring(0, lastDigitIndex));
+        var carryingType = (CarringType)int.Parse(serialized.Substring(0, rpgStartIndex));
 
-        return new CarredObject(carryingType, DeserializeRPG(serialized.Substring(lastDigitIndex)));
+        return new CarredObject(carryingType, DeserializeRPG(serialized.Substring(rpgStartIndex)));
     }
 
     private IEnumerable<RPGGameObject> DeserializeRPGs(string serialized)
@@ -224,7 +224,6 @@ public class GameDataCloudSaverAdapter : ICloudSaverAdapter
     private GameData.GoldRewardByDate DeserializeReward(string serialized)
     {
         var split = serialized.Split('|');
-        var invariantCulture = CultureInfo.InvariantCulture;
-        return new GameData.GoldRewardByDate(int.Parse(split[0]), DateTime.Parse(split[1], invariantCulture), split[2]);
+        return new GameData.GoldRewardByDate(int.Parse(split[0]), DateTime.Parse(split[1], CultureInfo.InvariantCulture), split[2]);
     }
 }

@@ -42,7 +42,7 @@ public class ItemCardPanelManager : MonoBehaviour
     private Text _armorCounterText;
 
     private List<ItemManagerAsset.Items> _itemsList;
-    private int _listCount;
+    private int _cardIndex;
     private ItemCardPanelManagerStates _itemCardPanelManagerState;
 
     public static ItemCardPanelManager Instance;
@@ -69,7 +69,7 @@ public class ItemCardPanelManager : MonoBehaviour
     private void Awake()
     {
         _itemsList = new List<ItemManagerAsset.Items>();
-        _listCount = 1;
+        _cardIndex = 1;
         Instance = this;
     }
 
@@ -100,7 +100,7 @@ public class ItemCardPanelManager : MonoBehaviour
     public void OnUpdateStore()
     {
         // The decrement cancels ChangeCard's increment, so the same card is redrawn.
-        _listCount--;
+        _cardIndex--;
         ChangeCard(false);
     }
 
@@ -110,32 +110,32 @@ public class ItemCardPanelManager : MonoBehaviour
     public void ItemsCountCheck()
     {
         // oneHand count
-        var oneHandSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.oneHand);
-        int oneHandCounter1 = oneHandSpisok1.Count;
-        var oneHandSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.oneHand);
-        int oneHandCounter2 = oneHandSpisok2.Count;
-        _oneHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("one-handed_weapons"), oneHandCounter1, oneHandCounter2);
+        var oneHandPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.oneHand);
+        int oneHandPurchasedCount = oneHandPurchased.Count;
+        var oneHandAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.oneHand);
+        int oneHandAllCount = oneHandAll.Count;
+        _oneHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("one-handed_weapons"), oneHandPurchasedCount, oneHandAllCount);
 
         // twoHand count
-        var twoHandSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.twoHand);
-        int twoHandCounter1 = twoHandSpisok1.Count;
-        var twoHandSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.twoHand);
-        int twoHandCounter2 = twoHandSpisok2.Count;
-        _twoHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("two-handed_weapons"), twoHandCounter1, twoHandCounter2);
+        var twoHandPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.twoHand);
+        int twoHandPurchasedCount = twoHandPurchased.Count;
+        var twoHandAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.twoHand);
+        int twoHandAllCount = twoHandAll.Count;
+        _twoHandCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("two-handed_weapons"), twoHandPurchasedCount, twoHandAllCount);
 
         // shield count
-        var shieldSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.shield);
-        int shieldCounter1 = shieldSpisok1.Count;
-        var shieldSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.shield);
-        int shieldCounter2 = shieldSpisok2.Count;
-        _shieldCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("shields"), shieldCounter1, shieldCounter2);
+        var shieldPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.shield);
+        int shieldPurchasedCount = shieldPurchased.Count;
+        var shieldAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.shield);
+        int shieldAllCount = shieldAll.Count;
+        _shieldCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("shields"), shieldPurchasedCount, shieldAllCount);
 
         // armor count
-        var armorSpisok1 = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.armor);
-        int armorCounter1 = armorSpisok1.Count;
-        var armorSpisok2 = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.armor);
-        int armorCounter2 = armorSpisok2.Count;
-        _armorCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("armors"), armorCounter1, armorCounter2);
+        var armorPurchased = ItemManagerAsset.Instance.GetPurchasedItemsWithType(ItemType.armor);
+        int armorPurchasedCount = armorPurchased.Count;
+        var armorAll = ItemManagerAsset.Instance.GetAllItemsWithType(ItemType.armor);
+        int armorAllCount = armorAll.Count;
+        _armorCounterText.text = string.Format("{0} {1}/{2}", XLocalization.Get("armors"), armorPurchasedCount, armorAllCount);
     }
 
     /// <summary>
@@ -180,18 +180,18 @@ public class ItemCardPanelManager : MonoBehaviour
                 break;
         }
 
-        _listCount = 0;
+        _cardIndex = 0;
         int rating = BattleGenerator.TournamentAdapterStatic.GetCurrentBattle().ArenaNum;
 
         // Stops at the first item above the current arena. ChangeCard(true) then steps back one,
         // so the last unlocked item is shown. With ratings 1, 1, 2 in arena 1, index 1 is shown.
         // When the first item is locked, the first item is shown.
-        while (_listCount < _itemsList.Count && _itemsList[_listCount].RequiredRating <= rating)
+        while (_cardIndex < _itemsList.Count && _itemsList[_cardIndex].RequiredRating <= rating)
         {
-            _listCount++;
+            _cardIndex++;
         }
 
-        _listCount = Mathf.Max(_listCount, 1);
+        _cardIndex = Mathf.Max(_cardIndex, 1);
 
         ChangeCard(true);
     }
@@ -205,15 +205,15 @@ public class ItemCardPanelManager : MonoBehaviour
         // Only moves the index. The buttons and the card are then rebuilt from the new index.
         if (previous)
         {
-            _listCount--;
+            _cardIndex--;
         }
         else
         {
-            _listCount++;
+            _cardIndex++;
         }
 
-        _previousButton.SetActive(_listCount > 0);
-        _nextButton.SetActive(_listCount < _itemsList.Count - 1);
+        _previousButton.SetActive(_cardIndex > 0);
+        _nextButton.SetActive(_cardIndex < _itemsList.Count - 1);
 
         if (_itemsList.Count <= 0)
         {
@@ -221,7 +221,7 @@ public class ItemCardPanelManager : MonoBehaviour
         }
         else
         {
-            _cardInfo.CardConfiguration(_itemsList[_listCount]);
+            _cardInfo.CardConfiguration(_itemsList[_cardIndex]);
         }
     }
 
