@@ -6,7 +6,7 @@ namespace BattleGenerator
 
 		public static void Show()
 		{
-			GameObject go = Resources.Load<GameObject>("loadingWindowPrefub") as GameObject;
+			GameObject go = Resources.Load<GameObject>("loadingWindowPrefub");
 			if(go != null)
 				GameObject.Instantiate<GameObject>(go);
 
