@@ -19,12 +19,11 @@ namespace BattleGenerator
 
         void Start()
         {
-            if (StaticBattleGenerator.CurrentBattleParams is BattleSPCommandMatch)
+            if (StaticBattleGenerator.CurrentBattleParams is BattleSPCommandMatch bparams)
             {
                 StaticBattleGenerator.CurrentFragsCount = 0;
                 StaticBattleGenerator.CurrentEnemiesCount = 0;
 
-                BattleSPCommandMatch bparams = StaticBattleGenerator.CurrentBattleParams as BattleSPCommandMatch;
                 StaticBattleGenerator.CurrentEnemiesCount = 0;
 
                 foreach (HumanCharacter[] wariorsGroup in bparams.Wariors)
