@@ -44,9 +44,7 @@ namespace BattleGenerator
 
 
 
-                        int sgIndex = 0;
-
-                        sgIndex = _fractionIndex - 1;
+                        int sgIndex = _fractionIndex - 1;
                         if (sgIndex >= transform.childCount)
                         {
                             sgIndex = transform.childCount - 1;
@@ -160,11 +158,9 @@ namespace BattleGenerator
 
         private void SpawnCharacterInRandomPoint(HumanCharacter humChar, Transform spawnPoint, int fraction)
         {
-            Transform point = spawnPoint;
-
             humChar.FractionMask = fraction;
-            humChar.Position = point.position;
-            humChar.Orientation = point.rotation;
+            humChar.Position = spawnPoint.position;
+            humChar.Orientation = spawnPoint.rotation;
             humChar.CurrentHealth = humChar.MaxHealth;
             humChar.CurrentEndurence = humChar.MaxEndurence;
 
