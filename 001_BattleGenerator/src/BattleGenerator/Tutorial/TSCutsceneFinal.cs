@@ -28,9 +28,9 @@ namespace BattleGenerator.Tutorial
             Transform player = null;
             foreach (RPGGameObject item in RPGGOTransformsManager.GetAllRPG())
             {
-                if (item is HumanCharacter)
+                if (item is HumanCharacter human)
                 {
-                    if ((item as HumanCharacter).ControlledByPlayer)
+                    if (human.ControlledByPlayer)
                     {
                         player = RPGGOTransformsManager.GetTransform(item);
                     }

@@ -29,9 +29,9 @@ namespace BattleGenerator.Tutorial
 			{
 				foreach(RPGGameObject item in AdapterRPGtoTPC.RPGGOTransformsManager.GetAllRPG())
 				{
-					if(item is HumanCharacter)
+					if(item is HumanCharacter human)
 					{
-						if((item as HumanCharacter).ControlledByPlayer == true)
+						if(human.ControlledByPlayer == true)
 						{
 							_player = AdapterRPGtoTPC.RPGGOTransformsManager.GetTransform(item);
 						}
