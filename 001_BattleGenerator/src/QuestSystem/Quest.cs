@@ -43,8 +43,7 @@ namespace QuestSystem {
 
         public bool PartiallyCompleted {
             get {
-                bool flag = data.Find(x => x.ProgressStatus == QuestProgressionType.completed) != null;
-                if (flag) {
+                if (data.Find(x => x.ProgressStatus == QuestProgressionType.completed) != null) {
                     return true;
                 }
 
@@ -107,8 +106,7 @@ namespace QuestSystem {
 
         private void FixConstantDataNoRemote() {
             for (var i = 0; i < questConstantDatas.Length; i++) {
-                bool flag = i != 0;
-                int previousDataFinishProgress = flag ? questConstantDatas[i - 1].finishProgress : -1;
+                int previousDataFinishProgress = i != 0 ? questConstantDatas[i - 1].finishProgress : -1;
                 questConstantDatas[i].id = $"{ID}{i}";
                 questConstantDatas[i].FixConstantData(previousDataFinishProgress);
             }
@@ -120,8 +118,7 @@ namespace QuestSystem {
             bool createdNewData = CreateNewConstantData(questConstantDatas[0].startProgress, finishProgresses, rewards);
             if (createdNewData == false) {
                 for (var i = 0; i < questConstantDatas.Length; i++) {
-                    bool flag = i != 0;
-                    int previousDataFinishProgress = flag ? questConstantDatas[i - 1].finishProgress : -1;
+                    int previousDataFinishProgress = i != 0 ? questConstantDatas[i - 1].finishProgress : -1;
                     questConstantDatas[i].id = $"{ID}{i}";
                     questConstantDatas[i].FixConstantData(previousDataFinishProgress);
                 }
