@@ -68,15 +68,15 @@ namespace QuestSystem {
 
         public bool Collected {
             get {
-                bool flag = true;
+                bool allCollected = true;
                 foreach (var item in data) {
                     if (item.ProgressStatus != QuestProgressionType.rewardCollected) {
-                        flag = false;
+                        allCollected = false;
                         break;
                     }
                 }
 
-                return flag;
+                return allCollected;
             }
         }
 
