@@ -3,7 +3,7 @@ namespace BattleGenerator
     public class BattleTutorial : BattleStartParams
     {
         public BattleTutorial()
-            : base(2, new BattleResultHandler(0, 0, 0, 0))
+            : base((int)Scene.TutorialArena, new BattleResultHandler(0, 0, 0, 0))
         {
 
         }
