@@ -23,7 +23,7 @@ namespace BattleGenerator
 
         static void HandleRemoteUpdate(){
             int ver = RemoteSettings.GetInt("remoteSettingsVersion", int.MaxValue);
-            if (ver > 1) return;
+            if (ver > DZ_RPG_Engine.RPGObjectsAsset.RemoteSettingsVersion) return;
             if (!RemoteSettings.HasKey("battleCount")) return;
             int len = RemoteSettings.GetInt("battleCount", 0);
             var newOne = CreateInstance<TournamentAsset>();
