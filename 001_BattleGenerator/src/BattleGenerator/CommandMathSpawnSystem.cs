@@ -19,12 +19,11 @@ namespace BattleGenerator
 
         void Start()
         {
-            if (StaticBattleGenerator.CurrentBattleParams is BattleSPCommandMatch)
+            if (StaticBattleGenerator.CurrentBattleParams is BattleSPCommandMatch bparams)
             {
                 StaticBattleGenerator.CurrentFragsCount = 0;
                 StaticBattleGenerator.CurrentEnemiesCount = 0;
 
-                BattleSPCommandMatch bparams = StaticBattleGenerator.CurrentBattleParams as BattleSPCommandMatch;
                 StaticBattleGenerator.CurrentEnemiesCount = 0;
 
                 foreach (HumanCharacter[] wariorsGroup in bparams.Wariors)
@@ -45,9 +44,7 @@ namespace BattleGenerator
 
 
 
-                        int sgIndex = 0;
-
-                        sgIndex = _fractionIndex - 1;
+                        int sgIndex = _fractionIndex - 1;
                         if (sgIndex >= transform.childCount)
                         {
                             sgIndex = transform.childCount - 1;
@@ -161,11 +158,9 @@ namespace BattleGenerator
 
         private void SpawnCharacterInRandomPoint(HumanCharacter humChar, Transform spawnPoint, int fraction)
         {
-            Transform point = spawnPoint;
-
             humChar.FractionMask = fraction;
-            humChar.Position = point.position;
-            humChar.Orientation = point.rotation;
+            humChar.Position = spawnPoint.position;
+            humChar.Orientation = spawnPoint.rotation;
             humChar.CurrentHealth = humChar.MaxHealth;
             humChar.CurrentEndurence = humChar.MaxEndurence;
 
