@@ -7,12 +7,12 @@ namespace TPC_Controller
     public class TPCController: MonoBehaviour
     {
         TPCAbstractAbility _currentState;
-        private List<ITPCActionsHandler> _ai = new List<ITPCActionsHandler>();
+        private List<ITPCActionsHandler> _handlers = new List<ITPCActionsHandler>();
         private List<TPCAbstractAction> _avalibleActions = new List<TPCAbstractAction>();
 
         public void AddHandler(ITPCActionsHandler handler)
         {
-            _ai.Add(handler);
+            _handlers.Add(handler);
             foreach (TPCAbstractAction action in _avalibleActions)
             {
                 handler.AddTPCAction(action);
@@ -21,7 +21,7 @@ namespace TPC_Controller
 
         public void RemoveHandler(ITPCActionsHandler handler)
         {
-            _ai.Remove(handler);
+            _handlers.Remove(handler);
         }
 
         public void Init()
@@ -48,18 +48,18 @@ namespace TPC_Controller
 
         private void AddTPCAction(TPCAbstractAction action)
         {
-            foreach (ITPCActionsHandler i in _ai)
+            foreach (ITPCActionsHandler handler in _handlers)
             {
-                i.AddTPCAction(action);
+                handler.AddTPCAction(action);
             }
             _avalibleActions.Add(action);
         }
 
         private void RemoveTPCAction(TPCAbstractAction action)
         {
-            foreach (ITPCActionsHandler i in _ai)
+            foreach (ITPCActionsHandler handler in _handlers)
             {
-                i.RemoveTPCAction(action);
+                handler.RemoveTPCAction(action);
             }
             _avalibleActions.Remove(action);
         }
