@@ -8,8 +8,8 @@ namespace TPC_Controller
 
         public float Sensitivity { get; set; }
         private bool _alwaysLookForward;
-        private const string _horizontalInput = "Mouse X";
-        private const string _horizontalInput2 = "Horizontal";
+        private const string _mouseHorizontalInput = "Mouse X";
+        private const string _joystickHorizontalInput = "Horizontal";
         private UserController _userController;
 
         void Start ()
@@ -30,14 +30,14 @@ namespace TPC_Controller
 
             if (_userController.LookTarget == null)
             {
-                float rotateAxis = CrossPlatformInputManager.GetAxis(_horizontalInput2);
+                float rotateAxis = CrossPlatformInputManager.GetAxis(_joystickHorizontalInput);
                 if (Mathf.Abs(rotateAxis)<=0.4f)
                 {
                     rotateAxis = 0;
                 }
                 rotateAxis *= Sensitivity;
 
-                transform.Rotate(transform.up, (CrossPlatformInputManager.GetAxis(_horizontalInput) + rotateAxis) *180*Time.fixedDeltaTime);
+                transform.Rotate(transform.up, (CrossPlatformInputManager.GetAxis(_mouseHorizontalInput) + rotateAxis) *180*Time.fixedDeltaTime);
             }
             else
             {
