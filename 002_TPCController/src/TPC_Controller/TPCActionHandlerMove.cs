@@ -23,7 +23,7 @@ namespace TPC_Controller
         private float _valueStrafe = float.NegativeInfinity;
 
         private const float _prefDistForLookMode = 1.8f;
-        private const float _sicaityForLookMode = 4f;
+        private const float _extraDistForLookMode = 4f;
 
         private float timeStampForClearLookTarget = 0;
 
@@ -110,7 +110,7 @@ namespace TPC_Controller
             {
                 _actionMoveInput.DodgeToBack();
                 SendAnalytic(analyticDobgeB);
-                if (p.magnitude > _prefDistForLookMode + _sicaityForLookMode)
+                if (p.magnitude > _prefDistForLookMode + _extraDistForLookMode)
                     timeStampForClearLookTarget = Time.time + 0.5f;
             }
             if (dir.x < -0.3f && Vector2.Angle(dir, Vector2.left) <= 45)
