@@ -149,8 +149,7 @@ namespace TPC_Controller
             _valueStrafe = 0;
             _actionMoveInput.StrafeAxis = _valueStrafe;
             Vector3 d = Data.LookTarget.position - Data.TPC_Transform.position;
-            bool hited = Physics.Raycast(Data.TPC_Transform.position + Data.TPC_Transform.up, d.normalized, d.magnitude, 1);
-            if (hited)
+            if (Physics.Raycast(Data.TPC_Transform.position + Data.TPC_Transform.up, d.normalized, d.magnitude, 1))
                 Data.LookTarget = null;
         }
 
