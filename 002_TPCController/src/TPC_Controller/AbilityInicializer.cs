@@ -12,17 +12,17 @@ namespace TPC_Controller
         {
             if (_abilitysPrefub != null)
             {
-                Transform h = Instantiate(_abilitysPrefub, transform);
-                Transform[] ch = new Transform[h.childCount];
-                for (int i = 0; i < h.childCount; i++)
+                Transform prefabInstance = Instantiate(_abilitysPrefub, transform);
+                Transform[] children = new Transform[prefabInstance.childCount];
+                for (int i = 0; i < prefabInstance.childCount; i++)
                 {
-                    ch[i] = h.GetChild(i);
+                    children[i] = prefabInstance.GetChild(i);
                 }
-                for (int i = 0; i < ch.Length; i++)
+                for (int i = 0; i < children.Length; i++)
                 {
-                    ch[i].SetParent(transform);
+                    children[i].SetParent(transform);
                 }
-                Destroy(h.gameObject);
+                Destroy(prefabInstance.gameObject);
             }
             return GetComponent<AbilityContainerObject>().InitAbility(new DataTPC(character));
         }
