@@ -37,23 +37,23 @@ namespace TPC_Controller
 			if (Vector3.Angle(-gravityVector, character.up) > 10.0f)
 				return false;
 
-			float height1 = height;
-			float height2 = height * 1.25f;
+			float lowerRayHeight = height;
+			float upperRayHeight = height * 1.25f;
 			float length = 1.0f;
 
 			RaycastHit hit;
 
-			if (Physics.Raycast(character.position - gravityVector * height2, character.forward, length, 1))
+			if (Physics.Raycast(character.position - gravityVector * upperRayHeight, character.forward, length, 1))
 			{
 				return false;
 			}
 
 			Vector3 hitUpPoint, hitDawnPoint, wallNormal;
 
-			if (Physics.Raycast(character.position - gravityVector * height2 + character.forward * length, gravityVector, out hit, length, 1))
+			if (Physics.Raycast(character.position - gravityVector * upperRayHeight + character.forward * length, gravityVector, out hit, length, 1))
 			{
 				hitUpPoint = hit.point;
-				if (Physics.Raycast(character.position - gravityVector * height1, character.forward, out hit, length, 1))
+				if (Physics.Raycast(character.position - gravityVector * lowerRayHeight, character.forward, out hit, length, 1))
 				{
 					if (Vector3.Angle(-hit.normal, character.forward) > 65.0f)
 						return false;
