@@ -25,8 +25,7 @@ namespace TPC_Controller
 
 			Vector3 newPosition = position + velocity * deltaTime;
 
-			Vector3 vector = _blockObject.position - newPosition;
-			float distance = vector.magnitude;
+			float distance = (_blockObject.position - newPosition).magnitude;
 
 			if (distance > _radius)
 				return velocity;
@@ -38,9 +37,7 @@ namespace TPC_Controller
 
 			newPosition = position + (_blockObject.position - position).normalized * distance;
 
-			velocity = (newPosition - position) / deltaTime;
-
-			return velocity;
+			return (newPosition - position) / deltaTime;
 		}
 	}
 }
