@@ -130,8 +130,7 @@ namespace TPC_Controller
                 }
             }
             _currentMode = mode;
-            CameraOffsetParameters parameters = _offsetsDict[mode];
-            _targetOffset = parameters.offsetSemple;
+            _targetOffset = _offsetsDict[mode].offsetSemple;
         }
 
         bool CheckOffsetViewed(OffsetMode mode)
