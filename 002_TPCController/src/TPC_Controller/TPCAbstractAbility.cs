@@ -80,8 +80,7 @@ namespace TPC_Controller
             _activeSubAbilitys.Clear();
             for (int i = 0; i < _avalibleActions.Count; )
             {
-                var a = _avalibleActions[i];
-                RemoveTPCAction(a);
+                RemoveTPCAction(_avalibleActions[i]);
             }
             _avalibleActions.Clear();
             Exit();
