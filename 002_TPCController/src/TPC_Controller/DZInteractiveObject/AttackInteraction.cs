@@ -294,7 +294,6 @@ namespace TPC_Controller.DZInteractiveObject
 
             Vector3 vector = (human.ObjTransform.position - MasterObject.ObjTransform.position).normalized;
 
-
             return new DamageParameters(MasterObject,
                                         _meleeWeapon.AttackPower * _powerMultiplier,
                                         vector,
